@@ -1,0 +1,9 @@
+namespace EasiCamera.Server.Protocol
+{
+    /// <summary>
+    /// Client of receiving action message.
+    /// </summary>
+    public class ActionMessageClient : MessageServiceBase
+    {
+    }
+}

@@ -1,0 +1,21 @@
+using Sytazo.Paint;
+
+namespace EasiCamera.UI {
+    /// <summary>
+    /// Switches to point-eraser mode; shown in table, camera and medal modes, sorted right after
+    /// annotate.
+    /// </summary>
+    public class EraserDisplayModeToolBarItem : DisplayModeToolBarItem {
+
+        public EraserDisplayModeToolBarItem() {
+
+            Mode = Modes.PointEraserMode;
+            Command = ECCommands.ToEraseMode;
+            SortHint = 61;
+
+            FunctionModule = FunctionModule.TableControlMode
+                | FunctionModule.CameraControlMode 
+                | FunctionModule.MedalMode;
+        }
+    }
+}

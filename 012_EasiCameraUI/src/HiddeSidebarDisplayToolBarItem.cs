@@ -1,0 +1,24 @@
+using Sytazo.Paint;
+using System.Windows;
+
+namespace EasiCamera.UI {
+    /// <summary>
+    /// Puts the sidebar back to the ShowSidebar status, the one the show button sets aside.
+    /// </summary>
+    public class HiddeSidebarDisplayToolBarItem : SidebarToolBarItem {
+        public HiddeSidebarDisplayToolBarItem() : base(true, ItemType.IconText) {
+
+            SidebarStatus = SidebarStatus.ShowSidebarPanel;
+            SortHint = 151;
+            FunctionModule = FunctionModule.TableControlMode
+                | FunctionModule.CameraControlMode
+                | FunctionModule.MedalMode
+                | FunctionModule.IE;            
+        }
+
+        protected override void OnNormalClick(object sender, RoutedEventArgs e) {
+            base.OnNormalClick(sender, e);
+            EC.BoardApi.CurrentSidebarStatus = SidebarStatus.ShowSidebar; 
+        }
+    }
+}
