@@ -1,3 +1,7 @@
+using System;
+using System.IO;
+using System.IO.Pipes;
+using System.Linq;
 using System.Windows;
 
 namespace DrareNex
@@ -18,7 +22,33 @@ namespace DrareNex
                 out bool isOnlyInstance);
 
             if (!isOnlyInstance)
+            {
+                // A user start tells the running copy, whose pipe server then turns an auto start
+                // into a user start and shows its window.
+                if (new StartArgs(Environment.GetCommandLineArgs().Skip(1).ToList()).StartType == StartType.UserStart)
+                    NotifyRunningInstance(new FileInfo(GetType().Assembly.Location).Name);
                 Shutdown();
+            }
+        }
+
+        /// <summary>
+        /// Sends one line to the pipe that MainWindow serves under this executable's file name.
+        /// </summary>
+        private static void NotifyRunningInstance(string pipeName)
+        {
+            try
+            {
+                using (var client = new NamedPipeClientStream(".", pipeName, PipeDirection.Out))
+                {
+                    client.Connect(1000);
+                    using (var writer = new StreamWriter(client))
+                        writer.WriteLine(StartType.UserStart);
+                }
+            }
+            catch (Exception e)
+            {
+                Logger.LogOut(@"通知已运行的升级程序时遇到问题。", e);
+            }
         }
 
         protected override void OnStartup(StartupEventArgs e)

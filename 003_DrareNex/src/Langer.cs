@@ -35,7 +35,8 @@ namespace DrareNex
 
         private static ResourceDictionary GetDictionaryByKey(string lan)
         {
-            Dictionary<LanguageType, ResourceDictionary> dictList = new Dictionary<LanguageType, ResourceDictionary>();
+            // Only the chosen dictionary is loaded, so only the languages that can be chosen ship.
+            Dictionary<LanguageType, Uri> dictList = new Dictionary<LanguageType, Uri>();
 
             foreach (LanguageType item in Enum.GetValues(typeof(LanguageType)))
             {
@@ -43,28 +44,19 @@ namespace DrareNex
                 {
                     case LanguageType.zhCHS:
                         {
-                            ResourceDictionary res = new ResourceDictionary()
-                            {
-                                Source = new Uri(@"Resource/Language/zh-CHS.xaml", UriKind.RelativeOrAbsolute)
-                            };
+                            Uri res = new Uri(@"Resource/Language/zh-CHS.xaml", UriKind.RelativeOrAbsolute);
                             dictList.Add(item, res);
                             break;
                         }
                     case LanguageType.zhCHT:
                         {
-                            ResourceDictionary res = new ResourceDictionary()
-                            {
-                                Source = new Uri(@"Resource/Language/zh-CHT.xaml", UriKind.RelativeOrAbsolute)
-                            };
+                            Uri res = new Uri(@"Resource/Language/zh-CHT.xaml", UriKind.RelativeOrAbsolute);
                             dictList.Add(item, res);
                             break;
                         }
                     default:
                         {
-                            ResourceDictionary res = new ResourceDictionary()
-                            {
-                                Source = new Uri(@"Resource/Language/" + item.ToString() + @".xaml", UriKind.RelativeOrAbsolute)
-                            };
+                            Uri res = new Uri(@"Resource/Language/" + item.ToString() + @".xaml", UriKind.RelativeOrAbsolute);
                             dictList.Add(item, res);
                             break;
                         }
@@ -85,9 +77,9 @@ namespace DrareNex
                 lanType = LanguageType.en;
 
             if (!dictList.ContainsKey(lanType))
-                return dictList[LanguageType.en];
+                return new ResourceDictionary { Source = dictList[LanguageType.en] };
 
-            return dictList[lanType];
+            return new ResourceDictionary { Source = dictList[lanType] };
         }
     }
 }
