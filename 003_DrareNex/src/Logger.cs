@@ -67,8 +67,16 @@ namespace DrareNex
 
             catch (Exception e)
             {
-                MessageBox.Show(e.Message);
+                ShowError(e.Message);
             }
+        }
+
+        /// <summary>
+        /// Apart from LogOut, so that logging compiles and runs where WPF is missing (Mono).
+        /// </summary>
+        private static void ShowError(string message)
+        {
+            MessageBox.Show(message);
         }
     }
 }
