@@ -1,0 +1,96 @@
+// Stand-in for the maker's EasiUI controls (Sytazo.EasiUI.Controls): only the members EasiCamera calls; plain WPF windows.
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading.Tasks;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Media;
+using Sytazo.Windows.Notifications;
+
+namespace Sytazo.EasiUI.Controls
+{
+    /// <summary>
+    /// What a message box shows: its content, title, buttons and owner.
+    /// </summary>
+    public class MessageDialog
+    {
+        public MessageDialog(object content, string title)
+        {
+            Content = content;
+            Title = title;
+        }
+
+        public object Content { get; }
+
+        public string Title { get; }
+
+        public IEnumerable<IMessageCommand> Commands { get; set; }
+
+        public Window OwnerWindow { get; set; }
+    }
+
+    /// <summary>
+    /// A window with the dialog's content and one button per command; Result is the command
+    /// clicked.
+    /// </summary>
+    public class EasiMessageBox : Window
+    {
+        private readonly TaskCompletionSource<bool> _closed = new TaskCompletionSource<bool>();
+
+        public EasiMessageBox(MessageDialog dialog)
+        {
+            Title = dialog.Title;
+            Owner = dialog.OwnerWindow;
+            SizeToContent = SizeToContent.WidthAndHeight;
+            var buttons = new StackPanel { Orientation = Orientation.Horizontal };
+            foreach (var command in dialog.Commands ?? Enumerable.Empty<IMessageCommand>())
+            {
+                var button = new Button { Content = command.ToString() };
+                button.Click += (sender, args) =>
+                {
+                    Result = command;
+                    Close();
+                };
+                buttons.Children.Add(button);
+            }
+            Content = new StackPanel { Children = { new ContentControl { Content = dialog.Content }, buttons } };
+            Closed += (sender, args) => _closed.TrySetResult(true);
+        }
+
+        public IMessageCommand Result { get; private set; }
+
+        /// <summary>
+        /// Shows the box; the task ends when it closes.
+        /// </summary>
+        public Task ShowAsync()
+        {
+            Show();
+            return _closed.Task;
+        }
+    }
+
+    public enum WindowScene
+    {
+        OverlayWithTransparentGrid
+    }
+
+    /// <summary>
+    /// A small window that shows one line of information.
+    /// </summary>
+    public class ShowInfoWindow : Window
+    {
+        public string Info
+        {
+            get => Content as string;
+            set => Content = value;
+        }
+
+        public WindowScene Scene { get; set; }
+
+        public Brush InfoBackground
+        {
+            get => Background;
+            set => Background = value;
+        }
+    }
+}

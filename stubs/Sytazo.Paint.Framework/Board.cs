@@ -1,0 +1,70 @@
+// Stand-in for the maker's ink-board engine (Sytazo.Paint.Framework): only the members EasiCamera calls; it draws nothing.
+using System;
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using System.Linq;
+using System.Windows;
+using System.Windows.Controls;
+
+namespace Sytazo.Paint.Framework
+{
+    /// <summary>
+    /// The board control: holds the slides, the current slide and mode, the view offset and scale,
+    /// and one settings object per settings type.
+    /// </summary>
+    public class Board : Control
+    {
+        private readonly Dictionary<Type, object> _settings = new Dictionary<Type, object>();
+        private Slide _currentSlide;
+        private Mode _currentMode;
+
+        public ObservableCollection<Slide> Slides { get; } = new ObservableCollection<Slide>();
+
+        public Vector ContentOffset { get; set; }
+
+        public double ContentScale { get; set; } = 1;
+
+        public Size SlideSize { get; set; }
+
+        public event RoutedPropertyChangedEventHandler<Slide> CurrentSlideChanged;
+
+        public event RoutedPropertyChangedEventHandler<Mode> ModeChanged;
+
+        public Slide CurrentSlide
+        {
+            get => _currentSlide;
+            set => Change(ref _currentSlide, value, CurrentSlideChanged);
+        }
+
+        public Mode CurrentMode
+        {
+            get => _currentMode;
+            set => Change(ref _currentMode, value, ModeChanged);
+        }
+
+        public Slide GetSlide(int index) => Slides.ElementAtOrDefault(index);
+
+        /// <summary>
+        /// Returns the board's one instance of the settings type, made on first use.
+        /// </summary>
+        public T GetSettings<T>() where T : new()
+        {
+            if (!_settings.TryGetValue(typeof(T), out var settings))
+            {
+                settings = new T();
+                _settings[typeof(T)] = settings;
+            }
+            return (T) settings;
+        }
+
+        private void Change<T>(ref T field, T value, RoutedPropertyChangedEventHandler<T> handler) where T : class
+        {
+            var old = field;
+            field = value;
+            if (old != value)
+            {
+                handler?.Invoke(this, new RoutedPropertyChangedEventArgs<T>(old, value));
+            }
+        }
+    }
+}

@@ -1,0 +1,17 @@
+// Stand-in for the maker's localisation (Sytazo.Windows.Localization): only the members EasiCamera calls; no language is loaded, so no key is found.
+namespace Sytazo.Windows.Localization
+{
+    public static class Lang
+    {
+        /// <summary>
+        /// Returns the text of a key in the current language, or null when the key is not found.
+        /// </summary>
+        public static string Get(string key) => TryGet(key, out var value) ? value : null;
+
+        public static bool TryGet(string key, out string value)
+        {
+            value = null;
+            return false;
+        }
+    }
+}

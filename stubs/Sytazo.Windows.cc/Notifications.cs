@@ -1,0 +1,51 @@
+// Stand-in for the maker's dialog contracts (Sytazo.Windows.Notifications): only the members EasiCamera calls.
+namespace Sytazo.Windows.Notifications
+{
+    /// <summary>
+    /// The application's dialog service; EasiCamera adds its own show methods as extensions.
+    /// </summary>
+    public interface IDialogProvider
+    {
+    }
+
+    public enum MessageResult
+    {
+        Positive,
+        Negative
+    }
+
+    /// <summary>
+    /// A button of a message box and the answer it gives.
+    /// </summary>
+    public interface IMessageCommand
+    {
+        MessageResult Result { get; }
+    }
+
+    public class MessageCommand : IMessageCommand
+    {
+        public MessageCommand(MessageResult result)
+        {
+            Result = result;
+        }
+
+        public static MessageCommand Yes { get; } = new MessageCommand(MessageResult.Positive);
+
+        public static MessageCommand No { get; } = new MessageCommand(MessageResult.Negative);
+
+        public MessageResult Result { get; }
+
+        public override string ToString() => Result.ToString();
+    }
+}
+
+namespace Sytazo.Windows
+{
+    /// <summary>
+    /// A loading screen shown over a window while work runs.
+    /// </summary>
+    public interface ILoadingScreen
+    {
+        void Hide();
+    }
+}

@@ -1,0 +1,65 @@
+// Stand-in for the maker's modified WPFMediaKit (camera capture over DirectShow): only the members EasiCamera calls; it opens no camera and shows no video.
+using System;
+using System.Collections.Generic;
+using System.Windows;
+using DirectShowLib;
+using WPFMediaKit.DirectShow.MediaPlayers;
+
+namespace WPFMediaKit.DirectShow.Controls
+{
+    /// <summary>
+    /// The camera preview element. Property values are kept here; with no camera they reach no
+    /// device, and HasVideo stays false.
+    /// </summary>
+    public class VideoCaptureElement : FrameworkElement
+    {
+        private readonly Dictionary<VideoProcAmpProperty, int> _procAmpValues = new Dictionary<VideoProcAmpProperty, int>();
+
+        public bool HasVideo { get; protected set; }
+
+        public bool EnableDenoise { get; set; }
+
+        public bool EnableSampleGrabbing { get; set; }
+
+        public bool IgnoreFirstTenFrames { get; set; }
+
+        public bool UseTrapezoidAdjust { get; set; }
+
+        public string TrapezoidTablePath { get; set; }
+
+        public int TrapezoidOutputWidth { get; set; }
+
+        public int TrapezoidOutputHeight { get; set; }
+
+        public void SetVideoProcAmpParameter(VideoProcAmpProperty property, int value,
+            InputValueType inputValueType = InputValueType.Manual)
+        {
+            _procAmpValues[property] = value;
+        }
+
+        /// <summary>
+        /// Hands the property back to the camera's automatic control.
+        /// </summary>
+        public void SetAutoVideoProcAmpParameter(VideoProcAmpProperty property)
+        {
+            _procAmpValues.Remove(property);
+        }
+
+        /// <summary>
+        /// Calls back with the value last set, or 0.
+        /// </summary>
+        public void GetVideoProcAmpParameterAsync(VideoProcAmpProperty property, Action<int> callback)
+        {
+            _procAmpValues.TryGetValue(property, out var value);
+            callback(value);
+        }
+
+        /// <summary>
+        /// Calls back with null: no camera reports a range.
+        /// </summary>
+        public void GetVideoProcAmpRangeParameterAsync(VideoProcAmpProperty property, Action<CameraControlRangeParameter> callback)
+        {
+            callback(null);
+        }
+    }
+}
