@@ -3,7 +3,6 @@ using System.Windows.Data;
 using System.Windows.Markup;
 using Sytazo.Core;
 using Sytazo.Paint;
-using CvtGmc.Apis.Camera;
 
 namespace EasiCamera
 {

@@ -1,7 +1,6 @@
 using Sytazo.Diagnostics.Annotations;
 using System;
 using System.Text.RegularExpressions;
-using EasiCamera.Server.Protocol.Enum;
 
 namespace EasiCamera
 {
@@ -265,7 +264,7 @@ namespace EasiCamera
         /// give "vid_1ff7.pid_0f18". The '.' is a regex wildcard, so it matches the '&amp;'
         /// separator in the path. Null or whitespace paths return false.
         /// </summary>
-        public static bool IsSpecificCamera(string devicePath, int vid, int pid)
+        public static bool IsSpecificCamera(this string devicePath, int vid, int pid)
         {
             if (!string.IsNullOrWhiteSpace(devicePath))
             {

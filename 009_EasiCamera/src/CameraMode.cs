@@ -13,5 +13,6 @@ namespace EasiCamera
         Record = 2,
 
         Usb = 3,
+        WirelessTeacherMode = 4,
     }
 }

@@ -18,5 +18,6 @@ namespace EasiCamera
         /// 工作不正常
         /// </summary>
         Exceptional = 2,
+        NormalWarning = Exceptional,
     }
 }

@@ -35,6 +35,11 @@ namespace EasiCamera
         /// 有可更新的版本，检查到更新包
         /// </summary>
         UpdateReady ,
+        Checking = IsChecking,
+        Error = BadNetwrok,
+        UpToDate = IsNewest,
+        Found = UpdateChecked,
+        Succeed = UpdateReady,
     }
 
     /// <summary>
@@ -46,6 +51,9 @@ namespace EasiCamera
         NotStart = 0,
         Ready,
         Running,
-        Completed
+        Completed,
+        Waiting = Ready,
+        Checking = Running,
+        Checked = Completed,
     }
 }

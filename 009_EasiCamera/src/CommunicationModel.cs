@@ -36,7 +36,12 @@ namespace EasiCamera
             /// <summary>
             /// 其他异常
             /// </summary>
-            OtherException
+            OtherException,
+            Successful = Success,
+            Accept = CmdSuccess,
+            ConnectFail = ProgramServerConnectFail,
+            ExceptionOccur = OtherException,
+            AllFilePathNotFound,
         };
     }
 }

@@ -5,8 +5,6 @@ using System.Linq;
 using System.Windows;
 using Sytazo.Linq;
 using Sytazo.Paint.Framework;
-using EasiCamera.Buss;
-using EasiCamera.EventArgs;
 using EasiCamera.Annotations;
 
 namespace EasiCamera

@@ -5,7 +5,6 @@ using Sytazo.Composition.Notifications;
 using Sytazo.Paint.Framework;
 using Sytazo.Paint.Framework.Settings;
 using Sytazo.Paint.Settings;
-using EasiCamera.EventArgs;
 
 namespace EasiCamera
 {

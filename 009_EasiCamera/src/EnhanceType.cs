@@ -24,5 +24,7 @@ namespace EasiCamera
         /// 白板
         /// </summary>
         Whiteboard,
+        Paper = PrintPaper,
+        Photo = ColorPhoto,
     }
 }

@@ -15,7 +15,7 @@ namespace EasiCamera
         {
             // Major version 6 corresponds to Vista, where DWM first appeared. The && means the DWM
             // API is never called on older systems.
-            return Environment.OSVersion.Version.Major >= 6 && WindowsApi.DwmIsCompositionEnabled();
+            return Environment.OSVersion.Version.Major >= 6 && Win32FuntionWrapper.DwmIsCompositionEnabled();
         }
     }
 }

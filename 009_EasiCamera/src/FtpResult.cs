@@ -12,5 +12,9 @@ namespace EasiCamera
         DiskError,
 
         UnknownError,
+        Succeed = Success,
+        Failed = WebError,
+        TransmitFortbid = DiskError,
+        Other = UnknownError,
     }
 }

@@ -13,5 +13,7 @@ namespace EasiCamera
 
         LedOn,
         LedOff,
+        ResponseLedLightIsOn,
+        ResponseLedLightIsOff,
     }
 }

@@ -1,5 +1,4 @@
 using System;
-using EasiCamera.EventArgs;
 
 namespace EasiCamera
 {

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using EasiCamera.EventArgs;
 using EasiCamera.Server.Protocol;
 
 namespace EasiCamera

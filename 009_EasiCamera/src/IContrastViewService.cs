@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Windows.Controls;
-using EasiCamera.EventArgs;
 using Sytazo.Paint.Framework;
 
 namespace EasiCamera

@@ -1,7 +1,6 @@
 using System;
 using System.ComponentModel;
 using Sytazo.Paint.Framework;
-using EasiCamera.EventArgs;
 
 namespace EasiCamera
 {

@@ -1,7 +1,5 @@
 using System;
 using System.Threading.Tasks;
-using EasiCamera.ScrCamera;
-using EasiCamera.WirelessCamera;
 
 namespace EasiCamera
 {

@@ -12,7 +12,6 @@ using Sytazo.Paint.Buffers;
 using Sytazo.Paint.Framework;
 using Sytazo.Paint.Inks;
 using Sytazo.Windows.MVVM;
-using EasiCamera.EventArgs;
 
 namespace EasiCamera {
     /// <summary>

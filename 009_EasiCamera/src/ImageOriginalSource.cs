@@ -29,5 +29,9 @@ namespace EasiCamera
         /// 视频
         /// </summary>
         Video,
+        FromCamera = Capture,
+        ImageEnhance = Enhance,
+        LocalVideoOpen = Video,
+        Remote = VelsatecLink,
     }
 }

@@ -19,5 +19,8 @@ namespace EasiCamera
         /// 精简版本
         /// </summary>
         SimpleItem,
+        Icon,
+        IconText,
+        Text,
     }
 }

@@ -1,4 +1,3 @@
-using EasiCamera.Net.MediaHelpers;
 using System.ComponentModel;
 using System.Runtime.CompilerServices;
 

@@ -19,5 +19,23 @@ namespace EasiCamera
         Export = 0x08, // 这个状态只有“裁剪照片/裁剪小件照片”过程中才能用到，完成之后，状态就会被取消，恢复上一个状态
 
         ContrastView = 0x10,
+        Sweep = 0x20,
+        FullScreenSidebar = 0x40,
+        Hide = Hidden,
+        Folded = Hidden,
+        ShowSidebar = Hidden,
+        Open = Normal,
+        Sidebar = Normal,
+        SidebarShown = Normal,
+        SlideBar = Normal,
+        SlideManager = Normal,
+        ShowSidebarPanel = Normal,
+        Insert = InsertToEn,
+        InsertToEN = InsertToEn,
+        InsertToEnPanel = InsertToEn,
+        Save = Export,
+        SaveImage = Export,
+        OpenSaveImagePanel = Export,
+        ContrastViewSidebar = ContrastView,
     }
 }

@@ -12,5 +12,10 @@ namespace EasiCamera
         UploadSuccess,
 
         UploadFailed,
+        Readied = NotStarting,
+        NotStart = NotStarting,
+        Succeed = UploadSuccess,
+        UploadSucc = UploadSuccess,
+        Failed = UploadFailed,
     }
 }

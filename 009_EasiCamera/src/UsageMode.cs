@@ -21,5 +21,12 @@ namespace EasiCamera
         /// 拍照模式(老视频模式)
         /// </summary>
         PhotoMode,
+        Document,
+        OnlyStorage,
+        PreviewAndStorage,
+        Video = DynamicMode,
+        Text = TextMode,
+        Photo = PhotoMode,
+        Auto = NoMode,
     }
 }

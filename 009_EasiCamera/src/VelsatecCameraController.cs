@@ -203,6 +203,14 @@ namespace EasiCamera
 
     public class Sc07FCameraController : TrapezoidModeVelsatecCameraController
     {
+        public Sc07FCameraController(CameraInfo cameraInfo) : base(default)
+        {
+            if (cameraInfo == null)
+                throw new ArgumentNullException(nameof(cameraInfo));
+            if (cameraInfo.IsVelsatecCamera(out var velsatecType) && velsatecType != VelsatecCameraType.SC07F)
+                throw new InvalidOperationException("cameraInfo不是SC07F的相关信息");
+        }
+
         /// <summary>
         /// The base is not called, so text mode leaves the picture as it is.
         /// </summary>

@@ -98,5 +98,26 @@ namespace EasiCamera
         /// The next free bit after this one is 0x20000.
         /// </summary>
         SC13 = 0x10000,
+        Unknown = None,
+        Sc01 = SC01,
+        Sc02 = SC02,
+        Sc03 = SC03,
+        Sc03C = SC03C,
+        Sc05 = SC05,
+        A3 = SC05,
+        Sc07 = SC07,
+        Sc08 = SC08_USB,
+        F2 = F2Camera,
+        F3 = F3Camera,
+        CamSmall = 0x20000,
+        CamUSB = 0x40000,
+        Cam90Orientation = 0x80000,
+        Cam180Orientation = 0x100000,
+        Cam270Orientation = 0x200000,
+        CameraPlusF720 = 0x400000,
+        CameraPlusF980 = 0x800000,
+        VelsatecHalfUsbCamera = 0x1000000,
+        Visualizer = 0x2000000,
+        VisualizerPro = 0x4000000,
     }
 }

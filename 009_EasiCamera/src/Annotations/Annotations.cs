@@ -145,4 +145,28 @@ namespace EasiCamera.Annotations
     public sealed class NoReorderAttribute : System.Attribute
     {
     }
+
+    /// <summary>
+    /// Marks a value that is never null; a hint only, nothing checks it.
+    /// </summary>
+    [System.AttributeUsage(System.AttributeTargets.All)]
+    public sealed class NotNullAttribute : System.Attribute
+    {
+    }
+
+    /// <summary>
+    /// Marks a value that may be null; a hint only.
+    /// </summary>
+    [System.AttributeUsage(System.AttributeTargets.All)]
+    public sealed class CanBeNullAttribute : System.Attribute
+    {
+    }
+
+    /// <summary>
+    /// Marks the method that raises PropertyChanged for the property named by its argument.
+    /// </summary>
+    [System.AttributeUsage(System.AttributeTargets.Method)]
+    public sealed class NotifyPropertyChangedInvocatorAttribute : System.Attribute
+    {
+    }
 }

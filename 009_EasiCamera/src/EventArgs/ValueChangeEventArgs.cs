@@ -1,7 +1,7 @@
 using System;
 using System.Windows;
 
-namespace EasiCamera.EventArgs
+namespace EasiCamera
 {
     /// <summary>
     /// 值改变通知

@@ -115,6 +115,14 @@ namespace EasiCamera.Helpers
             return isValid;
         }
 
+        /// <summary>
+        /// The same list, for callers that don't need to know whether the query timed out.
+        /// </summary>
+        public static System.Collections.Generic.List<CamResolution> GetSpecifiedResolutions(CameraInfo info)
+        {
+            return GetSpecifiedResolutions(info, out _);
+        }
+
         public static System.Collections.Generic.List<CamResolution> GetSpecifiedResolutions(CameraInfo info, out bool result)
         {
             if (info == null)

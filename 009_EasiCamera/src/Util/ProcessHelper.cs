@@ -1,0 +1,25 @@
+using System.Diagnostics;
+
+namespace EasiCamera.Util
+{
+    /// <summary>
+    /// Looks up running processes.
+    /// </summary>
+    public class ProcessHelper
+    {
+        private static readonly ProcessHelper Instance = new ProcessHelper();
+
+        public static ProcessHelper GetInstance()
+        {
+            return Instance;
+        }
+
+        /// <summary>
+        /// Whether a process with this name (no ".exe") runs.
+        /// </summary>
+        public bool IsProcessesExist(string processName)
+        {
+            return Process.GetProcessesByName(processName).Length > 0;
+        }
+    }
+}
