@@ -2,6 +2,13 @@ using Sytazo.Pipe.Protocol;
 
 namespace EasiCamera.Server.Protocol
 {
+    /// <summary>
+    /// Marker of the channel message handlers, by which MessageServer loads them.
+    /// </summary>
+    public interface IChannelMessageHandler : IMessageHandler
+    {
+    }
+
     /// <inheritdoc />
     /// <summary>
     /// 消息处理接口
