@@ -1,7 +1,6 @@
 using System;
 using System.Windows.Data;
 using System.Windows.Markup;
-using Sytazo.Core;
 using Sytazo.Paint;
 
 namespace EasiCamera

@@ -1,7 +1,6 @@
 using System;
 using System.Windows;
 using Sytazo.Composition;
-using Sytazo.Composition.Notifications;
 using Sytazo.Paint.Framework;
 using Sytazo.Paint.Framework.Settings;
 using Sytazo.Paint.Settings;

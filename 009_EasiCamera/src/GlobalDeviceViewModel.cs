@@ -4,7 +4,6 @@ using System.Collections.ObjectModel;
 using System.ComponentModel;
 using System.Linq;
 using System.Text.RegularExpressions;
-using Sytazo.Core;
 using Sytazo.Linq;
 using DirectShowLib;
 using EasiCamera.Helpers;

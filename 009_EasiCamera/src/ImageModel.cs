@@ -3,7 +3,6 @@ using System.IO;
 using System.Runtime.CompilerServices;
 using System.Windows;
 using Sytazo.IO;
-using Sytazo.Threading;
 using Sytazo.Windows.Media.Imaging;
 using EasiCamera.Annotations;
 
