@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using DirectShowLib;
 using WPFMediaKit.DirectShow.Controls;
-using WPFMediaKit.DirectShow.Controls.Win7;
 using WPFMediaKit.DirectShow.MediaPlayers;
 
 namespace EasiCamera

@@ -1,7 +1,6 @@
 using System.Threading.Tasks;
 using System.Windows;
 using Sytazo.Windows;
-using Sytazo.Windows.ApplicationModel.Resources;
 using Sytazo.Windows.Notifications;
 using Sytazo.EasiUI.Controls;
 

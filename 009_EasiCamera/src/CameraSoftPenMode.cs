@@ -1,5 +1,4 @@
 using Sytazo.Paint.Framework;
-using Sytazo.Paint.Framework.Helpers;
 using Sytazo.Paint.Inks;
 
 namespace EasiCamera

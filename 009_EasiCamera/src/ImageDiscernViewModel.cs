@@ -8,10 +8,8 @@ using System.Windows;
 using System.Windows.Controls;
 using Sytazo.IO;
 using Sytazo.Linq;
-using Sytazo.Paint.Buffers;
 using Sytazo.Paint.Framework;
 using Sytazo.Paint.Inks;
-using Sytazo.Windows.MVVM;
 
 namespace EasiCamera {
     /// <summary>

@@ -2,7 +2,6 @@ using System;
 using System.Windows.Data;
 using System.Windows.Markup;
 using Sytazo.Paint.Framework;
-using Sytazo.Paint.Framework.Settings;
 using Sytazo.Paint.Settings;
 
 namespace EasiCamera

@@ -2,7 +2,6 @@ using System;
 using System.Windows;
 using Sytazo.Paint.Features;
 using Sytazo.Paint.Framework;
-using Sytazo.Paint.Framework.Settings;
 using Sytazo.Paint.Inks;
 
 namespace EasiCamera

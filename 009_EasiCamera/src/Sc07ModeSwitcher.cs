@@ -1,7 +1,6 @@
 using System;
 
 using Sytazo.Paint.Framework;
-using Sytazo.Paint.Framework.Settings;
 using Sytazo.Paint.Inks;
 using Sytazo.Paint.Settings;
 
