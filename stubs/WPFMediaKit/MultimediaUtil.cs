@@ -10,7 +10,8 @@ namespace WPFMediaKit.DirectShow.Controls
     {
         /// <summary>
         /// Names the folder that lists the cameras: one file per camera, named by the camera's
-        /// name, holding its device path.
+        /// name, holding its device path on the first line (and its resolutions on the second,
+        /// for Sytazo.MediaDevice).
         /// </summary>
         private const string DevicesFolderVariable = "WPFMEDIAKIT_VIDEO_DEVICES";
 
@@ -28,7 +29,7 @@ namespace WPFMediaKit.DirectShow.Controls
                     return new DsDevice[0];
                 }
                 return Directory.GetFiles(folder).OrderBy(x => x)
-                    .Select(x => new DsDevice(Path.GetFileNameWithoutExtension(x), File.ReadAllText(x).Trim()))
+                    .Select(x => new DsDevice(Path.GetFileNameWithoutExtension(x), File.ReadLines(x).First().Trim()))
                     .ToArray();
             }
         }

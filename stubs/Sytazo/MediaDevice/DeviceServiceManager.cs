@@ -1,7 +1,7 @@
 // Stand-in for the maker's Sytazo.MediaDevice services (DirectShow video inputs). It holds no camera:
-// the resolutions of each device come from the file "video-inputs.txt" in the folder that the
-// environment variable EASICAMERA_DEVICES names, one device a line:
-//     <device path>|<width>x<height>,<width>x<height>,...
+// the cameras are the files in the folder that WPFMEDIAKIT_VIDEO_DEVICES names (see the WPFMediaKit
+// stand-in); a camera file holds its device path on the first line and its resolutions on the second,
+// as "<width>x<height>,<width>x<height>,...".
 using System;
 using System.Collections.Generic;
 using System.Drawing;
@@ -22,18 +22,14 @@ namespace Sytazo.MediaDevice.Services
         /// </summary>
         public IList<Size> GetAllAvailableResolution(string devicePath)
         {
-            var folder = Environment.GetEnvironmentVariable("EASICAMERA_DEVICES");
-            var file = folder == null ? null : Path.Combine(folder, "video-inputs.txt");
-            if (file == null || !File.Exists(file))
-            {
-                return new List<Size>();
-            }
-
-            var line = File.ReadLines(file).Select(l => l.Split('|'))
-                .FirstOrDefault(p => p.Length == 2 && string.Equals(p[0], devicePath, StringComparison.OrdinalIgnoreCase));
-            return line == null
+            var folder = Environment.GetEnvironmentVariable("WPFMEDIAKIT_VIDEO_DEVICES");
+            var lines = string.IsNullOrEmpty(folder) || !Directory.Exists(folder)
+                ? null
+                : Directory.GetFiles(folder).Select(f => File.ReadAllLines(f))
+                    .FirstOrDefault(l => l.Length > 1 && string.Equals(l[0].Trim(), devicePath, StringComparison.OrdinalIgnoreCase));
+            return lines == null
                 ? new List<Size>()
-                : line[1].Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries)
+                : lines[1].Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries)
                     .Select(r => r.Trim().Split('x'))
                     .Select(r => new Size(int.Parse(r[0]), int.Parse(r[1])))
                     .ToList();
