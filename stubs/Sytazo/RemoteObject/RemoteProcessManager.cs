@@ -36,9 +36,10 @@ namespace Sytazo.RemoteObject
         public Task Connect()
         {
             var ready = new TaskCompletionSource<bool>();
-            var folder = Path.GetDirectoryName(_assembly.Location);
-            var info = new ProcessStartInfo(Path.Combine(folder, HostFileName),
-                $"\"{_assembly.Location}\" {_portName}")
+            // CodeBase, not Location: the assembly's own folder, also when it was loaded from a shadow copy.
+            var path = new Uri(_assembly.CodeBase).LocalPath;
+            var folder = Path.GetDirectoryName(path);
+            var info = new ProcessStartInfo(Path.Combine(folder, HostFileName), $"\"{path}\" {_portName}")
             {
                 UseShellExecute = false,
                 WorkingDirectory = folder,
