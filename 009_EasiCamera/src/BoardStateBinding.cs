@@ -1,9 +1,7 @@
 using System;
 using System.Windows.Data;
 using System.Windows.Markup;
-using Sytazo.Core;
 using Sytazo.Paint;
-using CvtGmc.Apis.Camera;
 
 namespace EasiCamera
 {
