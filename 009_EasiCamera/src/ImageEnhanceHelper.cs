@@ -9,6 +9,16 @@ namespace EasiCamera
     public static class ImageEnhanceHelper
     {
         /// <summary>
+        /// The paper's four corners found by the SDK, or null when it returns an error.
+        /// </summary>
+        public static IList<Point> PaperDetect(string inputImagePath)
+        {
+            var detectResult = GarvitiaSdk.DetectPaper(inputImagePath, null, out var result);
+            Log.Info($"[ImageEnhance]Paper detect error code:{detectResult}");
+            return detectResult == 0 ? result.ToPointList() : null;
+        }
+
+        /// <summary>
         /// The result is the SDK's return code cast to EnhanceResult. Unknown types return Unknow
         /// without calling the SDK.
         /// </summary>

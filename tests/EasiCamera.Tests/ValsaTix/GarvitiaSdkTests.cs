@@ -2,33 +2,28 @@ using System;
 using System.Drawing;
 using System.Drawing.Imaging;
 using System.IO;
-using Sytazo.RemoteObject;
 using Xunit;
+using Point = System.Windows.Point;
 
 namespace EasiCamera.Tests.ValsaTix
 {
     /// <summary>
-    /// 001's GarvitiaSdk in its host process, started by RemoteProcessManager, on the native stand-in.
+    /// 009's ImageEnhanceHelper and GarvitiaSdk client, answered by 001's GarvitiaSdk in the host process
+    /// that InitGarvitiaSdk starts, on the native stand-in.
     /// </summary>
     public class GarvitiaSdkTests : IDisposable
     {
-        private static readonly RemoteProcessManager Manager = Connect();
-
-        private static RemoteProcessManager Connect()
-        {
-            var manager = new RemoteProcessManager(typeof(global::ValsaTix.GarvitiaSdk).Assembly);
-            manager.Connect().Wait(TimeSpan.FromSeconds(30));
-            return manager;
-        }
-
         private readonly string _folder = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"))).FullName;
+
+        static GarvitiaSdkTests()
+        {
+            GarvitiaSdk.InitGarvitiaSdk().Wait(TimeSpan.FromSeconds(30));
+        }
 
         public void Dispose()
         {
             Directory.Delete(_folder, true);
         }
-
-        private static global::ValsaTix.GarvitiaSdk Sdk => Manager.GetObject<global::ValsaTix.GarvitiaSdk>();
 
         private string MakeImage(int width, int height)
         {
@@ -41,40 +36,41 @@ namespace EasiCamera.Tests.ValsaTix
         }
 
         [Fact]
-        public void DetectPaper_ReportsCornersOfTheImage()
+        public void PaperDetect_ReportsCornersOfTheImage()
         {
-            var info = Sdk.DetectPaper(MakeImage(40, 30), null);
+            var points = ImageEnhanceHelper.PaperDetect(MakeImage(40, 30));
 
-            Assert.Equal(0, info.ReturnCode);
-            Assert.Equal(new[] { 0, 0, 40, 0, 40, 30, 0, 30 }, info.Result);
+            Assert.Equal(new[] { new Point(0, 0), new Point(40, 0), new Point(40, 30), new Point(0, 30) }, points);
         }
 
         [Fact]
-        public void EnhancePaper_WritesTheOutputImage()
+        public void ImageEnhance_PrintPaper_WritesTheOutputImage()
         {
             var input = MakeImage(20, 10);
-            var output = input + ".paper.jpg";
+            var output = Path.Combine(_folder, "paper.jpg");
+            var points = new[] { new Point(0, 0), new Point(20, 0), new Point(20, 10), new Point(0, 10) };
 
-            Assert.Equal(0, Sdk.EnhancePaper(input, new[] { 0, 0, 20, 0, 20, 10, 0, 10 }, output));
+            Assert.Equal(EnhanceResult.Success, ImageEnhanceHelper.ImageEnhance(input, output, points, EnhanceType.PrintPaper));
             Assert.Equal(File.ReadAllBytes(input), File.ReadAllBytes(output));
         }
 
         [Fact]
-        public void EnhancePhoto_WritesTheOutputImage()
+        public void ImageEnhance_ColorPhoto_WritesTheOutputImage()
         {
             var input = MakeImage(20, 10);
-            var output = input + ".photo.jpg";
+            var output = Path.Combine(_folder, "photo.jpg");
 
-            Assert.Equal(0, Sdk.EnhancePhoto(input, null, output));
+            Assert.Equal(EnhanceResult.Success, ImageEnhanceHelper.ImageEnhance(input, output, null, EnhanceType.ColorPhoto));
             Assert.Equal(File.ReadAllBytes(input), File.ReadAllBytes(output));
         }
 
         [Fact]
         public void DetectPaper_MissingFile_ReturnsPathError()
         {
-            var info = Sdk.DetectPaper(Path.Combine(_folder, "missing.jpg"), null);
+            var missing = Path.Combine(_folder, "missing.jpg");
 
-            Assert.Equal(-1, info.ReturnCode);
+            Assert.Equal(-1, GarvitiaSdk.DetectPaper(missing, null, out _));
+            Assert.Null(ImageEnhanceHelper.PaperDetect(missing));
         }
     }
 }
