@@ -36,6 +36,11 @@ namespace EasiCamera.Server.Protocol
             Client = new MessageClient();
             IMessageLoader loader = new MessageLoader();
             loader.TryLoad(Assembly.GetExecutingAssembly());
+            // Types registered before Init decode too, from whatever assembly holds them (EasiNote's replies).
+            foreach (var type in _callbackDict.Keys)
+            {
+                loader.TryLoad(type.Assembly);
+            }
             IMessageParser parser = new BasicMessageParser();
             parser.SetLoader(loader);
             
