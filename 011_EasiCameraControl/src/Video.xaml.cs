@@ -26,7 +26,7 @@ namespace EasiCamera.Control
     /// </summary>
     public partial class Video : MultimediaElement
     {
-        private PlayState _mediaState;
+        private PlayState _mediaState = PlayState.Unknown;
         private TimeSpan _duration;
         private TimeSpan _position;
         private TimeSpan _progress;
@@ -302,8 +302,8 @@ namespace EasiCamera.Control
             Log.Error("尝试加载视频文件 " + Source.AbsolutePath + " 失败", e.Exception);
             // The source file is deleted before the slide is removed, so the failed import leaves
             // no file behind.
-            FileHelper.TryDeleteLocalFile(Source.AbsolutePath);
-            EC.Notification.ShowInfo(Lang.Get("Lang.FileExplorer.ImportVideoFailed", Path.GetFileName(Source.LocalPath)));
+            FileHelper.TryDeleteLocalFile(Source.LocalPath);
+            EC.Notification.ShowInfoSmartly(Lang.Get("Lang.FileExplorer.ImportVideoFailed", Path.GetFileName(Source.LocalPath)));
             Stop();
             _setProgressTimer.Stop();
             EC.BoardApi.DeleteSlide(Slide.GetSlide(this));

@@ -22,6 +22,8 @@ namespace Sytazo.Paint.Framework
         Slide CurrentSlide { get; }
 
         IList<Slide> Slides { get; }
+
+        void DeleteSlide(Slide slide);
     }
 
     public interface IElementsService
@@ -34,6 +36,20 @@ namespace Sytazo.Paint.Framework
 
     public interface ISlideEventSource
     {
+        event EventHandler<CurrentSlideChangeEventArgs> CurrentSlideChanged;
+    }
+
+    public class CurrentSlideChangeEventArgs : EventArgs
+    {
+        public CurrentSlideChangeEventArgs(Slide oldValue, Slide newValue)
+        {
+            OldValue = oldValue;
+            NewValue = newValue;
+        }
+
+        public Slide OldValue { get; }
+
+        public Slide NewValue { get; }
     }
 
     /// <summary>
@@ -42,7 +58,18 @@ namespace Sytazo.Paint.Framework
     public class BoardService : IBoardService, IElementsService, IElementsEventSource, ISlideService,
         ISlideEventSource, INotifyPropertyChanged
     {
-        public Board Board { get; set; }
+        private Board _board;
+
+        public Board Board
+        {
+            get => _board;
+            set
+            {
+                _board = value;
+                _board.CurrentSlideChanged += (sender, e) =>
+                    CurrentSlideChanged?.Invoke(this, new CurrentSlideChangeEventArgs(e.OldValue, e.NewValue));
+            }
+        }
 
         public object State { get; set; }
 
@@ -64,6 +91,13 @@ namespace Sytazo.Paint.Framework
         public IList<Slide> Slides => Board.Slides;
 
         public event EventHandler<ModeChangeEventArgs> ModeChanged;
+
+        public event EventHandler<CurrentSlideChangeEventArgs> CurrentSlideChanged;
+
+        public void DeleteSlide(Slide slide)
+        {
+            Board.Slides.Remove(slide);
+        }
 
         public event PropertyChangedEventHandler PropertyChanged;
 

@@ -11,9 +11,33 @@ namespace Sytazo.Paint.Framework
     /// </summary>
     public class Slide : Control
     {
+        private static readonly DependencyProperty SlideProperty =
+            DependencyProperty.RegisterAttached("Slide", typeof(Slide), typeof(Slide));
+
+        public Slide()
+        {
+            // Each element remembers the slide that holds it, for GetSlide.
+            Elements.CollectionChanged += (sender, e) =>
+            {
+                foreach (Element element in e.OldItems ?? new Element[0])
+                {
+                    element.ClearValue(SlideProperty);
+                }
+                foreach (Element element in e.NewItems ?? new Element[0])
+                {
+                    element.SetValue(SlideProperty, this);
+                }
+            };
+        }
+
         public string Id { get; } = Guid.NewGuid().ToString("N");
 
         public ObservableCollection<Element> Elements { get; } = new ObservableCollection<Element>();
+
+        /// <summary>
+        /// The slide that holds the element, or null.
+        /// </summary>
+        public static Slide GetSlide(DependencyObject element) => (Slide) element.GetValue(SlideProperty);
     }
 
     /// <summary>

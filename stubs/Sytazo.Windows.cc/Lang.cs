@@ -8,6 +8,12 @@ namespace Sytazo.Windows.Localization
         /// </summary>
         public static string Get(string key) => TryGet(key, out var value) ? value : null;
 
+        /// <summary>
+        /// Returns the text of a key with the arguments put in its places, or null when the key is
+        /// not found.
+        /// </summary>
+        public static string Get(string key, params object[] args) => TryGet(key, out var value) ? string.Format(value, args) : null;
+
         public static bool TryGet(string key, out string value)
         {
             value = null;

@@ -29,6 +29,8 @@ namespace Sytazo.Windows.Notifications
             Result = result;
         }
 
+        public static MessageCommand Ok { get; } = new MessageCommand(MessageResult.Positive);
+
         public static MessageCommand Yes { get; } = new MessageCommand(MessageResult.Positive);
 
         public static MessageCommand No { get; } = new MessageCommand(MessageResult.Negative);

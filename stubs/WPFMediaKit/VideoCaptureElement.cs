@@ -2,6 +2,8 @@
 using System;
 using System.Collections.Generic;
 using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Interop;
 using DirectShowLib;
 using WPFMediaKit.DirectShow.MediaPlayers;
 
@@ -15,7 +17,24 @@ namespace WPFMediaKit.DirectShow.Controls
     {
         private readonly Dictionary<VideoProcAmpProperty, int> _procAmpValues = new Dictionary<VideoProcAmpProperty, int>();
 
+        public VideoCaptureElement()
+        {
+            VideoImage = new Image { Source = D3DImage };
+        }
+
         public bool HasVideo { get; protected set; }
+
+        /// <summary>
+        /// The surface the camera's frames are drawn on; it stays empty here.
+        /// </summary>
+        protected D3DImage D3DImage { get; } = new D3DImage();
+
+        /// <summary>
+        /// The image that shows D3DImage.
+        /// </summary>
+        protected Image VideoImage { get; }
+
+        protected VideoCapturePlayer VideoCapturePlayer { get; } = new VideoCapturePlayer();
 
         public bool EnableDenoise { get; set; }
 

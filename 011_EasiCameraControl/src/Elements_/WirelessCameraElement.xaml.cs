@@ -55,9 +55,9 @@ namespace EasiCamera.Control.Elements_
             var camera = EC.CameraApi.DeviceViewModel.WirelessCameras.FirstOrDefault(w => w.Ip == ip);
             // A transport type stored for this camera wins; otherwise the global TCP setting
             // decides.
-            if (camera != null && camera.TransportType != WirelessTransportType.Unknown)
+            if (camera != null && camera.TransportType != (int)global::MfxPlayer.MfxPlayer.TransportType.Auto)
             {
-                if (camera.TransportType == WirelessTransportType.Tcp)
+                if (camera.TransportType == (int)global::MfxPlayer.MfxPlayer.TransportType.Tcp)
                 {
                     _transportType = global::MfxPlayer.MfxPlayer.TransportType.Tcp;
                 }
@@ -82,13 +82,13 @@ namespace EasiCamera.Control.Elements_
             switch (EC.AppConfig.ConfigData.DecodeMode)
             {
                 case "1":
-                    _decodeMode = global::MfxPlayer.MfxPlayer.DecodeMode.Hardware;
+                    _decodeMode = global::MfxPlayer.MfxPlayer.DecodeMode.Auto;
                     break;
                 case "2":
-                    _decodeMode = global::MfxPlayer.MfxPlayer.DecodeMode.IntelHardware;
+                    _decodeMode = global::MfxPlayer.MfxPlayer.DecodeMode.Hardware_Intel;
                     break;
                 case "3":
-                    _decodeMode = global::MfxPlayer.MfxPlayer.DecodeMode.NvidiaHardware;
+                    _decodeMode = global::MfxPlayer.MfxPlayer.DecodeMode.Hardware_Nvidia;
                     break;
                 default:
                     _decodeMode = global::MfxPlayer.MfxPlayer.DecodeMode.Software;

@@ -135,6 +135,7 @@ namespace EasiCamera.Control
 {
     public enum PlayState
     {
+        Unknown = -1,
         Close = 0,
         Stop = 1,
         Play = 2,
