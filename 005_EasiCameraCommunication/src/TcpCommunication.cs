@@ -9,7 +9,6 @@ using System.Windows;
 using System.Windows.Threading;
 using Sytazo.IO;
 using Sytazo.Pipe.Socket;
-using EasiCamera.Api;
 using EasiCamera.Helpers;
 using EasiCamera.Util;
 
@@ -492,7 +491,7 @@ namespace EasiCamera.Communication
                         break;
                     }
                     case MessageType.Photo:
-                        EC.ImageApi.CaptureImage(true);
+                        EC.ImageApi.CaptureImage();
                         break;
                 }
             }

@@ -9,7 +9,6 @@ using System.Threading;
 using System.Threading.Tasks;
 using System.Windows.Threading;
 using Sytazo.IO;
-using EasiCamera.Api;
 using EasiCamera.Util;
 
 namespace EasiCamera.Communication

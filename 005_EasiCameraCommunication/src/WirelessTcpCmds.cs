@@ -1,7 +1,5 @@
 using EasiCamera.Server.Protocol;
 using Sytazo.Net;
-using Sytazo.WebService;
-using EasiCamera.Api;
 
 namespace EasiCamera.Communication
 {

@@ -1,5 +1,4 @@
 using System;
-using EasiCamera.Api;
 
 namespace EasiCamera.Communication.Remoting
 {

@@ -28,5 +28,16 @@ namespace EasiCamera.Util
                 return key?.GetValue(keyName)?.ToString();
             }
         }
+
+        /// <summary>
+        /// Creates the key when it is missing.
+        /// </summary>
+        public void Write(string keyName, object value)
+        {
+            using (var key = BaseRegistryKey.CreateSubKey(SubKey))
+            {
+                key.SetValue(keyName, value);
+            }
+        }
     }
 }

@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 
-namespace EasiCameraGuardian_WinForm
+namespace EasiCamera.Communication
 {
     public class Crc16
     {
