@@ -13,7 +13,7 @@ namespace DrareNex
     {
         public AppInfo()
         {
-            var config = XDocument.Load(System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, @"UpdateConfig.xml")).Root;
+            var config = XDocument.Load(System.IO.Path.Combine(System.IO.Path.GetDirectoryName(typeof(AppInfo).Assembly.Location), @"UpdateConfig.xml")).Root;
             Key = (string)config.Element(@"Key");
             Name = (string)config.Element(@"Name");
             Version = UpdaterHelper.GetValueFromRegistry(@"Version", Name, @"Velsatec");
