@@ -21,7 +21,12 @@ namespace EasiCamera.Communication
     {
         private UdpClient _udpRecvClient;
         private const int DefaultPort = 7877;
-        private static readonly IPEndPoint BroadcastEndPoint = new IPEndPoint(IPAddress.Broadcast, DefaultPort);
+        /// <summary>
+        /// The probe goes to the broadcast address, or to the address that the environment variable
+        /// EASICAMERA_DISCOVERY_ADDRESS names.
+        /// </summary>
+        private static IPEndPoint BroadcastEndPoint => new IPEndPoint(
+            IPAddress.Parse(Environment.GetEnvironmentVariable("EASICAMERA_DISCOVERY_ADDRESS") ?? "255.255.255.255"), DefaultPort);
         private List<IPAddress> _hostIps;
         /// <summary>
         /// In a regular C# string "\\r\\n" gives a backslash followed by r and n, not a CR LF line
@@ -96,7 +101,7 @@ namespace EasiCamera.Communication
         /// Runs only after the receive thread has started. The pause flag is checked per interface.
         /// Broadcasts are not awaited, so interfaces send concurrently.
         /// </summary>
-        public void FindDevice(int times)
+        public void FindDevice(int times = 5)
         {
             if (!_isInitialized) return;
             var interfaces = NetworkInterface.GetAllNetworkInterfaces().Where(x =>
@@ -213,6 +218,16 @@ namespace EasiCamera.Communication
             // The loop checks this only after the next datagram arrives, and then closes the
             // socket.
             _continue = false;
+        }
+
+        /// <summary>
+        /// Stops discovery and closes the receiving socket at once, which ends the receive loop.
+        /// </summary>
+        public void DisposeClients()
+        {
+            Dispose();
+            _timer.Stop();
+            _udpRecvClient?.Close();
         }
     }
 }

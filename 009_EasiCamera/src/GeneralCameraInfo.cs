@@ -21,7 +21,7 @@ namespace EasiCamera
         private string _displayName;
         private bool _isMainCamera;
         private CamResolution _currentResolution;
-        private CameraMode _mode;
+        private WirelessCameraMode _mode;
 
         /// <summary>
         /// 摄像头名称（用于显示在界面）
@@ -110,7 +110,7 @@ namespace EasiCamera
         /// <summary>
         /// 白板演示类型
         /// </summary>
-        public CameraMode Mode
+        public WirelessCameraMode Mode
         {
             get => _mode;
             set

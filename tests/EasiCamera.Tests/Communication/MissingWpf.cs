@@ -1,0 +1,66 @@
+using System;
+using System.Reflection;
+using System.Reflection.Emit;
+
+namespace EasiCamera.Tests.Communication
+{
+    /// <summary>
+    /// Mono has no WPF. The WPF members that the link code and 009's ReservedValues and IImageService
+    /// name are declared here, doing nothing, so that those load and the link code runs.
+    /// </summary>
+    internal static class MissingWpf
+    {
+        private static readonly Lazy<Assembly> PresentationCore = new Lazy<Assembly>(() =>
+        {
+            var module = Module("PresentationCore");
+            module.DefineType("System.Windows.Media.ImageSource", TypeAttributes.Public).CreateType();
+            var color = module.DefineType("System.Windows.Media.Color", TypeAttributes.Public | TypeAttributes.Sealed, typeof(ValueType));
+            Method(color, "FromRgb", color, true, typeof(byte), typeof(byte), typeof(byte));
+            color.CreateType();
+            return module.Assembly;
+        });
+
+        private static readonly Lazy<Assembly> PresentationFramework = new Lazy<Assembly>(() =>
+        {
+            var module = Module("PresentationFramework");
+            var state = module.DefineEnum("System.Windows.WindowState", TypeAttributes.Public, typeof(int));
+            state.DefineLiteral("Minimized", 1);
+            var window = module.DefineType("System.Windows.Window", TypeAttributes.Public);
+            Method(window, "get_WindowState", state.CreateType(), false);
+            var application = module.DefineType("System.Windows.Application", TypeAttributes.Public);
+            Method(application, "get_Current", application, true);
+            Method(application, "get_MainWindow", window.CreateType(), false);
+            application.CreateType();
+            return module.Assembly;
+        });
+
+        static MissingWpf()
+        {
+            AppDomain.CurrentDomain.AssemblyResolve += (sender, e) =>
+                e.Name.StartsWith("PresentationCore,") ? PresentationCore.Value
+                : e.Name.StartsWith("PresentationFramework,") ? PresentationFramework.Value : null;
+        }
+
+        /// <summary>
+        /// Call before any method that names these types is compiled.
+        /// </summary>
+        public static void Declare()
+        {
+        }
+
+        private static ModuleBuilder Module(string name)
+        {
+            return AppDomain.CurrentDomain.DefineDynamicAssembly(new AssemblyName(name), AssemblyBuilderAccess.Run).DefineDynamicModule(name);
+        }
+
+        /// <summary>
+        /// A method that returns the default of its type.
+        /// </summary>
+        private static void Method(TypeBuilder type, string name, Type result, bool isStatic, params Type[] parameters)
+        {
+            var il = type.DefineMethod(name, MethodAttributes.Public | (isStatic ? MethodAttributes.Static : 0), result, parameters).GetILGenerator();
+            il.Emit(OpCodes.Ldloc, il.DeclareLocal(result));
+            il.Emit(OpCodes.Ret);
+        }
+    }
+}
