@@ -34,7 +34,7 @@ namespace EasiCamera.Communication.Remoting
         }
         public static T GetObject<T>()
         {
-            return (T)Activator.GetObject(typeof(T), "Ipc://" + RemotingCameraPort + "/" + typeof(T).Name);
+            return (T)Activator.GetObject(typeof(T), "ipc://" + RemotingCameraPort + "/" + typeof(T).Name);
         }
         private static IChannel CreateChannel()
         {

@@ -34,7 +34,7 @@ namespace EasiCamera.Communication.Remoting
         }
         public static T GetObject<T>()
         {
-            return (T)Activator.GetObject(typeof(T), "Ipc://" + RemotingGuardianPort + "/" + typeof(T).Name);
+            return (T)Activator.GetObject(typeof(T), "ipc://" + RemotingGuardianPort + "/" + typeof(T).Name);
         }
         private static IChannel CreateChannel()
         {

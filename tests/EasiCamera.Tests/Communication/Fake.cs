@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
+using System.Linq;
 using System.Reflection;
 using System.Runtime.Remoting.Messaging;
 using System.Runtime.Remoting.Proxies;
@@ -27,7 +28,7 @@ namespace EasiCamera.Tests.Communication
         public override IMessage Invoke(IMessage msg)
         {
             var call = (IMethodCallMessage)msg;
-            Calls.Enqueue(call.MethodName);
+            Calls.Enqueue(string.Join(" ", new[] { call.MethodName }.Concat(call.Args)));
             var type = ((MethodInfo)call.MethodBase).ReturnType;
             if (!_values.TryGetValue(call.MethodName.Replace("get_", ""), out var value) && type.IsValueType && type != typeof(void))
             {
