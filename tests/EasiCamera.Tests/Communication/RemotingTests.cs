@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Runtime.Remoting;
 using System.Runtime.Remoting.Channels;
@@ -42,6 +43,15 @@ namespace EasiCamera.Tests.Communication
         {
             Container.Current.Set(() => Guardian.Object);
             RemotingGuardianServer.Start();
+        }
+
+        /// <summary>
+        /// A domain that loads from this assembly's folder, as a program does from its own.
+        /// </summary>
+        private static AppDomain NewDomain(string name)
+        {
+            var folder = Path.GetDirectoryName(new Uri(typeof(RemotingTests).Assembly.CodeBase).LocalPath);
+            return AppDomain.CreateDomain(name, null, new AppDomainSetup { ApplicationBase = folder });
         }
 
         private static string[] CallsIn(AppDomain domain)
@@ -90,8 +100,8 @@ namespace EasiCamera.Tests.Communication
         public void CameraAndGuardianEndpoints_AnswerAClientInAnotherDomain()
         {
             CloseChannels();
-            var easiCamera = AppDomain.CreateDomain("EasiCamera", null, AppDomain.CurrentDomain.SetupInformation);
-            var guardian = AppDomain.CreateDomain("Guardian", null, AppDomain.CurrentDomain.SetupInformation);
+            var easiCamera = NewDomain("EasiCamera");
+            var guardian = NewDomain("Guardian");
             try
             {
                 easiCamera.DoCallBack(HostCamera);
