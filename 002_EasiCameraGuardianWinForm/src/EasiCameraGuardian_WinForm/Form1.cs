@@ -13,6 +13,7 @@ using Sytazo.Threading.Reentrancy;
 using Sytazo.Windows.Threading;
 using Sytazo.Windows.UsbDevice;
 using EasiCamera.Communication.Remoting;
+using ReservedValues = EasiCamera.Helpers.CommonCommandSet;
 
 namespace EasiCameraGuardian_WinForm
 {
@@ -21,8 +22,9 @@ namespace EasiCameraGuardian_WinForm
         private int _registerHidRepeatCount;
         private Mutex _instanceMutex;
         private readonly FirstLastReentrancyTask<object, object> _checkDeviceTask;
-        private readonly System.Windows.Threading.DispatcherTimer _updateTimer = new System.Windows.Threading.DispatcherTimer();
-        private readonly System.Windows.Threading.DispatcherTimer _excuteTimer = new System.Windows.Threading.DispatcherTimer();
+        // System.Timers rather than WPF's DispatcherTimer, which never ticks in a Windows Forms loop under Mono.
+        private readonly System.Timers.Timer _updateTimer = new System.Timers.Timer();
+        private readonly System.Timers.Timer _excuteTimer = new System.Timers.Timer();
         /// <summary>
         /// With the check done after incrementing, this allows 9 registration passes per reset.
         /// </summary>
@@ -72,12 +74,12 @@ namespace EasiCameraGuardian_WinForm
             }
 
             // Debounce delay for USB arrivals before devices are re-registered.
-            _updateTimer.Interval = TimeSpan.FromMilliseconds(600);
-            _updateTimer.Tick += UpdateTimer_Tick;
+            _updateTimer.Interval = 600;
+            _updateTimer.Elapsed += UpdateTimer_Tick;
             // Lockout after each start attempt. StartEasiCamera does nothing until this timer
             // reopens the gate.
-            _excuteTimer.Interval = TimeSpan.FromMilliseconds(500);
-            _excuteTimer.Tick += ExcuteTimer_Tick;
+            _excuteTimer.Interval = 500;
+            _excuteTimer.Elapsed += ExcuteTimer_Tick;
 
             // Location can be empty, in which case the working directory is left as is.
             var dir = Assembly.GetExecutingAssembly().Location;
