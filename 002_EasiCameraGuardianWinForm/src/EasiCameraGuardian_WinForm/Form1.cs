@@ -651,8 +651,8 @@ namespace EasiCameraGuardian_WinForm
         /// </summary>
         public static bool CheckEasiCameraProcessExists()
         {
-            return Process.GetProcesses().Any(t =>
-                string.Equals(t.ProcessName, "EasiCamera", StringComparison.OrdinalIgnoreCase));
+            // By name: under Mono, the name of a process that ends during the listing throws.
+            return Process.GetProcessesByName("EasiCamera").Any();
         }
 
         protected override void Dispose(bool disposing)

@@ -37,7 +37,7 @@ namespace EasiCameraGuardian_WinForm.Communication
         /// </summary>
         public void StopCommunication()
         {
-            _udpCommunication?.Dispose();
+            _udpCommunication?.DisposeClients();
             _udpCommunication = null;
             _tcpCommunication?.Close();
             _tcpCommunication = null;
