@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Concurrent;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
@@ -9,6 +10,7 @@ using System.Text;
 using System.Text.RegularExpressions;
 using System.Threading;
 using EasiCamera.Communication.Remoting;
+using EasiCameraGuardian_WinForm;
 using HidLibrary;
 using Xunit;
 
@@ -138,6 +140,41 @@ namespace EasiCamera.Tests.Guardian
             Thread.Sleep(1500);
             Assert.Equal(9, passes());
             Assert.Contains("Register HID Device " + Path.Combine(Devices, Sc03), Log);
+        }
+
+        [Fact]
+        public void CameraReports_OnlyKey3AndTheCoverRaiseEvents_AndAnyReportConnects()
+        {
+            Directory.CreateDirectory(Devices);
+            Environment.SetEnvironmentVariable(HidDevices.FolderVariable, Devices);
+            var camera = new VelsatecCamService(0x1FF7, 0x0F6F);
+            var events = new BlockingCollection<string>();
+            camera.Key3Pressed += (sender, args) => events.Add("Key3");
+            camera.CameraCoverOpened += (sender, args) => events.Add("opened");
+            camera.CameraCoverClosed += (sender, args) => events.Add("closed");
+            try
+            {
+                Assert.False(camera.IsHidDeviceExist);
+                var device = Plug(Sc13);
+                camera.RegisterHidDevice();
+                Assert.True(camera.IsHidDeviceExist);
+                Assert.False(camera.IsHidEverConnected);
+
+                var key1 = new byte[] { 0xBB, 0xCC, 0x01, 0x01 };
+                var foreign = new byte[] { 0xAA, 0xCC, 0x01, 0x03 };
+                foreach (var report in new[] { Heartbeat, key1, foreign, Key3, CoverOpened, CoverClosed })
+                {
+                    Report(device, report);
+                }
+                var raised = Enumerable.Range(0, 3).Select(i => events.TryTake(out var name, 5000) ? name : null).ToArray();
+                Assert.Equal(new[] { "Key3", "opened", "closed" }, raised);
+                Assert.True(camera.IsHidEverConnected);
+            }
+            finally
+            {
+                camera.ReleaseHidDevice();
+                Environment.SetEnvironmentVariable(HidDevices.FolderVariable, null);
+            }
         }
 
         [Fact]
