@@ -4,6 +4,7 @@ namespace EasiCamera.Business
 {
     using System;
     using System.ComponentModel;
+    using System.Linq;
     using System.Runtime.CompilerServices;
     using System.Text;
     using System.Threading.Tasks;
@@ -88,6 +89,7 @@ namespace EasiCamera.Business
                     EC.CameraApi.McuVersion = value;
                     _mcuVersion = value;
                     this.OnPropertyChanged("McuVersion");
+                    OnMcuVersionUpdate?.Invoke(this, value);
                 }
             }
         }
@@ -371,6 +373,8 @@ namespace EasiCamera.Business
 
         public event PropertyChangedEventHandler PropertyChanged;
 
+        public event EventHandler<string> OnMcuVersionUpdate;
+
         [NotifyPropertyChangedInvocator]
         protected virtual void OnPropertyChanged([CallerMemberName] string propertyName = null)
         {
@@ -458,7 +462,11 @@ namespace EasiCamera.Business
             McuVersion = string.Empty;
         }
 
-        public async void TurnOnLight()
+        /// <summary>
+        /// A level above 0 is sent as one more byte after the on command; 0 keeps the device's
+        /// default brightness.
+        /// </summary>
+        public async void TurnOnLight(int level = 0)
         {
             if (EC.CameraApi.CurrentCameraController.HidComponent == this)
             {
@@ -466,7 +474,7 @@ namespace EasiCamera.Business
                 // controller's component.
                 this.IsLedOn = true;
             }
-            await this.SendCommand(CommonCommandSet.SetLedLightOn);
+            await this.SendCommand(level == 0 ? CommonCommandSet.SetLedLightOn : CommonCommandSet.SetLedLightOn.Concat(new[] { (byte)level }).ToArray());
         }
 
         /// <summary>

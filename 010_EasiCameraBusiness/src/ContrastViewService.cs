@@ -7,16 +7,10 @@ using System.Windows.Ink;
 using System.Windows.Input;
 using Sytazo.IO;
 using Sytazo.Linq;
-using Sytazo.Paint;
-using Sytazo.Paint.Ink;
-using Sytazo.Paint.Support;
+using Sytazo.Paint.Framework;
 using Sytazo.Windows;
-using EasiCamera.Business.Tools;
 using EasiCamera.Communication;
-using EasiCamera.Control.Elements;
 using EasiCamera.Control.Elements_;
-using EasiCamera.Control.View.Input.Redirect;
-using EasiCamera.EventArgs;
 
 namespace EasiCamera.Business
 {

@@ -1,6 +1,6 @@
 namespace EasiCamera.Business
 {
-    using Sytazo.Paint;
+    using Sytazo.Paint.Framework;
     using Sytazo.Paint.Inks;
     using Sytazo.Windows.Input;
     using System;

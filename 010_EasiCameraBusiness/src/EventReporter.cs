@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using Sytazo.Net.WebServices.EventReport;
 using Sytazo.Net.WebServices.Myou;
 using Myou;
 using WPFMediaKit.DirectShow;

@@ -4,8 +4,6 @@ using System.Windows.Ink;
 using Sytazo.IO;
 using EasiCamera.Annotations;
 using EasiCamera.Control.Elements_;
-using EasiCamera.Search;
-using EasiCamera.Support;
 using EasiCamera.Util;
 using System.IO;
 

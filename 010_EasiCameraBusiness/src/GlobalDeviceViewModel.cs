@@ -10,14 +10,11 @@ using System.Text.RegularExpressions;
 using System.Windows;
 using Sytazo.IO;
 using Sytazo.Linq;
-using Sytazo.Paint;
+using Sytazo.Paint.Framework;
 using DirectShowLib;
 using EasiCamera.Control.Elements_;
 using EasiCamera.Helpers;
 using EasiCamera.Util;
-using EasiCameraPaintCommon.Models;
-using EasiCameraPaintCommon.Views;
-using EasiCameraPaintCommon.Views.Elements;
 using Newtonsoft.Json;
 using WPFMediaKit.DirectShow.Controls;
 
@@ -312,29 +309,20 @@ namespace EasiCamera.Business
         /// <summary>
         /// 更新设备列表
         /// </summary>
-        public void UpdateDeviceList()
+        public void UpdateDeviceList(bool autoSwitchToHangingCamera = true)
         {
             //切换设备的时候有时会闪退，加锁调用更新
             lock (_lockUpdateObject)
             {
-                // The device list is queried again below, so it is enumerated twice per update.
-                if (!IsDeviceListSync())
+                if (!IsDeviceListSync(out var temp))
                 {
-                    var temp = GetCameraDevices();
                     Log.Info($"Update Device List: {temp.Count}");
                     //交集部分皆是无需修改的部分
                     List<CameraInfo> removeList = Cameras.Where(c => !temp.Contains(c, new CameraInfoComparer())).ToList();
                     List<CameraInfo> addList = temp.Where(c => !Cameras.Contains(c, new CameraInfoComparer())).ToList();
                     //temp有列表没有的都是需要添加的，列表有temp没有的都需要删除 (参考差集)
                     //移除设备
-                    removeList.ForEach((c) =>
-                    {
-                        // The controller is cleared before the camera leaves the lists.
-                        EC.CameraApi.ClearCameraController(c);
-                        Cameras.Remove(c);
-                        Log.Info("移除展台" + c.Name);
-                        AllCameras.Remove(c);
-                    });
+                    removeList.ForEach(RemoveWiredCamera);
 
                     //添加设备
                     addList.ForEach(c =>
@@ -353,8 +341,26 @@ namespace EasiCamera.Business
                         //只需要生成控制类
                         EC.CameraApi.CreateCameraController(c);
                     });
+                    // A newly plugged hanging camera is shown at once.
+                    var hangingCamera = addList.LastOrDefault(c => c.IsHangingCamera());
+                    if (autoSwitchToHangingCamera && hangingCamera != null)
+                    {
+                        RedirectCameraSlide(hangingCamera);
+                    }
                 }
             }
+        }
+
+        /// <summary>
+        /// 移除有线摄像头
+        /// </summary>
+        public void RemoveWiredCamera(CameraInfo cameraInfo)
+        {
+            // The controller is cleared before the camera leaves the lists.
+            EC.CameraApi.ClearCameraController(cameraInfo);
+            Cameras.Remove(cameraInfo);
+            Log.Info("移除展台" + cameraInfo.Name);
+            AllCameras.Remove(cameraInfo);
         }
 
         /// <summary>
@@ -515,10 +521,10 @@ namespace EasiCamera.Business
         /// 设备列表完全同步，比较设备路径与设备名
         /// </summary>
         /// <returns></returns>
-        public bool IsDeviceListSync()
+        public bool IsDeviceListSync(out IList<CameraInfo> cameras)
         {
             //找到两个集合中有，但不相交的内容，即为不同的
-            var devices = GetCameraDevices();
+            var devices = cameras = GetCameraDevices();
             var camerasToArray= devices as CameraInfo[] ?? devices.ToArray();
             // Returns false when no device is found, so an empty system always counts as out of
             // sync and gets refreshed.

@@ -14,7 +14,7 @@ namespace EasiCamera.Business
         /// <summary>
         /// 普通操作服务
         /// </summary>
-        public static string NormalServiceControllerTag { get; } = nameof(NormalService);
+        public static string NormalServiceControllerTag { get; } = "NormalService";
 
         /// <summary>
         /// 对比服务

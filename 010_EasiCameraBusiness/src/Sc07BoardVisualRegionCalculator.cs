@@ -1,7 +1,7 @@
 namespace EasiCamera.Business
 {
     using Sytazo.Mathematics;
-    using Sytazo.Paint;
+    using Sytazo.Paint.Framework;
     using System;
     using System.Windows;
     using SytazoMath = System.Math;
@@ -48,7 +48,7 @@ namespace EasiCamera.Business
 
         public void RefreshRegionCalculator()
         {
-            RefreshRegionCalculator(CreateResolutionRect(), EC.BoardApi.CurrentSlide.RotateAngle);
+            RefreshRegionCalculator(CreateResolutionRect(), ((EasiCamera.TransformSlide)EC.BoardApi.CurrentSlide).RotateAngle);
         }
 
         public void RefreshRegionCalculator(Rect cameraResolution, double rotateAngle)
@@ -130,7 +130,7 @@ namespace EasiCamera.Business
             // 2 with a maximum of 2 gives 2. The offset region is updated for the target scale
             // before any animation starts.
             var sumScaleRatio = SytazoMath.Max(SytazoMath.Min(MaxScaleRatio, EC.BoardApi.Board.ContentScale * deltaScaleRatio), MinScaleRatio);
-            UpdateTranslateRegion(sumScaleRatio, EC.BoardApi.CurrentSlide.RotateAngle);
+            UpdateTranslateRegion(sumScaleRatio, ((EasiCamera.TransformSlide)EC.BoardApi.CurrentSlide).RotateAngle);
             return sumScaleRatio;
         }
 
@@ -158,12 +158,12 @@ namespace EasiCamera.Business
 
         public void Rotate()
         {
-            RefreshRegionCalculator(CreateResolutionRect(), EC.BoardApi.CurrentSlide.RotateAngle);
+            RefreshRegionCalculator(CreateResolutionRect(), ((EasiCamera.TransformSlide)EC.BoardApi.CurrentSlide).RotateAngle);
         }
 
         public void ResetToUniform()
         {
-            RefreshRegionCalculator(CreateResolutionRect(), EC.BoardApi.CurrentSlide.RotateAngle);
+            RefreshRegionCalculator(CreateResolutionRect(), ((EasiCamera.TransformSlide)EC.BoardApi.CurrentSlide).RotateAngle);
         }
 
         private Rect CreateResolutionRect()

@@ -1,12 +1,6 @@
 using System;
 using System.Windows;
-using Sytazo.Paint;
-using EasiCamera.Business.Extensions;
-using EasiCamera.Model.StatisticsModel;
-using EasiCamera.Api;
-using EasiCamera.Model;
-using EasiCamera.Servicer;
-using EasiCamera.EventArgs;
+using Sytazo.Paint.Framework;
 
 namespace EasiCamera.Business
 {

@@ -4,14 +4,10 @@ using System.Linq;
 using System.Windows.Media;
 using Sytazo.IO;
 using Sytazo.Mathematics;
-using Sytazo.Paint;
-using EasiCamera.Business.Interface;
-using EasiCamera.Model;
-using EasiCamera.Servicer;
+using Sytazo.Paint.Framework;
 using Sytazo.Paint.Inks;
 using System.Windows;
 using EasiCamera.Control;
-using EasiCamera.Model.Preference;
 
 namespace EasiCamera.Business
 {

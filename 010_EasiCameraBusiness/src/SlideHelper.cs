@@ -4,10 +4,11 @@ using System.Windows;
 using System.Windows.Data;
 using System.Windows.Media;
 using Sytazo.IO;
-using Sytazo.Paint;
+using Sytazo.Paint.Framework;
 using Sytazo.Paint.Images;
 using EasiCamera.Control;
 using EasiCamera.Control.Elements_;
+using WirelessCameraMode = EasiCamera.CameraMode;
 
 namespace EasiCamera.Business
 {

@@ -1,9 +1,8 @@
 using System;
 using System.Collections.Generic;
-using Sytazo.Paint;
+using Sytazo.Paint.Framework;
 using EasiCamera.Business.Helpers;
 using EasiCamera.Business.Services;
-using EasiCamera.EventArgs;
 
 namespace EasiCamera.Business
 {
@@ -29,7 +28,7 @@ namespace EasiCamera.Business
             SlideOperationManager.SwitchSlideOperation(RetrieveCurrentSlideOperationType());
         }
 
-        private static void CameraApi_CameraSwitched(object sender, EasiCamera.EventArgs.ValueChangeEventArgs<Sytazo.WebService.CameraInfo> e)
+        private static void CameraApi_CameraSwitched(object sender, ValueChangeEventArgs<CameraInfo> e)
         {
             // A camera switch matters only while the camera slide is shown, because that is the
             // only place the Sc07 type can apply.

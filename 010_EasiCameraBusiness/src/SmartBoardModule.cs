@@ -1,9 +1,8 @@
 using Sytazo;
 using Sytazo.Composition;
-using Sytazo.EasiInk.Script;
 using Sytazo.Net;
 using Sytazo.Net.Http;
-using Sytazo.Paint;
+using Sytazo.Paint.Framework;
 using Sytazo.Paint.Ink.HardwareAccelaratedInks;
 using Sytazo.Paint.Inks;
 using Sytazo.Paint.Settings;

@@ -3,12 +3,21 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Runtime.CompilerServices;
+using Sytazo.Documents;
+using Sytazo.Paint.Operations;
 
 namespace Sytazo.Paint.Framework
 {
     public interface IBoardService
     {
         Board Board { get; }
+
+        Slide CurrentSlide { get; }
+
+        /// <summary>
+        /// The history the board records its operations in.
+        /// </summary>
+        IUndoRedoProvider UndoRedo { get; set; }
 
         Mode CurrentMode { get; set; }
 
@@ -19,9 +28,18 @@ namespace Sytazo.Paint.Framework
 
     public interface ISlideService
     {
-        Slide CurrentSlide { get; }
-
         IList<Slide> Slides { get; }
+
+        int CurrentSlideIndex { get; }
+
+        void GoToSlide(int index);
+
+        void GoToSlide(Slide slide);
+
+        /// <summary>
+        /// Adds the slide after the last one; the current slide stays.
+        /// </summary>
+        void InsertSlide(Slide slide);
 
         void DeleteSlide(Slide slide);
     }
@@ -36,6 +54,8 @@ namespace Sytazo.Paint.Framework
 
     public interface ISlideEventSource
     {
+        event EventHandler<CurrentSlideChangeEventArgs> CurrentSlideChanging;
+
         event EventHandler<CurrentSlideChangeEventArgs> CurrentSlideChanged;
     }
 
@@ -66,12 +86,15 @@ namespace Sytazo.Paint.Framework
             set
             {
                 _board = value;
+                UndoRedo = new BoardUndoRedoProvider(value);
                 _board.CurrentSlideChanged += (sender, e) =>
                     CurrentSlideChanged?.Invoke(this, new CurrentSlideChangeEventArgs(e.OldValue, e.NewValue));
             }
         }
 
         public object State { get; set; }
+
+        public IUndoRedoProvider UndoRedo { get; set; }
 
         public Mode CurrentMode
         {
@@ -90,7 +113,30 @@ namespace Sytazo.Paint.Framework
 
         public IList<Slide> Slides => Board.Slides;
 
+        public int CurrentSlideIndex => Board.Slides.IndexOf(CurrentSlide);
+
+        public void GoToSlide(int index) => GoToSlide(Board.GetSlide(index));
+
+        /// <summary>
+        /// Makes the slide current; CurrentSlideChanging comes first, CurrentSlideChanged after.
+        /// </summary>
+        public void GoToSlide(Slide slide)
+        {
+            if (slide != null && slide != CurrentSlide)
+            {
+                CurrentSlideChanging?.Invoke(this, new CurrentSlideChangeEventArgs(CurrentSlide, slide));
+                Board.CurrentSlide = slide;
+            }
+        }
+
+        public void InsertSlide(Slide slide)
+        {
+            Board.Slides.Add(slide);
+        }
+
         public event EventHandler<ModeChangeEventArgs> ModeChanged;
+
+        public event EventHandler<CurrentSlideChangeEventArgs> CurrentSlideChanging;
 
         public event EventHandler<CurrentSlideChangeEventArgs> CurrentSlideChanged;
 

@@ -1,6 +1,8 @@
 // Stand-in for the maker's ink-board engine (Sytazo.Paint.Framework): only the members EasiCamera calls; it draws nothing.
 using System;
+using System.Collections.Generic;
 using System.Collections.ObjectModel;
+using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 
@@ -33,6 +35,20 @@ namespace Sytazo.Paint.Framework
         public string Id { get; } = Guid.NewGuid().ToString("N");
 
         public ObservableCollection<Element> Elements { get; } = new ObservableCollection<Element>();
+
+        public void Add(Element element) => Elements.Add(element);
+
+        public void Remove(Element element) => Elements.Remove(element);
+
+        public void Remove(IEnumerable<Element> elements)
+        {
+            foreach (var element in elements.ToList())
+            {
+                Elements.Remove(element);
+            }
+        }
+
+        public bool Contains(Element element) => Elements.Contains(element);
 
         /// <summary>
         /// The slide that holds the element, or null.

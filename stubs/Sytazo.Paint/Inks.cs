@@ -1,5 +1,6 @@
 // Stand-in for the maker's ink-board engine (Sytazo.Paint inks and pen modes): only the members EasiCamera calls; it draws nothing.
 using System;
+using System.Windows;
 using Sytazo.Paint.Framework;
 
 namespace Sytazo.Paint.Inks
@@ -9,10 +10,17 @@ namespace Sytazo.Paint.Inks
     /// </summary>
     public class Ink : Element
     {
+        public string Id { get; } = Guid.NewGuid().ToString("N");
     }
 
     public class ModeInputEventArgs : EventArgs
     {
+        /// <summary>
+        /// The element under the input, if the mode found one.
+        /// </summary>
+        public Element Element { get; set; }
+
+        public Point Position { get; set; }
     }
 
     public interface IWritingPenMode

@@ -4,6 +4,11 @@ namespace Sytazo.Windows.Localization
     public static class Lang
     {
         /// <summary>
+        /// The language of the texts.
+        /// </summary>
+        public static System.Globalization.CultureInfo Current { get; set; } = System.Globalization.CultureInfo.CurrentUICulture;
+
+        /// <summary>
         /// Returns the text of a key in the current language, or null when the key is not found.
         /// </summary>
         public static string Get(string key) => TryGet(key, out var value) ? value : null;

@@ -51,3 +51,40 @@ namespace Sytazo.Windows
         void Hide();
     }
 }
+
+namespace Sytazo.Windows.Notifications
+{
+    public enum FileDialogType
+    {
+        Open,
+        Save
+    }
+
+    /// <summary>
+    /// What a file dialog asks for; FileName holds the answer after it is shown.
+    /// </summary>
+    public class FileDialog
+    {
+        public FileDialogType Type { get; set; }
+
+        public string Title { get; set; }
+
+        public string DefaultExt { get; set; }
+
+        public bool AddExtension { get; set; }
+
+        public string Filter { get; set; }
+
+        public string FileName { get; set; }
+    }
+
+    /// <summary>
+    /// What a folder dialog asks for; SelectedPath holds the answer after it is shown.
+    /// </summary>
+    public class FolderDialog
+    {
+        public string Description { get; set; }
+
+        public string SelectedPath { get; set; }
+    }
+}

@@ -20,6 +20,7 @@ namespace WPFMediaKit.DirectShow.MediaPlayers
     public enum InputValueType
     {
         Manual,
-        SetOnce
+        SetOnce,
+        String
     }
 }

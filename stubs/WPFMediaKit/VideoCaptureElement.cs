@@ -25,6 +25,16 @@ namespace WPFMediaKit.DirectShow.Controls
         public bool HasVideo { get; protected set; }
 
         /// <summary>
+        /// A still picture can be taken only from a camera that shows video.
+        /// </summary>
+        public bool CanCaptureStillImage => HasVideo;
+
+        /// <summary>
+        /// Asks the camera for a still picture; with no camera there is none.
+        /// </summary>
+        public System.Threading.Tasks.Task CaptureStillImageAsync() => System.Threading.Tasks.Task.CompletedTask;
+
+        /// <summary>
         /// The surface the camera's frames are drawn on; it stays empty here.
         /// </summary>
         protected D3DImage D3DImage { get; } = new D3DImage();

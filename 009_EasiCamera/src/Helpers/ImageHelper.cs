@@ -63,7 +63,7 @@ namespace EasiCamera.Helpers
         /// </summary>
         /// <param name="image">BitmapSource</param>
         /// <param name="path">图片保存的路径</param>
-        public static void SaveBitmapSourceAsPng(BitmapSource image, string path)
+        public static void SaveBitmapSourceAsPng(this BitmapSource image, string path)
         {
             if (null == image)
             {
@@ -114,7 +114,7 @@ namespace EasiCamera.Helpers
         /// <param name="bitmapSource">Wpf格式的图片文件</param>
         /// <param name="type">进行旋转翻转</param>
         /// <param name="path">图片保存的路径</param>
-        public static void SaveBitmapSourceAsJpg(BitmapSource bitmapSource, RotateFlipType type, string path)
+        public static void SaveBitmapSourceAsJpg(this BitmapSource bitmapSource, RotateFlipType type, string path)
         {
             if (bitmapSource == null)
             {
@@ -185,7 +185,7 @@ namespace EasiCamera.Helpers
         /// <param name="imageSource"></param>
         /// <param name="angle"></param>
         /// <returns></returns>
-        public static BitmapSource ImageSourceToBitmapSource(ImageSource imageSource, int angle = 0)
+        public static BitmapSource ImageSourceToBitmapSource(this ImageSource imageSource, int angle = 0)
         {
             // A BitmapSource is returned unchanged and angle is ignored for it. Only other
             // ImageSources such as drawings are rendered and rotated.

@@ -39,5 +39,16 @@ namespace EasiCamera.Util
                 key.SetValue(keyName, value);
             }
         }
+
+        /// <summary>
+        /// Creates the key when it is missing; the value is stored as the given kind.
+        /// </summary>
+        public void Write(string keyName, object value, RegistryValueKind kind)
+        {
+            using (var key = BaseRegistryKey.CreateSubKey(SubKey))
+            {
+                key.SetValue(keyName, value, kind);
+            }
+        }
     }
 }

@@ -5,10 +5,6 @@ using System.Windows;
 using Sytazo.Composition;
 using Sytazo.EasiCloud.Client;
 using Sytazo.IO;
-using EasiCamera.MVVM.ViewModels;
-using Sytazo.EasiInk.Script;
-using Sytazo.VSYL;
-using Sytazo.Paint.Communication;
 using EasiCamera.Business.Services;
 
 namespace EasiCamera.Business.Helpers

@@ -1,13 +1,10 @@
 using Sytazo.EasiCloud.Client;
 using Sytazo.IO;
-using Sytazo.Types;
-using Sytazo.VSYL;
 using EasiCamera.Util;
 using Microsoft.Win32;
 using System;
 using System.IO;
 using System.Windows;
-using Sytazo.VSYL.EasiNote;
 using System.Drawing.Imaging;
 using Path = System.IO.Path;
 using Sytazo.Composition;

@@ -7,18 +7,13 @@ using System.Windows.Controls;
 using System.Windows.Ink;
 using System.Windows.Media.Animation;
 using Sytazo.Windows.Localization;
-using EasiCamera.Localizations;
 using Sytazo.EasiCloud.Client;
 using System.Windows.Interop;
 using Sytazo.Net.Http;
-using Sytazo.Paint;
-using Sytazo.Paint.Elements;
-using Sytazo.Paint.IO;
+using Sytazo.Paint.Framework;
 using Sytazo.Paint.Settings;
-using Sytazo.Paint.SimpleSettingsRegistry;
 using Sytazo.WebService;
 using Sytazo.Windows;
-using Sytazo.Windows.Monitor;
 using Myou.Wpf;
 
 namespace EasiCamera.Business.Helpers

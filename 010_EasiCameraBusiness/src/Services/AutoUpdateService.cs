@@ -13,6 +13,7 @@ using Sytazo.Net.Http;
 using Sytazo.Net.WebServices;
 using Sytazo.Windows.Localization;
 using Sytazo.Windows.Notifications;
+using Sytazo.EasiUI.Controls;
 using EasiCamera.Util;
 using Microsoft.Win32;
 using Log = Sytazo.IO.Log;

@@ -4,9 +4,7 @@ using System.ComponentModel;
 using System.Windows;
 using System.Windows.Threading;
 using Sytazo.IO;
-using Sytazo.Paint;
-using EasiCamera.Api;
-using EasiCamera.EventArgs;
+using Sytazo.Paint.Framework;
 using EasiCamera.Helpers;
 
 namespace EasiCamera.Business.Services
@@ -70,6 +68,7 @@ namespace EasiCamera.Business.Services
             // so re-selecting the same camera keeps its parameters and usage mode.
             if (DeviceViewModel != null && DeviceViewModel.MainPreViewElement.Camera != camera)
             {
+                InvokeEventHandler(BeforeCameraSwitched, this, System.EventArgs.Empty);
                 // The outgoing camera's parameters are reset before the preview element is pointed
                 // at the new camera.
                 DeviceViewModel.MainPreViewElement.CameraInstance?.ResetCameraParameters();
@@ -317,6 +316,7 @@ namespace EasiCamera.Business.Services
             }
         }
 
+        public event EventHandler BeforeCameraSwitched;
         public event EventHandler<ValueChangeEventArgs<CameraInfo>> CameraSwitched;
         public event EventHandler<ValueChangeEventArgs<CamResolution>> ResolutionSwitched;
         public event EventHandler CaptureParametersChanged;
@@ -356,6 +356,11 @@ namespace EasiCamera.Business.Services
                 }
             }
         }
+
+        /// <summary>
+        /// 补光等级
+        /// </summary>
+        public int LedLevel { get; set; }
 
         /// <summary>
         /// 摄像头MCU固件版本

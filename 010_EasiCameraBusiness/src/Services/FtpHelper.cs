@@ -5,9 +5,6 @@ using EasiCamera.Util;
 using System.Linq;
 using System.Net;
 using System.Threading.Tasks;
-using Sytazo.EasiInk.Script;
-using Sytazo.VSYL;
-using Sytazo.VSYL.EngineerMode;
 using Newtonsoft.Json;
 
 namespace EasiCamera.Business.Services

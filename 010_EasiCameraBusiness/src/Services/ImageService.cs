@@ -6,19 +6,11 @@ using System.Threading.Tasks;
 using System.Windows.Media;
 using System.Windows.Media.Imaging;
 using Sytazo.IO;
-using Sytazo.Paint;
-using Sytazo.Paint.Graph;
-using Sytazo.Paint.Graph.Brushes;
+using Sytazo.Paint.Framework;
 using Sytazo.Windows.Localization;
 using Sytazo.Windows.Notifications;
-using EasiCamera.Api;
-using EasiCamera.Control.Elements;
 using EasiCamera.Control.Elements_;
-using EasiCamera.Control.Helpers;
-using EasiCamera.Control.Helpers.Paint;
-using EasiCamera.Control.Models.Collections;
 using EasiCamera.Helpers;
-using Sytazo.Windows.ViewModels;
 using System.Windows;
 namespace EasiCamera.Business.Services
 {
@@ -98,7 +90,7 @@ namespace EasiCamera.Business.Services
                                 // not linger in memory.
                                 GC.Collect();
                                 desPath = destFile;
-                                OnImageCaptured(destFile);
+                                RaiseImageCaptured(destFile);
                             }
                         })); 
                         #endregion
@@ -121,7 +113,7 @@ namespace EasiCamera.Business.Services
 
         public event EventHandler<string> ImageCaptured;
         public event EventHandler ImageCapturing;
-        protected void OnImageCaptured(string path)
+        public void RaiseImageCaptured(string path)
         {
             ImageCaptured?.Invoke(this, path);
         }

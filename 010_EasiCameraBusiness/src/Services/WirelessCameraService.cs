@@ -6,11 +6,12 @@ using System.Runtime.CompilerServices;
 using System.Threading.Tasks;
 using System.Windows;
 using Sytazo.Diagnostics.Annotations;
-using Sytazo.Paint;
+using Sytazo.Paint.Framework;
 using EasiCamera.Communication;
 using EasiCamera.Control.Elements_;
 using EasiCamera.Helpers;
 using EasiCamera.Util;
+using WirelessCameraMode = EasiCamera.CameraMode;
 
 namespace EasiCamera.Business.Services
 {
@@ -51,7 +52,7 @@ namespace EasiCamera.Business.Services
         /// async void because it is an event handler, so an exception here is not observed by the
         /// raiser of FindSC08.
         /// </summary>
-        private async void DeviceUtil_FindSC08(object sender, EventArgs e)
+        private async void DeviceUtil_FindSC08(object sender, System.EventArgs e)
         {
             // 此属性用于排序，为了确保发生SCO8插入，SCO8一定排在第一位.
             EC.CameraApi.DeviceViewModel.IsSc08DeviceChanged = true;
@@ -68,7 +69,7 @@ namespace EasiCamera.Business.Services
             });
         }
 
-        private void DeviceUtil_LostSC08(object sender, EventArgs e)
+        private void DeviceUtil_LostSC08(object sender, System.EventArgs e)
         {
             // 此属性用于排序，为了确保发生SCO8拔出，SCO8在发生插入前一定被排为第一位.
             EC.CameraApi.DeviceViewModel.IsSc08DeviceChanged = true;
@@ -213,7 +214,7 @@ namespace EasiCamera.Business.Services
             {
                 // In Contrast mode a minimized window is only restored; the contrast event fires
                 // only when the window is already visible.
-                if (EC.BoardApi.CurrentFunctionModule == FunctionModules.Contrast)
+                if (EC.BoardApi.CurrentFunctionModule == FunctionModule.ContrastView)
                 {
                     if (Application.Current.MainWindow.WindowState == WindowState.Minimized)
                     {
@@ -254,7 +255,7 @@ namespace EasiCamera.Business.Services
         {
             Application.Current.Dispatcher.InvokeAsync(() =>
             {
-                if (EC.BoardApi.CurrentFunctionModule == FunctionModules.Contrast)
+                if (EC.BoardApi.CurrentFunctionModule == FunctionModule.ContrastView)
                 {
                     if (Application.Current.MainWindow.WindowState == WindowState.Minimized)
                     {
@@ -334,6 +335,8 @@ namespace EasiCamera.Business.Services
         }
 
 
+        public bool StartProjecting { get; private set; }
+
         public bool CanProject
         {
             get => _canProject;
@@ -372,18 +375,21 @@ namespace EasiCamera.Business.Services
         // 投影成功
         private void OnProjectSucceed(string ip)
         {
+            StartProjecting = true;
             ProjectSucceed?.Invoke(this, ip);
         }
 
         // 投影停止
         private void OnProjectStopped(string ip)
         {
+            StartProjecting = false;
             ProjectStopped?.Invoke(this, ip);
         }
 
         // 无线展台断开连接
         private void OnDisconnected(string ip)
         {
+            StartProjecting = false;
             Disconnected?.Invoke(this, ip);
         }
 
