@@ -1,4 +1,5 @@
-// Stand-in for the maker's Sytazo.Composition.Container: one shared instance per registered type.
+// Stand-in for the maker's Sytazo.Composition.Container: one shared instance per registered type
+// (MefContainerAdapter, the one the program sets, is the same container).
 using System;
 using System.Collections.Generic;
 
@@ -8,7 +9,7 @@ namespace Sytazo.Composition
     {
         private readonly Dictionary<Type, Lazy<object>> _entries = new Dictionary<Type, Lazy<object>>();
 
-        public static Container Current { get; } = new Container();
+        public static Container Current { get; set; } = new Container();
 
         /// <summary>
         /// Registers a factory; it runs once, at the first <see cref="Get{T}"/>.
@@ -39,5 +40,9 @@ namespace Sytazo.Composition
 
             return entry == null ? default(T) : (T)entry.Value;
         }
+    }
+
+    public class MefContainerAdapter : Container
+    {
     }
 }

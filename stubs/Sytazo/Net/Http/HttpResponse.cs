@@ -1,14 +1,10 @@
-// Stand-in for the maker's Sytazo.Net.Http requests and replies: a reply keeps the HTTP outcome and
-// parses its body.
+// Stand-in for the maker's Sytazo.Net.Http replies: a reply keeps the HTTP outcome and parses its body
+// (requests: HttpRequest.cs).
 using System;
 using System.Net;
 
 namespace Sytazo.Net.Http
 {
-    public class HttpRequest
-    {
-    }
-
     public class HttpResponse
     {
         public HttpResponse()
@@ -70,9 +66,14 @@ namespace Sytazo.Net.Http
         }
 
         /// <summary>
-        /// Whether the service did what was asked: here, a 2xx reply without error.
+        /// A 2xx reply without error.
         /// </summary>
-        public virtual bool IsSuccessBusiness => Error == null && (int)StatusCode >= 200 && (int)StatusCode < 300;
+        public bool Success => Error == null && (int)StatusCode >= 200 && (int)StatusCode < 300;
+
+        /// <summary>
+        /// Whether the service did what was asked: here, <see cref="Success"/>.
+        /// </summary>
+        public virtual bool IsSuccessBusiness => Success;
 
         protected override void ParseHtml(string html)
         {
