@@ -11,7 +11,6 @@ using Sytazo.Windows.Monitor;
 using EasiCamera.Control;
 using EasiCamera.Util;
 using HidLibrary;
-using Myou.Wpf;
 using System;
 using System.Linq;
 using System.Runtime.Serialization;

@@ -14,7 +14,6 @@ using Sytazo.Paint.Framework;
 using Sytazo.Paint.Settings;
 using Sytazo.WebService;
 using Sytazo.Windows;
-using Myou.Wpf;
 
 namespace EasiCamera.Business.Helpers
 {
