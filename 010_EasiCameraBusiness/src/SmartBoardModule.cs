@@ -31,6 +31,7 @@ namespace EasiCamera.Business
         public void Initialize()
         {
             bool isFind = false;
+            var dispatcher = Dispatcher.CurrentDispatcher;
             // The callback may be invoked from a probe thread, so the flag keeps the pen-mode
             // switch and eraser setup to a single run.
             TryDecideSmartBoard(() =>
@@ -40,9 +41,9 @@ namespace EasiCamera.Business
 
                 isFind = true;
                 PenModeProvider.DefaultPenMode = typeof(CameraHardwareAccelaratedWritingMode);
-                // Dispatcher.CurrentDispatcher is captured on the probe thread that raised the
-                // callback, so SetSmallEraser is queued on that thread's dispatcher.
-                Dispatcher.CurrentDispatcher.InvokeAsync(SetSmallEraser, DispatcherPriority.Send);
+                // The callback runs on a probe thread, so SetSmallEraser is queued on the
+                // dispatcher of the thread that runs Initialize.
+                dispatcher.InvokeAsync(SetSmallEraser, DispatcherPriority.Send);
             });
         }
 

@@ -34,18 +34,15 @@ namespace EasiCamera.Business.Services
                 {
                     foreach (var fileStr in client.LisFiles(Sc08Directory + "/" + folder))
                     {
-                        // The path is built from the root directory plus the file name only,
-                        // without the subfolder the file was listed from.
-                        var remoteFileName = Sc08Directory + "/" + fileStr;
+                        var remoteFileName = Sc08Directory + "/" + folder + "/" + fileStr;
                         var time = GetCreateTimeFromFileName(fileStr);
                         var filePath = Path.Combine(EC.Path.ParentPhotoesFolder, time.ToString("yyyy-MM-dd"));
                         var index = remoteFileName.LastIndexOf('.');
                         // Files with no extension are skipped.
                         if (index < 0) continue;
                         var fileExt = remoteFileName.Substring(index);
-                        // The hour uses "hh" (12-hour), e.g. 15:04:05 on 3 May gives
-                        // "05-03-03-04-05_<mac>.jpg".
-                        var fileName = time.ToString("MM-dd-hh-mm-ss") + "_" + mac.Replace(":", "") + fileExt;
+                        // e.g. 15:04:05 on 3 May gives "05-03-15-04-05_<mac>.jpg".
+                        var fileName = time.ToString("MM-dd-HH-mm-ss") + "_" + mac.Replace(":", "") + fileExt;
                         var localName = Path.Combine(filePath, fileName);
                         if (File.Exists(localName))
                         {
