@@ -33,7 +33,12 @@ namespace EasiCamera.Tests.Communication
             var data = new byte[count];
             for (var read = 0; read < count;)
             {
-                read += stream.Read(data, read, count - read);
+                var received = stream.Read(data, read, count - read);
+                if (received == 0)
+                {
+                    throw new System.IO.IOException("The link closed the connection.");
+                }
+                read += received;
             }
             return data;
         }
@@ -68,6 +73,7 @@ namespace EasiCamera.Tests.Communication
                 using (var first = camera.AcceptTcpClient())
                 {
                     var stream = first.GetStream();
+                    stream.ReadTimeout = 10000;
                     Assert.True(events.TryTake(out var connected, 5000));
                     Assert.Equal("Connected 127.0.0.1", connected);
 
