@@ -1,9 +1,8 @@
 using Sytazo;
 using Sytazo.Composition;
-using Sytazo.EasiInk.Script;
 using Sytazo.Net;
 using Sytazo.Net.Http;
-using Sytazo.Paint;
+using Sytazo.Paint.Framework;
 using Sytazo.Paint.Ink.HardwareAccelaratedInks;
 using Sytazo.Paint.Inks;
 using Sytazo.Paint.Settings;
@@ -12,7 +11,6 @@ using Sytazo.Windows.Monitor;
 using EasiCamera.Control;
 using EasiCamera.Util;
 using HidLibrary;
-using Myou.Wpf;
 using System;
 using System.Linq;
 using System.Runtime.Serialization;
