@@ -28,15 +28,14 @@ namespace EasiCamera.Business.Services
             try
             {
                 Log.Info("开始下载无线展台文件，展台mac为" + mac + "，ip为" + ip);
-                var client = new FtpClient($@"ftp://{ip}", userName, password);
+                // EASICAMERA_CAMERA_FTP_PORT names another port than FTP's own.
+                var client = new FtpClient($@"ftp://{ip}:{Environment.GetEnvironmentVariable("EASICAMERA_CAMERA_FTP_PORT") ?? "21"}", userName, password);
                 var folders = client.ListDirectories(Sc08Directory);
                 foreach (var folder in folders)
                 {
                     foreach (var fileStr in client.LisFiles(Sc08Directory + "/" + folder))
                     {
-                        // The path is built from the root directory plus the file name only,
-                        // without the subfolder the file was listed from.
-                        var remoteFileName = Sc08Directory + "/" + fileStr;
+                        var remoteFileName = Sc08Directory + "/" + folder + "/" + fileStr;
                         var time = GetCreateTimeFromFileName(fileStr);
                         var filePath = Path.Combine(EC.Path.ParentPhotoesFolder, time.ToString("yyyy-MM-dd"));
                         var index = remoteFileName.LastIndexOf('.');
