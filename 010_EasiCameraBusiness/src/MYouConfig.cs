@@ -28,7 +28,9 @@ namespace EasiCamera.Business
                 }
                 var strIwbVersion = @"appKey=" + IwbAppKey + @"&versionCode=" + currentVersion;
                 var platform = @"platform=windows_app&deviceMac=" + TryToGetMac();
-                return @"http://update.example/api/v1/update?" + strIwbVersion + @"&" + platform;
+                // EASICAMERA_UPDATE_URL names another update server.
+                var server = Environment.GetEnvironmentVariable("EASICAMERA_UPDATE_URL") ?? @"http://update.example/api/v1/update";
+                return server + @"?" + strIwbVersion + @"&" + platform;
             }
         }
 
