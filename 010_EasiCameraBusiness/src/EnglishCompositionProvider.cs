@@ -45,7 +45,7 @@ namespace EasiCamera.Business
         {
             _webService = new EasiCameraWebService();
             //短作文批改及ocr请求
-            _webService.Host = "https://composition-service.example/composition";
+            _webService.Host = System.Environment.GetEnvironmentVariable("EASICAMERA_COMPOSITION_HOST") ?? "https://composition-service.example/composition";
         }
 
         /// <summary>

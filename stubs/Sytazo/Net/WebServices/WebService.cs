@@ -1,6 +1,7 @@
 // Stand-in for the maker's Sytazo.Net.WebServices.WebService: sends a request over HTTP to its
-// address (the request's Url, or Host and the [Request] path) with the [Request] method and the
-// request's body, and parses the answer into the reply type.
+// address (the request's Url, or Host and the [Request] path, where a path ":port/..." names another
+// port of the host) with the [Request] method and the request's body, and parses the answer into
+// the reply type.
 using System;
 using System.IO;
 using System.Net;
@@ -37,7 +38,7 @@ namespace Sytazo.Net.WebServices
                 method = attribute.Method == RequestMethods.GET ? "GET" : "POST";
             }
 
-            var url = string.IsNullOrEmpty(request.Url) ? Host + attribute?.Path : request.Url;
+            var url = string.IsNullOrEmpty(request.Url) ? Join(Host, attribute?.Path) : request.Url;
             var response = new TResponse();
             try
             {
@@ -87,6 +88,22 @@ namespace Sytazo.Net.WebServices
             }
 
             return response;
+        }
+
+        /// <summary>
+        /// The host followed by the path; a path that starts with ":port" sends it to that port of the host.
+        /// </summary>
+        private static string Join(string host, string path)
+        {
+            if (path == null || !path.StartsWith(":"))
+            {
+                return host + path;
+            }
+
+            var slash = path.IndexOf('/');
+            var uri = new UriBuilder(host) { Port = int.Parse(path.Substring(1, slash - 1)) };
+            uri.Path = uri.Path.TrimEnd('/') + path.Substring(slash);
+            return uri.Uri.ToString();
         }
 
         private static string Read(HttpWebResponse webResponse)
