@@ -11,6 +11,7 @@ namespace EasiCamera.Tests.Network
     /// played here on 127.0.0.1 (EASICAMERA_COMPOSITION_HOST); the image correction goes to the
     /// host's port 8802.
     /// </summary>
+    [Collection("Communication")]
     public class EnglishCompositionTests : IDisposable
     {
         private const string Scored = "{\"code\":0,\"message\":\"ok\",\"data\":{\"status\":1,\"content\":{\"exception_status\":0,\"result\":{" +
