@@ -28,7 +28,8 @@ namespace EasiCamera.Business.Services
             try
             {
                 Log.Info("开始下载无线展台文件，展台mac为" + mac + "，ip为" + ip);
-                var client = new FtpClient($@"ftp://{ip}", userName, password);
+                // EASICAMERA_CAMERA_FTP_PORT names another port than FTP's own.
+                var client = new FtpClient($@"ftp://{ip}:{Environment.GetEnvironmentVariable("EASICAMERA_CAMERA_FTP_PORT") ?? "21"}", userName, password);
                 var folders = client.ListDirectories(Sc08Directory);
                 foreach (var folder in folders)
                 {
