@@ -110,5 +110,20 @@ namespace EasiCamera.Tests.Network
             }
             Assert.Empty(Directory.GetFileSystemEntries(_photos));
         }
+        [Fact]
+        public void APhotoAlreadyInTheStore_IsNotFetchedAgain()
+        {
+            var time = DateTime.Today.AddHours(15).AddMinutes(4).AddSeconds(5);
+            var photo = Photo(Path.Combine(_camera, "VELSATEC", "0001"), time, "same size");
+            var day = Directory.CreateDirectory(Path.Combine(_photos, time.ToString("yyyy-MM-dd"))).FullName;
+            var store = Path.Combine(day, time.ToString("MM-dd") + "-15-04-05_AABBCCDDEEFF.jpg");
+            File.WriteAllText(store, "SAME SIZE");
+            using (var server = new FtpServer(_camera, "root", "<ftp-password>"))
+            {
+                Assert.Equal((FtpResult.Succeed, UploadState.Succeed), Download(server));
+            }
+            Assert.Equal("SAME SIZE", File.ReadAllText(store));
+            Assert.True(File.Exists(photo));
+        }
     }
 }
