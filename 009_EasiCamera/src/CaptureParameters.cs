@@ -131,6 +131,21 @@ namespace EasiCamera
         }
 
         /// <summary>
+        /// Whether the previewed camera is a small F camera (CamSmall or CamUSB).
+        /// </summary>
+        public bool IsFCamera
+        {
+            get { return _isFCamera; }
+            set
+            {
+                _isFCamera = value;
+                PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(nameof(IsFCamera)));
+            }
+        }
+
+        private bool _isFCamera;
+
+        /// <summary>
         /// Reads false while support is unknown or absent; the setter then ignores the value and
         /// raises nothing.
         /// </summary>

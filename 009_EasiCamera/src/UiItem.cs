@@ -8,6 +8,7 @@ using System.Linq;
 using System.Reflection;
 using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Data;
 using System.Windows.Input;
 
 namespace EasiCamera
@@ -150,6 +151,14 @@ namespace EasiCamera
                 OnDisabledClick(sender, e);
             else
                 OnNormalClick(sender, e);
+        }
+
+        /// <summary>
+        /// Binds one of the item's properties, as a FrameworkElement's SetBinding does.
+        /// </summary>
+        public BindingExpressionBase SetBinding(DependencyProperty dp, BindingBase binding)
+        {
+            return BindingOperations.SetBinding(this, dp, binding);
         }
 
         protected virtual void OnNormalClick(object sender, RoutedEventArgs e)

@@ -118,6 +118,10 @@ namespace EasiCamera
         CameraPlusF980 = 0x800000,
         VelsatecHalfUsbCamera = 0x1000000,
         Visualizer = 0x2000000,
+        CCameraTwo = 0x8000000,
+        DCameraTwo = 0x10000000,
+        A5Camera = 0x20000000,
+        A6Camera = 0x40000000,
         VisualizerPro = 0x4000000,
     }
 }

@@ -11,7 +11,7 @@ namespace EasiCamera.Business
         public static readonly DependencyProperty ModelProperty=
             DependencyProperty.RegisterAttached("Model", typeof(ImageModel), typeof(Picture));
 
-        public static ImageModel GetModel(DependencyObject obj)
+        public static ImageModel GetModel(this DependencyObject obj)
         {
             return (ImageModel)obj.GetValue(ModelProperty);
         }

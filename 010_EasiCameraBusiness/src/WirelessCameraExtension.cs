@@ -17,7 +17,7 @@ namespace EasiCamera.Business
         {
             element.SetValue(IpProperty, value);
         }
-        public static string GetIp(DependencyObject element)
+        public static string GetIp(this DependencyObject element)
         {
             return (string)element.GetValue(IpProperty);
         }

@@ -1,4 +1,4 @@
-using Sytazo.Paint;
+using Sytazo.Paint.Framework;
 
 namespace EasiCamera.UI {        
     public class AnnotateDisplayModeToolBarItem : DisplayModeToolBarItem {
@@ -7,7 +7,7 @@ namespace EasiCamera.UI {
             
             // PenMode is cast to Mode here, while the move and eraser buttons assign their modes
             // without a cast.
-            Mode = (Sytazo.Paint.Mode)Modes.PenMode;
+            Mode = (Sytazo.Paint.Framework.Mode)Modes.PenMode;
             Command = ECCommands.ToHardpenMode;
             SortHint = 51;
 

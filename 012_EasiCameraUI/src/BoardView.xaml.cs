@@ -7,18 +7,14 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
 using Sytazo.IO;
-using Sytazo.Paint;
+using Sytazo.Paint.Framework;
 using Sytazo.Paint.Settings;
-using Sytazo.Paint.Undo;
 using Sytazo.Windows.Threading;
 using EasiCamera.Business;
 using EasiCamera.Control.Elements_;
-using EasiCamera.EventArgs;
 using EasiCamera.Helpers;
-using EasiCamera.UI.Features.Gestures;
 using EasiCamera.Util;
 using Microsoft.Win32;
-using EasiCamera.UI.Undo;
 
 namespace EasiCamera.UI
 {

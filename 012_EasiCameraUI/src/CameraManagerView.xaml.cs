@@ -4,12 +4,10 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using Sytazo.IO;
-using Sytazo.Paint;
+using Sytazo.Paint.Framework;
 using EasiCamera.Business;
 using EasiCamera.Control.Elements_;
-using EasiCamera.EventArgs;
 using EasiCamera.Server.Protocol;
-using EC = EasiCamera.Business.Container;
 
 namespace EasiCamera.UI
 {

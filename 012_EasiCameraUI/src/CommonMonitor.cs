@@ -1,10 +1,10 @@
 using System.Collections.Specialized;
 using System.Windows;
 using System.Windows.Controls;
-using Sytazo.Paint;
+using Sytazo.Paint.Framework;
 using EasiCamera.Business;
 using EasiCamera.Util;
-using EC;
+using static EasiCamera.EC;
 using EasiCamera.Control;
 
 namespace EasiCamera.UI

@@ -1,7 +1,7 @@
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
-using Sytazo.Paint;
+using Sytazo.Paint.Framework;
 
 namespace EasiCamera.UI
 {

@@ -6,7 +6,7 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Media.Imaging;
-using Sytazo.Paint;
+using Sytazo.Paint.Framework;
 using Sytazo.Windows;
 using Sytazo.Windows.Interactions;
 using EasiCamera.Control;

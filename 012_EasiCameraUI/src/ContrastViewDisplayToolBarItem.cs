@@ -1,4 +1,4 @@
-using Sytazo.Paint;
+using Sytazo.Paint.Framework;
 using System;
 using System.Collections.Specialized;
 using System.Windows;
@@ -29,7 +29,7 @@ namespace EasiCamera.UI {
         /// </summary>
         private void WirelessCamerasOnCollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
         {
-            if (EC.BoardApi.CurrentFunctionModule != Sytazo.Paint.FunctionModules.Presentation)
+            if (EC.BoardApi.CurrentFunctionModule != FunctionModule.Presentation)
                 IsEnabled = EC.CameraApi.DeviceViewModel.WirelessCameras.Count > 0;
         }
 
@@ -37,7 +37,7 @@ namespace EasiCamera.UI {
         /// Without wireless cameras, more than three slides are needed, for example four.
         /// </summary>
         private void Slides_CollectionChanged(object sender, NotifyCollectionChangedEventArgs e) {
-            if (EC.BoardApi.CurrentFunctionModule != Sytazo.Paint.FunctionModules.Presentation)
+            if (EC.BoardApi.CurrentFunctionModule != FunctionModule.Presentation)
                 if(EC.CameraApi.DeviceViewModel.WirelessCameras.Count <= 0)
                 IsEnabled = EC.BoardApi.SlideCount > 3;
         }

@@ -7,20 +7,17 @@ using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
-using Sytazo.Paint;
+using Sytazo.Paint.Framework;
 using Sytazo.Paint.Images;
 using Sytazo.Paint.Inks;
 using Sytazo.Windows.Localization;
-using Sytazo.Windows.Controls;
-using EasiCamera.API;
+using Sytazo.Windows.Notifications;
 using EasiCamera.Business;
 using EasiCamera.Communication;
 using EasiCamera.Control.Elements_;
-using EasiCamera.EventArgs;
 using EasiCamera.Helpers;
 using EasiCamera.Util;
 using Path = System.IO.Path;
-using WirelessCameraInfo = EasiCamera.API.WirelessCameraInfo;
 
 #endregion
 

@@ -3,10 +3,9 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
 using System.Windows.Shapes;
-using Sytazo.Paint;
+using Sytazo.Paint.Framework;
 using EasiCamera.Helpers;
 using EasiCamera.Util;
-using PaintMediaUtility = Sytazo.Paint.MediaUtility;
 
 namespace EasiCamera.UI
 {

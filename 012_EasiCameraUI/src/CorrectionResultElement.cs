@@ -9,7 +9,6 @@ using System.Windows.Documents;
 using System.Windows.Media;
 using System.Windows.Media.Animation;
 using Sytazo.Paint.Inks;
-using Sytazo.Paint.ViewModel;
 using Sytazo.Windows.Localization;
 using EasiCamera.Util;
 

@@ -1,5 +1,5 @@
 using Sytazo.Linq;
-using Sytazo.Paint;
+using Sytazo.Paint.Framework;
 using Sytazo.Paint.Inks;
 using EasiCamera.Business;
 using EasiCamera.UI;
@@ -36,7 +36,7 @@ namespace EasiCamera.UI
         /// Switching camera closes the dialog, so no countdown is started against a camera other
         /// than the one the user saw when choosing.
         /// </summary>
-        private void CameraApi_CameraSwitched(object sender, EventArgs.ValueChangeEventArgs<CameraInfo> e)
+        private void CameraApi_CameraSwitched(object sender, ValueChangeEventArgs<CameraInfo> e)
         {
             Close();
         }
@@ -78,7 +78,7 @@ namespace EasiCamera.UI
             (Application.Current.MainWindow as IUiService).DisplayToolBar.Hide();
             EC.BoardApi.CurrentSlide.Elements.OfType<Ink>().ForEach(x => x.Visibility = Visibility.Collapsed);
             SlideOperationManager.StashOldModeForCurrentOperationType();
-            SlideOperationManager.SwitchSlideOperation(SlideOperationType.TimeLapsePhotoCapture);
+            SlideOperationManager.SwitchSlideOperation(SlideOperationType.TimeLapsePhotoCaptured);
             // The view is reset to uniform and the sidebar hidden so the capture area is
             // unobstructed during the countdown.
             ECCommands.ExecuteCommand(ECCommands.ResetViewToUniform);

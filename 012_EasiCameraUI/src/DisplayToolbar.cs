@@ -12,7 +12,7 @@ using System.Windows.Shapes;
 using Sytazo.Composition;
 using Sytazo.IO;
 using Sytazo.Linq;
-using Sytazo.Paint;
+using Sytazo.Paint.Framework;
 using Sytazo.Paint.Images;
 using Sytazo.Paint.Inks;
 using Sytazo.Windows.Localization;
@@ -21,7 +21,6 @@ using EasiCamera.Control;
 using EasiCamera.Helpers;
 using EasiCamera.Util;
 using ImageHelper = EasiCamera.Helpers.ImageHelper;
-using MessageBox = Sytazo.EasiUI.Controls.MessageBox;
 using Path = System.Windows.Shapes.Path;
 
 namespace EasiCamera.UI
@@ -53,7 +52,7 @@ namespace EasiCamera.UI
         /// The enhance result view currently on the slide, or null; it is removed when the status
         /// leaves Finished or enhancement exits.
         /// </summary>
-        private Sytazo.Paint.Element _element;
+        private Sytazo.Paint.Framework.Element _element;
 
         /// <summary>
         /// Set by a hold handler so the click or stylus-up that ends the same press does not also
@@ -299,7 +298,7 @@ namespace EasiCamera.UI
         /// cleared and the camera view is shown again, then the new status is applied on top.
         /// </summary>
         private void ImageEnhanceService_ImageDiscernStatusSwitched(
-            object sender, EventArgs.ValueChangeEventArgs<ImageDiscernStatus> e)
+            object sender, ValueChangeEventArgs<ImageDiscernStatus> e)
         {
             RemoveEnhanceRectAdorner();
             AddEnhanceRectAdorner(e);
@@ -390,7 +389,7 @@ namespace EasiCamera.UI
             }
         }
 
-        private void AdaptElementToSlideWhileEnhance(Sytazo.Paint.Element element)
+        private void AdaptElementToSlideWhileEnhance(Sytazo.Paint.Framework.Element element)
         {
             (EC.BoardApi.CurrentSlide as TransformSlide)?.MakeElementAdaptToSlide(element);
         }
@@ -417,7 +416,7 @@ namespace EasiCamera.UI
             }
         }
 
-        private void AddTipsAdorner(EventArgs.ValueChangeEventArgs<ImageDiscernStatus> e)
+        private void AddTipsAdorner(ValueChangeEventArgs<ImageDiscernStatus> e)
         {
             // Tips go on the adorner layer of the slide viewbox, while the rectangle adorner is
             // placed on the camera slide's rectangle.
@@ -428,7 +427,7 @@ namespace EasiCamera.UI
         }
 
         private void AddEnhanceRectAdorner(
-            EventArgs.ValueChangeEventArgs<ImageDiscernStatus> e)
+            ValueChangeEventArgs<ImageDiscernStatus> e)
         {
             // The adorner is sized to the owner's current ActualWidth and ActualHeight, so a
             // layout change later does not resize it.
@@ -743,7 +742,7 @@ namespace EasiCamera.UI
         /// A null state means enabled only when there are more than 3 slides. Comparison,
         /// save-image and insert items share this one flag.
         /// </summary>
-        public static void RefreshItemState(bool? state)
+        public static void RefreshItemState(bool? state = null)
         {
             bool result;
             result = state ?? EC.BoardApi.SlideCount > 3;
@@ -764,7 +763,7 @@ namespace EasiCamera.UI
         /// bar is bound to the session; once it is Idle or Closed, the handler detaches itself.
         /// </summary>
         private void ContrastViewService_ViewStatusChanged(
-            object sender, EventArgs.ValueChangeEventArgs<ContrastViewStatus> e)
+            object sender, ValueChangeEventArgs<ContrastViewStatus> e)
         {
             if (e.NewValue == ContrastViewStatus.Idle || e.NewValue == ContrastViewStatus.Closed)
             {

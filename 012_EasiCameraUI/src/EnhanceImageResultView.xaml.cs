@@ -7,7 +7,7 @@ using System.Windows.Media.Imaging;
 using System.Windows.Media.Animation;
 using Sytazo.Composition;
 using Sytazo.Linq;
-using Sytazo.Paint;
+using Sytazo.Paint.Framework;
 using System.Windows.Threading;
 using System.Windows.Controls.Primitives;
 using EasiCamera.Helpers;

@@ -37,7 +37,7 @@ namespace EasiCamera.UI
             Close();
         }
 
-        private void CameraApi_CameraSwitched(object sender, EasiCamera.EventArgs.ValueChangeEventArgs<CameraInfo> e)
+        private void CameraApi_CameraSwitched(object sender, ValueChangeEventArgs<CameraInfo> e)
         {
             Close();
         }

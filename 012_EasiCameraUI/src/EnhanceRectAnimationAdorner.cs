@@ -3,8 +3,7 @@ using System.Windows.Controls;
 using System.Windows.Data;
 using System.Windows.Media;
 using System.Windows.Shapes;
-using Sytazo.Paint;
-using EasiCamera.Control.DisPlay;
+using Sytazo.Paint.Framework;
 
 namespace EasiCamera.UI 
 {

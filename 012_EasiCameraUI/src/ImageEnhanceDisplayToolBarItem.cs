@@ -1,5 +1,5 @@
 using Sytazo.Windows;
-using EasiCamera.Api;
+using Sytazo.Windows.Localization;
 using System.Windows;
 using System.Windows.Data;
 
@@ -47,7 +47,7 @@ namespace EasiCamera.UI {
         protected override void OnDisabledClick(object sender, RoutedEventArgs e) {
             base.OnDisabledClick(sender, e);
             EC.BoardApi.RaiseTryToSetSelectedItemVisible();
-            EC.Notification.ShowInfoSmartly(Localization.Lang.Get("Lang.Info.EnhanceImageReturnToCamera"));
+            EC.Notification.ShowInfoSmartly(Lang.Get("Lang.Info.EnhanceImageReturnToCamera"));
         }
     }
 }

@@ -1,4 +1,4 @@
-using Sytazo.Paint;
+using Sytazo.Paint.Framework;
 using System.Collections.Specialized;
 using System.Windows;
 
@@ -27,7 +27,7 @@ namespace EasiCamera.UI {
         /// In presentation mode the enabled state is left as it was.
         /// </summary>
         private void Slides_CollectionChanged(object sender, NotifyCollectionChangedEventArgs e) {
-            if (EC.BoardApi.CurrentFunctionModule != Sytazo.Paint.FunctionModules.Presentation)
+            if (EC.BoardApi.CurrentFunctionModule != FunctionModule.Presentation)
                 IsEnabled = EC.BoardApi.SlideCount > 1;
         }
 

@@ -1,4 +1,3 @@
-using EasiCamera.Api;
 using System;
 using System.Windows;
 using System.Windows.Data;

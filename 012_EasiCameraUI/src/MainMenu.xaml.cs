@@ -2,14 +2,10 @@ using System.Threading;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
-using EasiCamera.Api;
 using EasiCamera.Helpers;
-using EasiCamera.UI.cc;
 using EasiCamera.Util;
 using Sytazo.EasiUI.Controls;
 using Sytazo.Windows.Notifications;
-using EasiCamera.UI.Messages;
-using Sytazo.EasiUI.Resources.Themes;
 using Sytazo.Windows.Localization;
 
 namespace EasiCamera.UI

@@ -18,7 +18,7 @@ namespace EasiCamera.UI {
         /// While displaying, the binding compares the item count with 1 through IntToBoolConverter;
         /// on exit the binding is cleared so the button no longer takes it.
         /// </summary>
-        private void ContrastViewService_ViewStatusChanged(object sender, EventArgs.ValueChangeEventArgs<ContrastViewStatus> e) {
+        private void ContrastViewService_ViewStatusChanged(object sender, ValueChangeEventArgs<ContrastViewStatus> e) {
             if (e.NewValue == ContrastViewStatus.Displaying) {
                 var converter = new IntToBoolConverter {
                     IsLessThanParameterDefault = true

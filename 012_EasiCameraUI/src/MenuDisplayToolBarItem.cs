@@ -1,4 +1,4 @@
-using Sytazo.Paint;
+using Sytazo.Paint.Framework;
 using System.Windows;
 
 namespace EasiCamera.UI {

@@ -1,4 +1,4 @@
-using Sytazo.Paint;
+using Sytazo.Paint.Framework;
 using System.Collections.Specialized;
 using System.Windows;
 using System.Windows.Controls;

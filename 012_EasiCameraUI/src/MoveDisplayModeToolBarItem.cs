@@ -1,4 +1,4 @@
-using Sytazo.Paint;
+using Sytazo.Paint.Framework;
 
 namespace EasiCamera.UI {
     /// <summary>

@@ -3,7 +3,7 @@ using System.Collections.Specialized;
 using System.Linq;
 using System.Windows.Controls;
 using Sytazo.Linq;
-using EC;
+using static EasiCamera.EC;
 
 namespace EasiCamera.UI   
 {
@@ -189,7 +189,7 @@ namespace EasiCamera.UI
         /// Pictures match by file path and videos by thumbnail path; anything else gives an empty
         /// string, which the selection handler ignores.
         /// </summary>
-        private string GetCorrectImagePath(Sytazo.Paint.MultimediaElement media)
+        private string GetCorrectImagePath(Sytazo.Paint.Features.Elements.MultimediaElement media)
         {
             var picture = media as Sytazo.Paint.Images.Picture;
             if (picture != null)

@@ -1,7 +1,7 @@
 using System.Globalization;
 using System.Windows.Controls;
 using System.Windows.Media;
-using Sytazo.Paint;
+using Sytazo.Paint.Framework;
 using Sytazo.Paint.Settings;
 using EasiCamera;
 

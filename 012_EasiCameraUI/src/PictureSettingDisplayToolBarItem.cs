@@ -20,7 +20,7 @@ namespace EasiCamera.UI {
         /// The binding is set when a contrast view starts displaying and cleared on exit, so it
         /// only applies inside that view.
         /// </summary>
-        private void ContrastViewService_ViewStatusChanged(object sender, EventArgs.ValueChangeEventArgs<ContrastViewStatus> e) {
+        private void ContrastViewService_ViewStatusChanged(object sender, ValueChangeEventArgs<ContrastViewStatus> e) {
             if (e.NewValue == ContrastViewStatus.Displaying) {
                 
                 var binding = new Binding {

@@ -5,7 +5,7 @@ using System.Text;
 using System.Windows;
 using System.Windows.Data;
 using System.Windows.Media;
-using Sytazo.Paint;
+using Sytazo.Paint.Framework;
 using EasiCamera.Util;
 
 namespace EasiCamera.UI

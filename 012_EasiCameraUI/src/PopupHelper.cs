@@ -74,7 +74,7 @@ namespace EasiCamera.UI
         /// <typeparam name="TParentType">父类型</typeparam>
         /// <param name="obj">需要检测的对象</param>
         /// <returns></returns>
-        public static TParentType FindVisualParent<TParentType>(FrameworkElement obj) where TParentType : FrameworkElement
+        public static TParentType FindVisualParent<TParentType>(this FrameworkElement obj) where TParentType : FrameworkElement
         {
             // Walks the logical Parent chain, not the visual tree, so it returns null for elements
             // that have no logical parent.
@@ -147,7 +147,7 @@ namespace EasiCamera.UI
             }
         }
 
-        public static void ShowOrHideContentPopup(this FrameworkElement element, Type contenType, object[] args = null, bool isAutoClosePopup = false, int offsetX = OffsetX, int offsetY = OffsetY)
+        public static void ShowOrHideContentPopup(this FrameworkElement element, Type contenType, object[] args = null, bool isAutoClosePopup = false, int xOffset = OffsetX, int offsetY = OffsetY)
         {
             // The cast throws if the element's stored pop-up is a plain Popup made by
             // ShowOrHidePopup, so one element should not use both methods.
@@ -155,7 +155,7 @@ namespace EasiCamera.UI
             if (popup == null)
             {
                 popup = CreatContentPopup(element, contenType, args, isAutoClosePopup);
-                popup.CustomPopupPlacementCallback += PopupPlacement.TopCenter(popup, offsetX, offsetY);
+                popup.CustomPopupPlacementCallback += PopupPlacement.TopCenter(popup, xOffset, offsetY);
                 popup.Placement = PlacementMode.Custom;
                 popup.Tag = 1;
                 popup.StaysOpen = true;

@@ -4,7 +4,6 @@ namespace EasiCamera.UI
     using Sytazo.IO;
     using Sytazo.Windows.Localization;
     using Sytazo.Windows.Notifications;
-    using EasiCamera.Api;
     using EasiCamera.Business;
     using EasiCamera.Helpers;
     using System;

@@ -4,7 +4,7 @@ using System.Windows;
 using System.Windows.Interop;
 using System.Windows.Media.Imaging;
 using System.Windows.Controls;
-using EC;
+using static EasiCamera.EC;
 using System.Windows.Media.Animation;
 using Screen = System.Windows.Forms.Screen;
 

@@ -1,4 +1,4 @@
-using Sytazo.Paint;
+using Sytazo.Paint.Framework;
 using System.Collections.Specialized;
 using System.Windows;
 
@@ -30,12 +30,12 @@ namespace EasiCamera.UI {
         /// Slide and image changes both recompute from the image count, except in presentation.
         /// </summary>
         private void Images_CollectionChanged(object sender, NotifyCollectionChangedEventArgs e) {
-            if (EC.BoardApi.CurrentFunctionModule != Sytazo.Paint.FunctionModules.Presentation)
+            if (EC.BoardApi.CurrentFunctionModule != FunctionModule.Presentation)
                 IsEnabled = EC.ImageApi.ImagesViewModel.Images.Count > 0;
         }
 
         private void Slides_CollectionChanged(object sender, NotifyCollectionChangedEventArgs e) {
-            if (EC.BoardApi.CurrentFunctionModule != Sytazo.Paint.FunctionModules.Presentation)
+            if (EC.BoardApi.CurrentFunctionModule != FunctionModule.Presentation)
                 IsEnabled = EC.ImageApi.ImagesViewModel.Images.Count > 0;
         }
 

@@ -1,6 +1,5 @@
 using System.Windows;
 using System.Windows.Controls;
-using EasiCamera.Api;
 using EasiCamera.Util;
 
 namespace EasiCamera.UI

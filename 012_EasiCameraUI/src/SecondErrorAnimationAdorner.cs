@@ -2,7 +2,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
 using System.Windows.Media.Animation;
-using Sytazo.Paint;
+using Sytazo.Paint.Framework;
 using Sytazo.Windows.Localization;
 using EasiCamera.Util;
 

@@ -1,4 +1,5 @@
 using Sytazo.Windows;
+using Sytazo.Windows.Localization;
 using System.Windows;
 using System.Windows.Data;
 
@@ -47,7 +48,7 @@ namespace EasiCamera.UI {
         protected override void OnDisabledClick(object sender, RoutedEventArgs e) {
             base.OnDisabledClick(sender, e);
             EC.BoardApi.RaiseTryToSetSelectedItemVisible();
-            EC.Notification.ShowInfoSmartly(Localization.Lang.Get("Lang.Info.EnhanceImageReturnToCamera"));
+            EC.Notification.ShowInfoSmartly(Lang.Get("Lang.Info.EnhanceImageReturnToCamera"));
         }
     }
 }

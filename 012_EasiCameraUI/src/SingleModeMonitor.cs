@@ -3,7 +3,8 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
-using Sytazo.Paint;
+using Sytazo.Paint.Framework;
+using Sytazo.Paint.Features.Elements;
 using EasiCamera.Business;
 using Sytazo.Windows;
 

@@ -5,7 +5,7 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media;
 using Sytazo.Windows.Localization;
-using EC;
+using static EasiCamera.EC;
 
 namespace EasiCamera.UI
 {

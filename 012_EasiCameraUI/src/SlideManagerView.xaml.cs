@@ -7,10 +7,10 @@ using System.Windows.Controls;
 using System.Windows.Data;
 using System.Windows.Media.Animation;
 using Sytazo.Linq;
-using Sytazo.Paint;
+using Sytazo.Paint.Framework;
 using EasiCamera.Business;
 using EasiCamera.Control.Elements_;
-using EC;
+using static EasiCamera.EC;
 
 namespace EasiCamera.UI
 {
@@ -81,7 +81,7 @@ namespace EasiCamera.UI
         private void BoardApi_TryToSetSelectedItemVisible(object sender, EventArgs e)
         {
             // While a contrast-view session is open, scrolling and sidebar changes are left alone.
-            if (ContrastViewService.CurrentSession != null)
+            if (EC.ContrastViewService.CurrentSession != null)
             {
                 return;
             }

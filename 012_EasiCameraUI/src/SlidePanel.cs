@@ -5,11 +5,9 @@ using System.Windows.Controls;
 using System.Windows.Media.Animation;
 using Sytazo.Composition;
 using Sytazo.Linq;
-using Sytazo.Paint;
-using Sytazo.Windows.UWP;
-using EasiCamera.Business.SetStyle;
+using Sytazo.Paint.Framework;
+using Sytazo.Paint.Features.Elements;
 using EasiCamera.Control.Elements_;
-using EasiCamera.Api;
 using EasiCamera.UI.Exploer;
 using Sytazo.Windows;
 
@@ -276,6 +274,8 @@ namespace EasiCamera.UI
         {
             HiddenSlidePanel();
         }
+
+        public double SideBarWidth => ActualWidth;
 
         public void SelectPictureItems()
         {

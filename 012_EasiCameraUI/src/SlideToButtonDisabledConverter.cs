@@ -1,4 +1,4 @@
-using Sytazo.Paint;
+using Sytazo.Paint.Framework;
 using EasiCamera.Control.Elements_;
 using System;
 using System.Globalization;

@@ -1,6 +1,5 @@
 namespace EasiCamera.UI
 {
-    using EasiCamera.Api;
     using System;
     using System.Windows.Data;
 

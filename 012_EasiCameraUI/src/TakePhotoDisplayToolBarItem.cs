@@ -1,4 +1,5 @@
 using Sytazo.Windows;
+using Sytazo.Windows.Localization;
 using System.Windows;
 using System.Windows.Data;
 
@@ -40,7 +41,7 @@ namespace EasiCamera.UI {
         /// </summary>
         protected override void OnDisabledClick(object sender, RoutedEventArgs e) {
             base.OnDisabledClick(sender, e);
-            EC.Notification.ShowInfoSmartly(Localization.Lang.Get("Lang.Info.TakePhotoReturnToCamera"));
+            EC.Notification.ShowInfoSmartly(Lang.Get("Lang.Info.TakePhotoReturnToCamera"));
             EC.BoardApi.RaiseTryToSetSelectedItemVisible();
         }
 

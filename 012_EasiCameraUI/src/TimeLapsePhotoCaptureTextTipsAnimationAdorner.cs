@@ -7,8 +7,7 @@ using System.Windows.Documents;
 using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Media.Animation;
-using UiExtension;
-using Sytazo.Paint;
+using Sytazo.Paint.Framework;
 using System.Diagnostics.CodeAnalysis;
 using EasiCamera.Business;
 using Sytazo.Paint.Inks;
@@ -70,7 +69,7 @@ namespace EasiCamera.UI
             AttachCountDownAnimation(countdownTextBlock, countDownNum);
         }
 
-        private void CameraApi_CameraSwitched(object sender, EasiCamera.EventArgs.ValueChangeEventArgs<CameraInfo> e)
+        private void CameraApi_CameraSwitched(object sender, ValueChangeEventArgs<CameraInfo> e)
         {
             ExitTimeLapsePhotoCapture();
         }

@@ -1,4 +1,5 @@
 using Sytazo.Windows;
+using Sytazo.Windows.Localization;
 using System.Windows;
 using System.Windows.Data;
 
@@ -36,7 +37,7 @@ namespace EasiCamera.UI {
 
         protected override void OnDisabledClick(object sender, RoutedEventArgs e) {
             base.OnDisabledClick(sender, e);
-            EC.Notification.ShowInfoSmartly(Localization.Lang.Get("Lang.Info.TakePhotoReturnToCamera"));
+            EC.Notification.ShowInfoSmartly(Lang.Get("Lang.Info.TakePhotoReturnToCamera"));
             EC.BoardApi.RaiseTryToSetSelectedItemVisible();
         }
 
@@ -55,7 +56,7 @@ namespace EasiCamera.UI {
                 // ShowDialog blocks until the countdown dialog closes.
                 dialog.ShowDialog();                
             } else {
-                EC.BoardApi.RaiseNotifyMessage(Localization.Lang.Get("Lang.Info.UnFreezeBeforeCapture"));
+                EC.BoardApi.RaiseNotifyMessage(Lang.Get("Lang.Info.UnFreezeBeforeCapture"));
             }
         }
     }

@@ -1,5 +1,4 @@
 using System;
-using System.ComponentModel;
 using System.Linq;
 using System.Threading.Tasks;
 using System.Windows;
@@ -7,10 +6,8 @@ using System.Windows.Interop;
 using Sytazo.Composition;
 using Sytazo.Diagnostics.Annotations;
 using Sytazo.IO;
-using Sytazo.Net.VelsatecCast;
-using Sytazo.Paint;
+using Sytazo.Paint.Framework;
 using Sytazo.Paint.Images;
-using Sytazo.Paint.Media;
 using Sytazo.Paint.Settings;
 using Sytazo.Windows.Localization;
 using Sytazo.Windows.Notifications;
@@ -18,13 +15,12 @@ using Sytazo.Windows.Threading;
 using Sytazo.Windows.UsbDevice;
 using EasiCamera.Business;
 using EasiCamera.Communication;
+using EasiCamera.Control;
 using EasiCamera.Helpers;
 using EasiCamera.Model_;
 using EasiCamera.Server.Protocol;
 using EasiCamera.Server.Protocol.Messages;
-using EasiCamera.UI.Features.Gestures;
 using EasiCamera.Util;
-using VelsatecScreenCast.Model;
 
 namespace EasiCamera.UI
 {
@@ -37,6 +33,8 @@ namespace EasiCamera.UI
         {
             // 启动时自动刷新
             EC.CameraApi.DeviceViewModel = new GlobalDeviceViewModel();
+            // The main preview drives this capture element, which the camera slide shows.
+            EC.CameraApi.DeviceViewModel.MainPreViewElement.CameraInstance = new VideoCaptureController(new CameraPreviewer());
 
             // 上传FTP的viewModel实例化
             Container.Current.Set(new FtpUploadViewModel());

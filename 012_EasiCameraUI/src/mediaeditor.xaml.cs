@@ -5,7 +5,6 @@ using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Input;
 using System.Windows.Threading;
-using Sytazo.Strategys.Storage;
 using EasiCamera.Control;
 
 namespace EasiCamera.UI
@@ -86,7 +85,7 @@ namespace EasiCamera.UI
         /// </summary>
         private void MediaStateChanged(object sender, PlayState e)
         {
-            if (e == PlayState.Playing)
+            if (e == PlayState.Play)
             {
                 // 播放中，定时隐藏播放控件
                 _hideMediaEditorTimer.Start();
@@ -114,7 +113,7 @@ namespace EasiCamera.UI
         /// </summary>
         private void PlayOrPause()
         {
-            if (_video.MediaState == PlayState.Playing)
+            if (_video.MediaState == PlayState.Play)
             {
                 _video.Pause();
             }
@@ -143,7 +142,7 @@ namespace EasiCamera.UI
         {
             _video.OnProgressChangeFinished();
             // 进度条拉动结束
-            if (_video.MediaState == PlayState.Playing)
+            if (_video.MediaState == PlayState.Play)
             {
                 _hideMediaEditorTimer.Start();
             }
@@ -181,7 +180,7 @@ namespace EasiCamera.UI
         {
             _isProgressSliderPress = false;
             // 进度条拉动结束
-            if (_video.MediaState == PlayState.Playing)
+            if (_video.MediaState == PlayState.Play)
             {
                 _hideMediaEditorTimer.Start();
             }
@@ -216,7 +215,7 @@ namespace EasiCamera.UI
         {
             _isVolumeSliderPress = false;
             //音量调节条进度条拉动结束
-            if (_video.MediaState == PlayState.Playing)
+            if (_video.MediaState == PlayState.Play)
             {
                 _hideMediaEditorTimer.Start();
             }

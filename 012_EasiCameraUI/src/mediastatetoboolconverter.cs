@@ -14,7 +14,7 @@ namespace EasiCamera.UI
         {
             // Input must be a PlayState; any other type throws on unboxing. Only Playing checks
             // the toggle button.
-            return (PlayState)value == PlayState.Playing;
+            return (PlayState)value == PlayState.Play;
         }
 
         public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)

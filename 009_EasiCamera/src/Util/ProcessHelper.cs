@@ -15,6 +15,14 @@ namespace EasiCamera.Util
         }
 
         /// <summary>
+        /// Starts the program or document at this path.
+        /// </summary>
+        public static void StartProcess(string path)
+        {
+            Process.Start(path);
+        }
+
+        /// <summary>
         /// Whether a process with this name (no ".exe") runs.
         /// </summary>
         public bool IsProcessesExist(string processName)

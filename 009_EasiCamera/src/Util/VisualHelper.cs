@@ -1,5 +1,8 @@
+using System;
+using System.IO;
 using System.Windows;
 using System.Windows.Media;
+using System.Windows.Media.Imaging;
 
 namespace EasiCamera.Util
 {
@@ -22,6 +25,30 @@ namespace EasiCamera.Util
             }
 
             return null;
+        }
+
+        /// <summary>
+        /// Saves what the element shows now as a PNG file; false when that fails.
+        /// </summary>
+        public static bool VisualElementPngSnapshot(FrameworkElement element, string path)
+        {
+            try
+            {
+                var bitmap = new RenderTargetBitmap((int)element.ActualWidth, (int)element.ActualHeight, 96, 96, PixelFormats.Pbgra32);
+                bitmap.Render(element);
+                var encoder = new PngBitmapEncoder();
+                encoder.Frames.Add(BitmapFrame.Create(bitmap));
+                using (var stream = File.Create(path))
+                {
+                    encoder.Save(stream);
+                }
+
+                return true;
+            }
+            catch (Exception)
+            {
+                return false;
+            }
         }
     }
 }

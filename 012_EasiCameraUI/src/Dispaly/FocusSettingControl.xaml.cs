@@ -2,13 +2,10 @@ using System;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Data;
-using Sytazo.Paint.RenderEngine;
-
-using EC = EasiCamera.Control.DisplayControlApi;
 using EasiCamera.Business;
 using EasiCamera.Control;
 using EasiCamera.UI.Converters;
-using Sytazo.Paint;
+using Sytazo.Paint.Framework;
 
 namespace EasiCamera.UI.Dispaly
 {

@@ -1,0 +1,31 @@
+using System.Windows.Data;
+using System.Windows.Media;
+using System.Windows.Shapes;
+using Sytazo.Paint.Framework;
+using WPFMediaKit.DirectShow.Controls;
+
+namespace EasiCamera.UI
+{
+    /// <summary>
+    /// The camera slide's picture: the main preview's capture element, which stays out of the
+    /// visual tree, painted through a visual brush at the camera's resolution.
+    /// </summary>
+    public class CameraVisualBrush : Element
+    {
+        private readonly VideoCaptureElement _camera;
+
+        public CameraVisualBrush()
+        {
+            _camera = EC.CameraApi.DeviceViewModel.MainPreViewElement.CameraInstance?.Camera;
+            Content = new Rectangle { Fill = new VisualBrush(_camera) { Stretch = Stretch.Fill } };
+            SetBinding(WidthProperty, new Binding(nameof(Width)) { Source = _camera, Mode = BindingMode.OneWay });
+            SetBinding(HeightProperty, new Binding(nameof(Height)) { Source = _camera, Mode = BindingMode.OneWay });
+        }
+
+        /// <summary>
+        /// Camera pixels per unit of this element once the slide has fitted it, e.g. 2 for a
+        /// 3840-pixel camera shown 1920 wide.
+        /// </summary>
+        public double ScaleRatio => _camera == null || ActualWidth < 1 ? 1 : _camera.Width / ActualWidth;
+    }
+}
