@@ -14,9 +14,9 @@ namespace Sytazo.EasiUI.Controls
     /// </summary>
     public class MessageDialog
     {
-        public MessageDialog(object content, string title)
+        public MessageDialog(object data, string title)
         {
-            Content = content;
+            Content = data;
             Title = title;
         }
 

@@ -10,19 +10,32 @@ namespace Sytazo.Paint.Framework
 {
     /// <summary>
     /// The board control: holds the slides, the current slide and mode, the view offset and scale,
-    /// and one settings object per settings type.
+    /// and one settings object per settings type. A new board holds one empty slide, its current one.
     /// </summary>
     public class Board : Control
     {
+        public static readonly DependencyProperty ContentScaleProperty = DependencyProperty.Register(
+            nameof(ContentScale), typeof(double), typeof(Board), new PropertyMetadata(1.0));
+
         private readonly Dictionary<Type, object> _settings = new Dictionary<Type, object>();
         private Slide _currentSlide;
         private Mode _currentMode;
+
+        public Board()
+        {
+            Insert(new Slide());
+            GoTo(0);
+        }
 
         public ObservableCollection<Slide> Slides { get; } = new ObservableCollection<Slide>();
 
         public Vector ContentOffset { get; set; }
 
-        public double ContentScale { get; set; } = 1;
+        public double ContentScale
+        {
+            get => (double) GetValue(ContentScaleProperty);
+            set => SetValue(ContentScaleProperty, value);
+        }
 
         public Size SlideSize { get; set; }
 
@@ -42,7 +55,18 @@ namespace Sytazo.Paint.Framework
             set => Change(ref _currentMode, value, ModeChanged);
         }
 
+        public int CurrentSlideIndex => Slides.IndexOf(CurrentSlide);
+
         public Slide GetSlide(int index) => Slides.ElementAtOrDefault(index);
+
+        /// <summary>
+        /// Adds the slide after the last one.
+        /// </summary>
+        public void Insert(Slide slide) => Slides.Add(slide);
+
+        public void DeleteAt(int index) => Slides.RemoveAt(index);
+
+        public void GoTo(int index) => CurrentSlide = GetSlide(index);
 
         /// <summary>
         /// Returns the board's one instance of the settings type, made on first use.

@@ -1,6 +1,7 @@
 // Stand-in for the maker's ink-board engine (Sytazo.Paint.Framework): only the members EasiCamera calls; it draws nothing.
 using System;
 using System.Collections.Generic;
+using System.Collections.ObjectModel;
 using System.ComponentModel;
 using System.Runtime.CompilerServices;
 using Sytazo.Documents;
@@ -28,7 +29,9 @@ namespace Sytazo.Paint.Framework
 
     public interface ISlideService
     {
-        IList<Slide> Slides { get; }
+        ObservableCollection<Slide> Slides { get; }
+
+        int SlideCount { get; }
 
         int CurrentSlideIndex { get; }
 
@@ -57,6 +60,20 @@ namespace Sytazo.Paint.Framework
         event EventHandler<CurrentSlideChangeEventArgs> CurrentSlideChanging;
 
         event EventHandler<CurrentSlideChangeEventArgs> CurrentSlideChanged;
+
+        event EventHandler<SlidesEventArgs> SlidesInserted;
+
+        event EventHandler<SlidesEventArgs> SlidesDeleted;
+    }
+
+    public class SlidesEventArgs : EventArgs
+    {
+        public SlidesEventArgs(IList<Slide> slides)
+        {
+            Slides = slides;
+        }
+
+        public IList<Slide> Slides { get; }
     }
 
     public class CurrentSlideChangeEventArgs : EventArgs
@@ -104,14 +121,16 @@ namespace Sytazo.Paint.Framework
                 if (Board.CurrentMode != value)
                 {
                     Board.CurrentMode = value;
-                    ModeChanged?.Invoke(this, new ModeChangeEventArgs());
+                    ModeChanged?.Invoke(this, new ModeChangeEventArgs(value));
                 }
             }
         }
 
         public Slide CurrentSlide => Board.CurrentSlide;
 
-        public IList<Slide> Slides => Board.Slides;
+        public ObservableCollection<Slide> Slides => Board.Slides;
+
+        public int SlideCount => Board.Slides.Count;
 
         public int CurrentSlideIndex => Board.Slides.IndexOf(CurrentSlide);
 
@@ -132,6 +151,7 @@ namespace Sytazo.Paint.Framework
         public void InsertSlide(Slide slide)
         {
             Board.Slides.Add(slide);
+            SlidesInserted?.Invoke(this, new SlidesEventArgs(new[] { slide }));
         }
 
         public event EventHandler<ModeChangeEventArgs> ModeChanged;
@@ -140,9 +160,16 @@ namespace Sytazo.Paint.Framework
 
         public event EventHandler<CurrentSlideChangeEventArgs> CurrentSlideChanged;
 
+        public event EventHandler<SlidesEventArgs> SlidesInserted;
+
+        public event EventHandler<SlidesEventArgs> SlidesDeleted;
+
         public void DeleteSlide(Slide slide)
         {
-            Board.Slides.Remove(slide);
+            if (Board.Slides.Remove(slide))
+            {
+                SlidesDeleted?.Invoke(this, new SlidesEventArgs(new[] { slide }));
+            }
         }
 
         public event PropertyChangedEventHandler PropertyChanged;

@@ -59,5 +59,11 @@ namespace Sytazo.Paint.Framework
 
     public class ModeChangeEventArgs : EventArgs
     {
+        public ModeChangeEventArgs(Mode newValue)
+        {
+            NewValue = newValue;
+        }
+
+        public Mode NewValue { get; }
     }
 }

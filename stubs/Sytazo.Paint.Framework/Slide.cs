@@ -2,9 +2,13 @@
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
+using System.ComponentModel;
 using System.Linq;
+using System.Runtime.CompilerServices;
 using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Media;
+using System.Windows.Media.Imaging;
 
 namespace Sytazo.Paint.Framework
 {
@@ -38,6 +42,16 @@ namespace Sytazo.Paint.Framework
 
         public void Add(Element element) => Elements.Add(element);
 
+        public void Add(IEnumerable<Element> elements)
+        {
+            foreach (var element in elements.ToList())
+            {
+                Elements.Add(element);
+            }
+        }
+
+        public void RemoveAll(Predicate<Element> match) => Remove(Elements.Where(e => match(e)));
+
         public void Remove(Element element) => Elements.Remove(element);
 
         public void Remove(IEnumerable<Element> elements)
@@ -54,15 +68,42 @@ namespace Sytazo.Paint.Framework
         /// The slide that holds the element, or null.
         /// </summary>
         public static Slide GetSlide(DependencyObject element) => (Slide) element.GetValue(SlideProperty);
+
+        /// <summary>
+        /// Saves a picture of the slide, drawn at the size, to the file (PNG, or JPEG for other
+        /// extensions).
+        /// </summary>
+        public void TakeSlideNew(string path, Size size)
+        {
+            Measure(size);
+            Arrange(new Rect(size));
+            var bitmap = new RenderTargetBitmap((int) size.Width, (int) size.Height, 96, 96, PixelFormats.Pbgra32);
+            bitmap.Render(this);
+            BitmapEncoder encoder = string.Equals(System.IO.Path.GetExtension(path), ".png", StringComparison.OrdinalIgnoreCase)
+                ? new PngBitmapEncoder()
+                : (BitmapEncoder) new JpegBitmapEncoder();
+            encoder.Frames.Add(BitmapFrame.Create(bitmap));
+            using (var stream = System.IO.File.Create(path))
+            {
+                encoder.Save(stream);
+            }
+        }
     }
 
     /// <summary>
     /// An item on a slide, placed by its bounds and rotation.
     /// </summary>
-    public class Element : ContentControl
+    public class Element : ContentControl, INotifyPropertyChanged
     {
         public Rect Bounds { get; set; }
 
         public double Rotation { get; set; }
+
+        public event PropertyChangedEventHandler PropertyChanged;
+
+        protected void OnPropertyChanged([CallerMemberName] string propertyName = null)
+        {
+            PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
+        }
     }
 }

@@ -1,7 +1,5 @@
 // Stand-in for the maker's ink-board features (Sytazo.Paint.Features): only the members EasiCamera calls; it draws nothing.
 using System;
-using System.ComponentModel;
-using System.Runtime.CompilerServices;
 using System.Threading.Tasks;
 using Sytazo.Paint.Framework;
 
@@ -20,22 +18,15 @@ namespace Sytazo.Paint.Features
 namespace Sytazo.Paint.Features.Elements
 {
     /// <summary>
-    /// A video or audio element on a slide.
+    /// A picture, video or audio element on a slide.
     /// </summary>
-    public class MultimediaElement : Element, INotifyPropertyChanged
+    public class MultimediaElement : Element
     {
         public Uri Source { get; set; }
-
-        public event PropertyChangedEventHandler PropertyChanged;
 
         /// <summary>
         /// The address the player opens for a source; this stand-in opens every source where it is.
         /// </summary>
         protected Task<Uri> ParseSourceAsync(Uri source) => Task.FromResult(source);
-
-        protected void OnPropertyChanged([CallerMemberName] string propertyName = null)
-        {
-            PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
-        }
     }
 }

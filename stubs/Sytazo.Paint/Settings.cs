@@ -1,6 +1,7 @@
 // Stand-in for the maker's ink-board engine (Sytazo.Paint settings): only the members EasiCamera calls; it draws nothing.
 using System;
 using System.Windows;
+using System.Windows.Media;
 using Sytazo.Paint.Framework;
 
 namespace Sytazo.Paint.Settings
@@ -8,6 +9,16 @@ namespace Sytazo.Paint.Settings
     public class InkBoardSettings
     {
         public double InkThickness { get; set; }
+
+        public Color InkColor { get; set; }
+    }
+
+    public class SmartPenSettings
+    {
+        /// <summary>
+        /// Tells for a mode whether the smart pen writes in it.
+        /// </summary>
+        public Func<Mode, bool> OnCanWrite { get; set; }
     }
 
     public class EraserGestureSettings

@@ -37,7 +37,17 @@ namespace Sytazo.Windows.Notifications
 
         public MessageResult Result { get; }
 
-        public override string ToString() => Result.ToString();
+        /// <summary>
+        /// Whether Enter clicks this button.
+        /// </summary>
+        public bool IsDefault { get; set; }
+
+        /// <summary>
+        /// The button's text; its answer's name when not set.
+        /// </summary>
+        public string Label { get; set; }
+
+        public override string ToString() => Label ?? Result.ToString();
     }
 }
 

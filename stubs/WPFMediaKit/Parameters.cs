@@ -15,12 +15,13 @@ namespace WPFMediaKit
 namespace WPFMediaKit.DirectShow.MediaPlayers
 {
     /// <summary>
-    /// How a value is given to the camera: as a manual setting, or once.
+    /// How a value is given to the camera: as a manual setting, once, or as a vendor's own value.
     /// </summary>
     public enum InputValueType
     {
         Manual,
         SetOnce,
-        String
+        String,
+        Custom
     }
 }

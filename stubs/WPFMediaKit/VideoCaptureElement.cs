@@ -35,6 +35,14 @@ namespace WPFMediaKit.DirectShow.Controls
         public System.Threading.Tasks.Task CaptureStillImageAsync() => System.Threading.Tasks.Task.CompletedTask;
 
         /// <summary>
+        /// Stops the capture; no camera runs here.
+        /// </summary>
+        public void Stop()
+        {
+            HasVideo = false;
+        }
+
+        /// <summary>
         /// The surface the camera's frames are drawn on; it stays empty here.
         /// </summary>
         protected D3DImage D3DImage { get; } = new D3DImage();

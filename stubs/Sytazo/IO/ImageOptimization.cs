@@ -13,7 +13,8 @@ namespace Sytazo.IO
         /// (keeping its aspect ratio when <paramref name="keepRatio"/> is set), saves it as a JPEG in
         /// <paramref name="folder"/> and returns the new file's path.
         /// </summary>
-        public static string Optimization(string sourcePath, string folder, int maxWidth, int maxHeight, bool keepRatio)
+        public static string Optimization(this string sourcePath, string folder, int maxWidth = 4000, int maxHeight = 2900,
+            bool keepRatio = true)
         {
             using (var source = Image.FromFile(sourcePath))
             {

@@ -1,4 +1,4 @@
-// Stand-in for the maker's Sytazo.Linq: ForEach and AddRange on any sequence or collection.
+// Stand-in for the maker's Sytazo.Linq: ForEach, FirstIndexOf and AddRange on any sequence or collection.
 using System;
 using System.Collections.Generic;
 
@@ -12,6 +12,23 @@ namespace Sytazo.Linq
             {
                 action(item);
             }
+        }
+
+        /// <summary>
+        /// The index of the first item that matches, or -1.
+        /// </summary>
+        public static int FirstIndexOf<T>(this IEnumerable<T> source, Func<T, bool> predicate)
+        {
+            var index = 0;
+            foreach (var item in source)
+            {
+                if (predicate(item))
+                {
+                    return index;
+                }
+                index++;
+            }
+            return -1;
         }
 
         public static void AddRange<T>(this ICollection<T> collection, IEnumerable<T> items)

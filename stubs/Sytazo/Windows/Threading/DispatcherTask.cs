@@ -8,10 +8,10 @@ namespace Sytazo.Windows.Threading
 {
     public static class DispatcherTask
     {
-        public static void Start(int milliseconds, Action action)
+        public static void Start(double milliseconds, Action action)
         {
             var context = SynchronizationContext.Current;
-            Task.Delay(milliseconds).ContinueWith(_ =>
+            Task.Delay(TimeSpan.FromMilliseconds(milliseconds)).ContinueWith(_ =>
             {
                 if (context != null)
                 {
