@@ -112,7 +112,7 @@ namespace EasiCamera
         /// 语法错误
         /// </summary>
         [DataMember(Name = "grammar_errors_list")]
-        public List<GrammarError> GrammarErrors
+        public List<List<GrammarError>> GrammarErrors
         {
             get;
             set;
@@ -132,7 +132,7 @@ namespace EasiCamera
         /// 拼写拦截结果
         /// </summary>
         [DataMember(Name = "spelling_errors_list")]
-        public List<SpellingError> SpellingErrors
+        public List<List<SpellingError>> SpellingErrors
         {
             get;
             set;

@@ -50,7 +50,7 @@ namespace EasiCamera
         /// <summary>
         /// 返回摄像头渲染层的slide
         /// </summary>
-        public static TransformSlide GetCameraSlide(this Board board)
+        public static TransformSlide GetCameraSlide(this IBoard board)
         {
             return board.GetSlide(_cameraSlideIndex) as TransformSlide;
         }

@@ -1,3 +1,4 @@
+using Sytazo.Paint;
 using Sytazo.Paint.Framework;
 using System;
 using System.Windows;

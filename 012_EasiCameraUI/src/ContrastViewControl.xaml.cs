@@ -7,6 +7,7 @@ using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Media.Imaging;
 using Sytazo.Paint.Framework;
+using Sytazo.Paint.Framework.Controls;
 using Sytazo.Windows;
 using Sytazo.Windows.Interactions;
 using EasiCamera.Control;

@@ -273,7 +273,7 @@ namespace EasiCamera.UI
                             EC.ContrastViewService.RemoveViewItem(viewModel);
                             var visualBroush = viewModel?.SlideContent.Elements.OfType<WirelessCameraVisualBrush>().First();
                             var element = visualBroush?.Camera;
-                            element?.Stop();
+                            element?.Pause();
                             element?.Close();
                         }
                     }

@@ -307,7 +307,7 @@ namespace EasiCamera.UI
         {
             return new CorrectionErrors
             {
-                Correct = spellingError.Correct,
+                Correct = spellingError.Correct.FirstOrDefault(),
 
                 EndOffset = spellingError.EndOffset,
 
@@ -327,7 +327,7 @@ namespace EasiCamera.UI
 
                 StartOffset = grammarError.FromX,
 
-                ErrorAnalyze = grammarError.Message,
+                ErrorAnalyze = grammarError.Explanation,
 
                 ErrorType = ErrorType.GrammerError
             };

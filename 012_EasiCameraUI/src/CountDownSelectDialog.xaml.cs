@@ -1,4 +1,5 @@
 using Sytazo.Linq;
+using Sytazo.Paint;
 using Sytazo.Paint.Framework;
 using Sytazo.Paint.Inks;
 using EasiCamera.Business;

@@ -12,6 +12,7 @@ using System.Windows.Shapes;
 using Sytazo.Composition;
 using Sytazo.IO;
 using Sytazo.Linq;
+using Sytazo.Paint;
 using Sytazo.Paint.Framework;
 using Sytazo.Paint.Images;
 using Sytazo.Paint.Inks;

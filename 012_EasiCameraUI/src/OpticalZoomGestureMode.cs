@@ -5,6 +5,7 @@ namespace EasiCamera.UI
     using Sytazo.IO;
     using Sytazo.Linq;
     using Sytazo.Mathematics;
+    using Sytazo.Paint;
     using Sytazo.Paint.Framework;
     using Sytazo.Windows.Threading;
     using DirectShowLib;

@@ -7,6 +7,7 @@ using System.Windows.Documents;
 using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Media.Animation;
+using Sytazo.Paint;
 using Sytazo.Paint.Framework;
 using System.Diagnostics.CodeAnalysis;
 using EasiCamera.Business;

@@ -6,6 +6,7 @@ using System.Windows.Interop;
 using Sytazo.Composition;
 using Sytazo.Diagnostics.Annotations;
 using Sytazo.IO;
+using Sytazo.Paint;
 using Sytazo.Paint.Framework;
 using Sytazo.Paint.Images;
 using Sytazo.Paint.Settings;

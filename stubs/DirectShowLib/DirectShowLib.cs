@@ -28,4 +28,16 @@ namespace DirectShowLib
         Sharpness = 4,
         BacklightCompensation = 8
     }
+
+    /// <summary>
+    /// The camera control properties, numbered as in DirectShow.
+    /// </summary>
+    public enum CameraControlProperty
+    {
+        Pan = 0,
+        Tilt = 1,
+        Zoom = 3,
+        Exposure = 4,
+        Focus = 6
+    }
 }

@@ -9,10 +9,18 @@ using System.Windows.Controls;
 namespace Sytazo.Paint.Framework
 {
     /// <summary>
+    /// What a board offers to code that takes any board.
+    /// </summary>
+    public interface IBoard
+    {
+        Slide GetSlide(int index);
+    }
+
+    /// <summary>
     /// The board control: holds the slides, the current slide and mode, the view offset and scale,
     /// and one settings object per settings type. A new board holds one empty slide, its current one.
     /// </summary>
-    public class Board : Control
+    public class Board : Control, IBoard
     {
         public static readonly DependencyProperty ContentScaleProperty = DependencyProperty.Register(
             nameof(ContentScale), typeof(double), typeof(Board), new PropertyMetadata(1.0));

@@ -8,13 +8,6 @@ using System.Windows.Threading;
 
 namespace Sytazo.Windows
 {
-    public enum AnimationType
-    {
-        None,
-        All,
-        OnlyOpacity
-    }
-
     /// <summary>
     /// A screen's DPI and its factor against 96.
     /// </summary>

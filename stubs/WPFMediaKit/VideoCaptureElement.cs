@@ -16,6 +16,7 @@ namespace WPFMediaKit.DirectShow.Controls
     public class VideoCaptureElement : FrameworkElement
     {
         private readonly Dictionary<VideoProcAmpProperty, int> _procAmpValues = new Dictionary<VideoProcAmpProperty, int>();
+        private readonly Dictionary<CameraControlProperty, int> _cameraControlValues = new Dictionary<CameraControlProperty, int>();
 
         public VideoCaptureElement()
         {
@@ -40,6 +41,67 @@ namespace WPFMediaKit.DirectShow.Controls
         public void Stop()
         {
             HasVideo = false;
+        }
+
+        /// <summary>
+        /// The device path of the camera to capture from.
+        /// </summary>
+        public string VideoCaptureSource { get; set; }
+
+        public int DesiredPixelWidth { get; set; }
+
+        public int DesiredPixelHeight { get; set; }
+
+        public int FPS { get; set; }
+
+        public bool UseYuv { get; set; }
+
+        public System.Windows.Media.Stretch Stretch { get; set; } = System.Windows.Media.Stretch.Uniform;
+
+        /// <summary>
+        /// Starts the capture: there is video while VideoCaptureSource is one of the cameras
+        /// plugged in (MultimediaUtil), though no frame is drawn.
+        /// </summary>
+        public void Play()
+        {
+            HasVideo = Array.Exists(MultimediaUtil.PhysicsVideoInputDevices, d => d.DevicePath == VideoCaptureSource);
+        }
+
+        /// <summary>
+        /// Holds the last frame; the capture keeps its source.
+        /// </summary>
+        public void Pause()
+        {
+        }
+
+        public void SetCameraControlParameter(CameraControlProperty property, int value)
+        {
+            _cameraControlValues[property] = value;
+        }
+
+        /// <summary>
+        /// Hands the property back to the camera's automatic control.
+        /// </summary>
+        public void SetAutoCameraControlParameter(CameraControlProperty property)
+        {
+            _cameraControlValues.Remove(property);
+        }
+
+        /// <summary>
+        /// Calls back with the value last set, or 0.
+        /// </summary>
+        public void GetCameraControlParameterAsync(CameraControlProperty property, Action<int> callback)
+        {
+            _cameraControlValues.TryGetValue(property, out var value);
+            callback(value);
+        }
+
+        /// <summary>
+        /// Calls back with null: no camera reports a range.
+        /// </summary>
+        public void GetCameraControlRangeParameterAsync(CameraControlProperty property, Action<CameraControlRangeParameter> callback)
+        {
+            callback(null);
         }
 
         /// <summary>

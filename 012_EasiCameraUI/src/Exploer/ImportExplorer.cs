@@ -11,8 +11,6 @@ using System.Windows.Input;
 using Sytazo.EasiUI.Controls.Explorer;
 using Sytazo.IO;
 using Sytazo.Linq;
-using Sytazo.Paint.Media;
-using Sytazo.Windows.Browser;
 using Sytazo.Windows.Localization;
 using Sytazo.Windows.Notifications;
 using Sytazo.Windows.Threading;
@@ -176,9 +174,9 @@ namespace EasiCamera.UI.Exploer
 
         void AppConfig_AppTypeChanged(object sender, AppTypeChangedArgument e)
         {
-            // The dialog closes itself when the app leaves photo mode or has no app type.
-            if (IsVisible && (EC.AppConfig.CurrentAppType == null 
-                              || EC.AppConfig.CurrentAppType.Type != AppType.Photo))
+            // The dialog closes itself when the app has no app type (every app type of this
+            // version is a photo one).
+            if (IsVisible && EC.AppConfig.CurrentAppType == null)
             {
                 Hide();
             }
@@ -367,7 +365,7 @@ namespace EasiCamera.UI.Exploer
                             var optmizationpath = ImageOptimization.Optimization(
                                 path, EC.Path.TempFolder);
                             SlideHelper.InsertPictureSlide(
-                                new ImageModel(path, optmizationpath));
+                                new ImageModel(path, optmizationpath, ImageOriginalSource.Import), false);
                         }
                         // A file can match both the image list and the video list; each match
                         // inserts its own slide.

@@ -18,12 +18,9 @@ using Sytazo.IO;
 using Sytazo.Linq;
 using Sytazo.Paint;
 using Sytazo.Paint.Inks;
-using Sytazo.Windows.Diagnostics;
-using Sytazo.Windows.DI;
 using Sytazo.Windows.Localization;
 using Sytazo.Windows.Notifications;
 using Sytazo.Windows.Threading;
-using EasiCamera.Command;
 using EasiCamera.Util;
 using MessageBox = System.Windows.MessageBox;
 
@@ -92,9 +89,9 @@ namespace EasiCamera.UI.Exploer
         /// <param name="e"></param>
         private void AppConfig_AppTypeChanged(object sender, AppTypeChangedArgument e)
         {
-            // Leaving the Classboard type hides the dialog. No save running at that moment is
-            // stopped.
-            if (IsVisible && (EC.AppConfig.CurrentAppType?.Type != EasiCamera.State.InstanceType.Classboard))
+            // Losing the app type hides the dialog (every app type of this version saves
+            // pictures). No save running at that moment is stopped.
+            if (IsVisible && EC.AppConfig.CurrentAppType == null)
             {
                 Hide();
             }
@@ -177,7 +174,7 @@ namespace EasiCamera.UI.Exploer
                 }
             });
             EasiExplorer.ExplorerSelectType = FileType.Folder;
-            SetEasiExplorerFilter(nameof(EasiCamera.State.AppType.Image));
+            SetEasiExplorerFilter("Image");
             EasiExplorer.LoadFileTypeFilter = FileFilterExtension.MediaFilter;
             Console.WriteLine(Microsoft.WindowsAPICodePack.Controls.PaneVisibilityState.DoNotCare);
         }
@@ -464,13 +461,13 @@ namespace EasiCamera.UI.Exploer
             EasiExplorer.HintImage = Application.Current.FindResource("Image.EasiExplorer." + type) as ImageSource;
             switch (type)
             {
-                case nameof(EasiCamera.State.AppType.Media):
+                case "Media":
                     EasiExplorer.FileTypeFilter = FileFilterExtension.MediaFilter;
                     break;
-                case nameof(EasiCamera.State.AppType.Image):
+                case "Image":
                     EasiExplorer.FileTypeFilter = "*.png;*.jpeg;*.jpg;";
                     break;
-                case nameof(EasiCamera.State.AppType.Av):
+                case "Av":
                     EasiExplorer.FileTypeFilter = FileFilterExtension.AvFilter;
                     break;
             }

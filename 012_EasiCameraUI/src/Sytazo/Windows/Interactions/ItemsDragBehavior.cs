@@ -398,7 +398,7 @@ namespace Sytazo.Windows.Interactions {
                 var dpi = this._dragDropWindow.GetSystemDpi();
 
 
-                if (Sytazo.Windows.Native.Win32.GetCursorPos(ref point)) {
+                if (Sytazo.Windows.Native.Win32.GetCursorPos(out point)) {
                     // GetCursorPos returns device pixels, which are converted to WPF units and
                     // centred on the pointer. For example, x = 300 at 144 dpi gives 200, minus
                     // half of a 100-wide content gives 150. If the call fails, the window goes to
