@@ -1,3 +1,4 @@
+using System.Windows;
 using System.Windows.Data;
 using System.Windows.Media;
 using System.Windows.Shapes;
@@ -20,6 +21,21 @@ namespace EasiCamera.UI
             Content = new Rectangle { Fill = new VisualBrush(_camera) { Stretch = Stretch.Fill } };
             SetBinding(WidthProperty, new Binding(nameof(Width)) { Source = _camera, Mode = BindingMode.OneWay });
             SetBinding(HeightProperty, new Binding(nameof(Height)) { Source = _camera, Mode = BindingMode.OneWay });
+        }
+
+        /// <summary>
+        /// The capture element is outside the visual tree, so it is laid out here at its own size
+        /// once StartPreview has given it one.
+        /// </summary>
+        protected override Size ArrangeOverride(Size arrangeBounds)
+        {
+            if (_camera != null && !double.IsNaN(_camera.Width) && !double.IsNaN(_camera.Height))
+            {
+                _camera.Measure(new Size(_camera.Width, _camera.Height));
+                _camera.Arrange(new Rect(0, 0, _camera.Width, _camera.Height));
+            }
+
+            return base.ArrangeOverride(arrangeBounds);
         }
 
         /// <summary>

@@ -15,8 +15,7 @@ namespace WPFMediaKit.DirectShow.Controls
     /// </summary>
     public class VideoCaptureElement : FrameworkElement
     {
-        private readonly Dictionary<VideoProcAmpProperty, int> _procAmpValues = new Dictionary<VideoProcAmpProperty, int>();
-        private readonly Dictionary<CameraControlProperty, int> _cameraControlValues = new Dictionary<CameraControlProperty, int>();
+        private readonly Dictionary<Enum, int> _values = new Dictionary<Enum, int>();
 
         public VideoCaptureElement()
         {
@@ -74,35 +73,16 @@ namespace WPFMediaKit.DirectShow.Controls
         {
         }
 
-        public void SetCameraControlParameter(CameraControlProperty property, int value)
-        {
-            _cameraControlValues[property] = value;
-        }
-
         /// <summary>
-        /// Hands the property back to the camera's automatic control.
+        /// The camera controls (zoom, pan, tilt, focus, exposure) work as the image properties below.
         /// </summary>
-        public void SetAutoCameraControlParameter(CameraControlProperty property)
-        {
-            _cameraControlValues.Remove(property);
-        }
+        public void SetCameraControlParameter(CameraControlProperty property, int value) => _values[property] = value;
 
-        /// <summary>
-        /// Calls back with the value last set, or 0.
-        /// </summary>
-        public void GetCameraControlParameterAsync(CameraControlProperty property, Action<int> callback)
-        {
-            _cameraControlValues.TryGetValue(property, out var value);
-            callback(value);
-        }
+        public void SetAutoCameraControlParameter(CameraControlProperty property) => _values.Remove(property);
 
-        /// <summary>
-        /// Calls back with null: no camera reports a range.
-        /// </summary>
-        public void GetCameraControlRangeParameterAsync(CameraControlProperty property, Action<CameraControlRangeParameter> callback)
-        {
-            callback(null);
-        }
+        public void GetCameraControlParameterAsync(CameraControlProperty property, Action<int> callback) => callback(Value(property));
+
+        public void GetCameraControlRangeParameterAsync(CameraControlProperty property, Action<CameraControlRangeParameter> callback) => callback(null);
 
         /// <summary>
         /// The surface the camera's frames are drawn on; it stays empty here.
@@ -133,7 +113,7 @@ namespace WPFMediaKit.DirectShow.Controls
         public void SetVideoProcAmpParameter(VideoProcAmpProperty property, int value,
             InputValueType inputValueType = InputValueType.Manual)
         {
-            _procAmpValues[property] = value;
+            _values[property] = value;
         }
 
         /// <summary>
@@ -141,7 +121,7 @@ namespace WPFMediaKit.DirectShow.Controls
         /// </summary>
         public void SetAutoVideoProcAmpParameter(VideoProcAmpProperty property)
         {
-            _procAmpValues.Remove(property);
+            _values.Remove(property);
         }
 
         /// <summary>
@@ -149,8 +129,7 @@ namespace WPFMediaKit.DirectShow.Controls
         /// </summary>
         public void GetVideoProcAmpParameterAsync(VideoProcAmpProperty property, Action<int> callback)
         {
-            _procAmpValues.TryGetValue(property, out var value);
-            callback(value);
+            callback(Value(property));
         }
 
         /// <summary>
@@ -159,6 +138,12 @@ namespace WPFMediaKit.DirectShow.Controls
         public void GetVideoProcAmpRangeParameterAsync(VideoProcAmpProperty property, Action<CameraControlRangeParameter> callback)
         {
             callback(null);
+        }
+
+        private int Value(Enum property)
+        {
+            _values.TryGetValue(property, out var value);
+            return value;
         }
     }
 }
