@@ -1,4 +1,5 @@
 using Sytazo.Paint;
+using Sytazo.Paint.Framework;
 using System;
 using System.Windows;
 using System.Windows.Controls;

@@ -7,20 +7,17 @@ using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
-using Sytazo.Paint;
+using Sytazo.Paint.Framework;
 using Sytazo.Paint.Images;
 using Sytazo.Paint.Inks;
 using Sytazo.Windows.Localization;
-using Sytazo.Windows.Controls;
-using EasiCamera.API;
+using Sytazo.Windows.Notifications;
 using EasiCamera.Business;
 using EasiCamera.Communication;
 using EasiCamera.Control.Elements_;
-using EasiCamera.EventArgs;
 using EasiCamera.Helpers;
 using EasiCamera.Util;
 using Path = System.IO.Path;
-using WirelessCameraInfo = EasiCamera.API.WirelessCameraInfo;
 
 #endregion
 
@@ -276,7 +273,7 @@ namespace EasiCamera.UI
                             EC.ContrastViewService.RemoveViewItem(viewModel);
                             var visualBroush = viewModel?.SlideContent.Elements.OfType<WirelessCameraVisualBrush>().First();
                             var element = visualBroush?.Camera;
-                            element?.Stop();
+                            element?.Pause();
                             element?.Close();
                         }
                     }

@@ -9,7 +9,6 @@ using System.Windows.Documents;
 using System.Windows.Media;
 using System.Windows.Media.Animation;
 using Sytazo.Paint.Inks;
-using Sytazo.Paint.ViewModel;
 using Sytazo.Windows.Localization;
 using EasiCamera.Util;
 
@@ -308,7 +307,7 @@ namespace EasiCamera.UI
         {
             return new CorrectionErrors
             {
-                Correct = spellingError.Correct,
+                Correct = spellingError.Correct.FirstOrDefault(),
 
                 EndOffset = spellingError.EndOffset,
 
@@ -328,7 +327,7 @@ namespace EasiCamera.UI
 
                 StartOffset = grammarError.FromX,
 
-                ErrorAnalyze = grammarError.Message,
+                ErrorAnalyze = grammarError.Explanation,
 
                 ErrorType = ErrorType.GrammerError
             };

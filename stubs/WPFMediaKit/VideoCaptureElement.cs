@@ -15,7 +15,7 @@ namespace WPFMediaKit.DirectShow.Controls
     /// </summary>
     public class VideoCaptureElement : FrameworkElement
     {
-        private readonly Dictionary<VideoProcAmpProperty, int> _procAmpValues = new Dictionary<VideoProcAmpProperty, int>();
+        private readonly Dictionary<Enum, int> _values = new Dictionary<Enum, int>();
 
         public VideoCaptureElement()
         {
@@ -33,6 +33,56 @@ namespace WPFMediaKit.DirectShow.Controls
         /// Asks the camera for a still picture; with no camera there is none.
         /// </summary>
         public System.Threading.Tasks.Task CaptureStillImageAsync() => System.Threading.Tasks.Task.CompletedTask;
+
+        /// <summary>
+        /// Stops the capture; no camera runs here.
+        /// </summary>
+        public void Stop()
+        {
+            HasVideo = false;
+        }
+
+        /// <summary>
+        /// The device path of the camera to capture from.
+        /// </summary>
+        public string VideoCaptureSource { get; set; }
+
+        public int DesiredPixelWidth { get; set; }
+
+        public int DesiredPixelHeight { get; set; }
+
+        public int FPS { get; set; }
+
+        public bool UseYuv { get; set; }
+
+        public System.Windows.Media.Stretch Stretch { get; set; } = System.Windows.Media.Stretch.Uniform;
+
+        /// <summary>
+        /// Starts the capture: there is video while VideoCaptureSource is one of the cameras
+        /// plugged in (MultimediaUtil), though no frame is drawn.
+        /// </summary>
+        public void Play()
+        {
+            HasVideo = Array.Exists(MultimediaUtil.PhysicsVideoInputDevices, d => d.DevicePath == VideoCaptureSource);
+        }
+
+        /// <summary>
+        /// Holds the last frame; the capture keeps its source.
+        /// </summary>
+        public void Pause()
+        {
+        }
+
+        /// <summary>
+        /// The camera controls (zoom, pan, tilt, focus, exposure) work as the image properties below.
+        /// </summary>
+        public void SetCameraControlParameter(CameraControlProperty property, int value) => _values[property] = value;
+
+        public void SetAutoCameraControlParameter(CameraControlProperty property) => _values.Remove(property);
+
+        public void GetCameraControlParameterAsync(CameraControlProperty property, Action<int> callback) => callback(Value(property));
+
+        public void GetCameraControlRangeParameterAsync(CameraControlProperty property, Action<CameraControlRangeParameter> callback) => callback(null);
 
         /// <summary>
         /// The surface the camera's frames are drawn on; it stays empty here.
@@ -63,7 +113,7 @@ namespace WPFMediaKit.DirectShow.Controls
         public void SetVideoProcAmpParameter(VideoProcAmpProperty property, int value,
             InputValueType inputValueType = InputValueType.Manual)
         {
-            _procAmpValues[property] = value;
+            _values[property] = value;
         }
 
         /// <summary>
@@ -71,7 +121,7 @@ namespace WPFMediaKit.DirectShow.Controls
         /// </summary>
         public void SetAutoVideoProcAmpParameter(VideoProcAmpProperty property)
         {
-            _procAmpValues.Remove(property);
+            _values.Remove(property);
         }
 
         /// <summary>
@@ -79,8 +129,7 @@ namespace WPFMediaKit.DirectShow.Controls
         /// </summary>
         public void GetVideoProcAmpParameterAsync(VideoProcAmpProperty property, Action<int> callback)
         {
-            _procAmpValues.TryGetValue(property, out var value);
-            callback(value);
+            callback(Value(property));
         }
 
         /// <summary>
@@ -89,6 +138,12 @@ namespace WPFMediaKit.DirectShow.Controls
         public void GetVideoProcAmpRangeParameterAsync(VideoProcAmpProperty property, Action<CameraControlRangeParameter> callback)
         {
             callback(null);
+        }
+
+        private int Value(Enum property)
+        {
+            _values.TryGetValue(property, out var value);
+            return value;
         }
     }
 }

@@ -16,7 +16,7 @@ namespace EasiCamera.Tests.Network
     {
         private const string Scored = "{\"code\":0,\"message\":\"ok\",\"data\":{\"status\":1,\"content\":{\"exception_status\":0,\"result\":{" +
             "\"essay_score\":82.5,\"process_essay_text\":[\"I goes to school.\"],\"three_dimension_scores\":{\"vocab\":25,\"coherence\":30,\"grammar_sent\":27.5}," +
-            "\"grammar_errors_list\":[{\"fromx\":2,\"fromy\":0,\"tox\":6,\"toy\":0,\"ruleId\":\"AGREEMENT\",\"context\":\"I goes\",\"replacements\":[\"go\"]}]," +
+            "\"grammar_errors_list\":[[{\"fromx\":2,\"fromy\":0,\"tox\":6,\"toy\":0,\"ruleId\":\"AGREEMENT\",\"context\":\"I goes\",\"replacements\":[\"go\"]}]]," +
             "\"evaluation_text\":\"\",\"spelling_errors_list\":[]}}}}";
 
         private readonly int _port = HttpServer.FreePort();
@@ -52,7 +52,7 @@ namespace EasiCamera.Tests.Network
                 Assert.True(response.IsSuccessBusiness);
                 Assert.Equal(82.5, response.Content.Result.EssayScore);
                 Assert.Equal(27.5, response.Content.Result.DimensionScores.GrammarScore);
-                var error = Assert.Single(response.Content.Result.GrammarErrors);
+                var error = Assert.Single(Assert.Single(response.Content.Result.GrammarErrors));
                 Assert.Equal(("I goes", 2, 6, "go"), (error.Context, error.FromX, error.ToX, Assert.Single(error.Replacements)));
             }
         }

@@ -48,19 +48,4 @@ namespace Sytazo.Windows.UsbDevice
             return string.IsNullOrEmpty(folder) || !Directory.Exists(folder) ? new string[0] : Directory.GetDirectories(folder);
         }
     }
-
-    public class DeviceUpdatedEventArgs : EventArgs
-    {
-        public DeviceUpdatedEventArgs(DeviceUpdatedType type)
-        {
-            UsbUpdatedType = type;
-        }
-
-        public DeviceUpdatedType UsbUpdatedType { get; }
-    }
-
-    public enum DeviceUpdatedType
-    {
-        Arrival
-    }
 }
