@@ -1,27 +1,19 @@
 using System;
 using System.ServiceModel;
 using System.Threading.Tasks;
-using Sytazo.Core.ServiceModelExtensions;
 using Sytazo.Windows.Threading;
-using EasiCamera.Api;
 using EasiCamera.Business.Helpers;
 using EasiCamera.Business.Services;
 using EasiCamera.Communication;
 using EasiCamera.Shell.Properties;
 using Sytazo;
-using Sytazo.Communication.Message;
-using Sytazo.Communication.Message.SuperMessage.DataBag;
 using Sytazo.Composition;
 using Sytazo.Configurations;
-using Sytazo.Core.Reflection.TypeNameBuilders;
 using Sytazo.IO;
 using Sytazo.Windows.Notifications;
 using EasiCamera.Annotations;
 using EasiCamera.Business;
-using EasiCamera.Business.EventReport;
-using EasiCamera.Contract;
 using EasiCamera.Helpers;
-using EasiNote.Locator;
 using EasiCamera.Shell;
 
 namespace EasiCamera.Shell

@@ -1,16 +1,13 @@
 using System;
 using System.ServiceModel;
 using System.Threading.Tasks;
-using Sytazo.Core.Reflection.TypeNameBuilders;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Security.AccessControl;
 using Sytazo;
-using Sytazo.Core.ServiceModelExtensions;
 using EasiCamera.Annotations;
-using EasiCamera.Api;
 using EasiCamera.Business.Helpers;
 using EasiCamera.Business.Services;
 using EasiCamera.Communication;

@@ -1,17 +1,12 @@
 using System.ServiceModel;
-using Sytazo.Core.ServiceModelExtensions;
 using Sytazo.Windows.Threading;
-using EasiCamera.Api;
 using EasiCamera.Shell.Properties;
 using Sytazo;
-using Sytazo.Communication.Message.SuperMessage.DataBag;
 using Sytazo.Configurations;
 using Sytazo.Windows.Notifications;
 using EasiCamera.Annotations;
-using EasiCamera.Business.EventReport;
 using EasiCamera.Business.Services;
 using EasiCamera.Helpers;
-using EasiNote.Locator;
 
 namespace EasiCamera.Shell
 {

@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using Sytazo.IO;
-using EasiCamera.Utils;
 using Microsoft.Win32;
 
 namespace EasiCamera.Shell

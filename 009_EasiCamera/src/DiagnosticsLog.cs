@@ -11,7 +11,7 @@ namespace EasiCamera
         /// range includes its lower edge and excludes its upper one. Example: 1000 ms gives "1~2秒",
         /// not "0.5~1秒". Negative input falls into the first bucket.
         /// </summary>
-        public static string ConvertLaunchTimeToString(long totalMilliseconds)
+        public static string ConvertLaunchTimeToString(this long totalMilliseconds)
         {
             if (totalMilliseconds < 500)
             {

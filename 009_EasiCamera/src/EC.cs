@@ -27,6 +27,7 @@ namespace EasiCamera
         public static IWirelessCameraService WirelessCameraService { get; internal set; }
         public static IEasiCameraBoardService BoardApi { get; internal set; }
         public static IAppConfigService AppConfig { get; internal set; }
+        public static Sytazo.Configurations.AppConfigurator AppConfigurator { get; internal set; }
         public static ICommunicationService Communication { get; internal set; }
         public static IImageService ImageApi { get; internal set; }
         public static IFileService FileService { get; internal set; }

@@ -34,5 +34,13 @@ namespace Sytazo.Windows.Notifications
             Hide();
             return Task.CompletedTask;
         }
+
+        /// <summary>
+        /// The dialog window that holds the element, or null.
+        /// </summary>
+        public static ContentDialog GetDialog(DependencyObject element)
+        {
+            return GetWindow(element) as ContentDialog;
+        }
     }
 }

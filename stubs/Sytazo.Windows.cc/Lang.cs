@@ -1,12 +1,33 @@
-// Stand-in for the maker's localisation (Sytazo.Windows.Localization): only the members EasiCamera calls; no language is loaded, so no key is found.
+// Stand-in for the maker's localisation (Sytazo.Windows.Localization): only the members EasiCamera calls; texts come from the added language sources.
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Linq;
+
 namespace Sytazo.Windows.Localization
 {
     public static class Lang
     {
+        private static readonly Dictionary<string, Dictionary<string, string>> _texts = new Dictionary<string, Dictionary<string, string>>();
+
         /// <summary>
         /// The language of the texts.
         /// </summary>
-        public static System.Globalization.CultureInfo Current { get; set; } = System.Globalization.CultureInfo.CurrentUICulture;
+        public static CultureInfo Current { get; set; } = CultureInfo.CurrentUICulture;
+
+        /// <summary>
+        /// The language asked when the current one lacks a key.
+        /// </summary>
+        public static CultureInfo Default { get; set; }
+
+        /// <summary>
+        /// Where the languages are read from.
+        /// </summary>
+        public static List<ILanguageSource> Sources { get; } = new List<ILanguageSource>();
+
+        public static event Func<object, LanguageKeyNotFoundEventArgs, string> CurrentLanguageKeyNotFound;
+
+        public static event Func<object, LanguageKeyNotFoundEventArgs, string> DefaultLanguageKeyNotFound;
 
         /// <summary>
         /// Returns the text of a key in the current language, or null when the key is not found.
@@ -21,8 +42,67 @@ namespace Sytazo.Windows.Localization
 
         public static bool TryGet(string key, out string value)
         {
-            value = null;
-            return false;
+            var args = new LanguageKeyNotFoundEventArgs(key);
+            value = Find(Current, key) ?? CurrentLanguageKeyNotFound?.Invoke(null, args)
+                ?? Find(Default, key) ?? DefaultLanguageKeyNotFound?.Invoke(null, args);
+            return value != null;
         }
+
+        private static string Find(CultureInfo culture, string key)
+        {
+            if (culture == null)
+            {
+                return null;
+            }
+            if (!_texts.TryGetValue(culture.Name, out var texts))
+            {
+                texts = new Dictionary<string, string>();
+                foreach (var language in Sources.SelectMany(x => x.GetLanguages()).Where(x => x.Culture.Name == culture.Name))
+                {
+                    foreach (var kv in language.Reader.Read(culture))
+                    {
+                        texts[kv.Key] = kv.Value;
+                    }
+                }
+                _texts[culture.Name] = texts;
+            }
+            return texts.TryGetValue(key, out var value) ? value : null;
+        }
+    }
+
+    /// <summary>
+    /// Reads the texts of one language.
+    /// </summary>
+    public interface ILanguageReader
+    {
+        Dictionary<string, string> Read(CultureInfo culture);
+    }
+
+    /// <summary>
+    /// Lists the languages found in one place.
+    /// </summary>
+    public interface ILanguageSource
+    {
+        IEnumerable<Language> GetLanguages();
+    }
+
+    public class Language
+    {
+        public Language(CultureInfo culture, ILanguageReader reader)
+        {
+            Culture = culture;
+            Reader = reader;
+        }
+
+        public CultureInfo Culture { get; }
+
+        public ILanguageReader Reader { get; }
+    }
+
+    public class LanguageKeyNotFoundEventArgs : EventArgs
+    {
+        public LanguageKeyNotFoundEventArgs(string key) => Key = key;
+
+        public string Key { get; }
     }
 }

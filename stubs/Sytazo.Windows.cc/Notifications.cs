@@ -98,3 +98,14 @@ namespace Sytazo.Windows.Notifications
         public string SelectedPath { get; set; }
     }
 }
+
+namespace Sytazo.Windows.Notifications
+{
+    /// <summary>
+    /// The dialog provider the application set at start-up.
+    /// </summary>
+    public static class DialogService
+    {
+        public static IDialogProvider Current { get; set; }
+    }
+}
