@@ -14,14 +14,5 @@ namespace EasiCamera
 
         Usb = 3,
         WirelessTeacherMode = 4,
-
-        /// <summary>
-        /// 010's names: the camera shows live on this PC (PC, Camera) or streams live (FourK,
-        /// ScreenShare); the other modes keep the picture on the camera.
-        /// </summary>
-        PC = WirelessTeacherMode,
-        Camera = WirelessTeacherMode,
-        FourK = Live,
-        ScreenShare = Live,
     }
 }

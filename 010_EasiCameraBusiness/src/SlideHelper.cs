@@ -8,7 +8,6 @@ using Sytazo.Paint.Framework;
 using Sytazo.Paint.Images;
 using EasiCamera.Control;
 using EasiCamera.Control.Elements_;
-using WirelessCameraMode = EasiCamera.CameraMode;
 
 namespace EasiCamera.Business
 {

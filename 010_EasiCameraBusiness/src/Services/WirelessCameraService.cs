@@ -11,7 +11,6 @@ using EasiCamera.Communication;
 using EasiCamera.Control.Elements_;
 using EasiCamera.Helpers;
 using EasiCamera.Util;
-using WirelessCameraMode = EasiCamera.CameraMode;
 
 namespace EasiCamera.Business.Services
 {
