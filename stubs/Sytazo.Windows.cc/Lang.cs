@@ -10,6 +10,8 @@ namespace Sytazo.Windows.Localization
     {
         private static readonly Dictionary<string, Dictionary<string, string>> _texts = new Dictionary<string, Dictionary<string, string>>();
 
+        private static int _sourceCount;
+
         /// <summary>
         /// The language of the texts.
         /// </summary>
@@ -54,17 +56,28 @@ namespace Sytazo.Windows.Localization
             {
                 return null;
             }
-            if (!_texts.TryGetValue(culture.Name, out var texts))
+            Dictionary<string, string> texts;
+            // Tests and the start read texts on several threads while sources are added.
+            lock (_texts)
             {
-                texts = new Dictionary<string, string>();
-                foreach (var language in Sources.SelectMany(x => x.GetLanguages()).Where(x => x.Culture.Name == culture.Name))
+                // A source added since the texts were read is read too.
+                if (_sourceCount != Sources.Count)
                 {
-                    foreach (var kv in language.Reader.Read(culture))
-                    {
-                        texts[kv.Key] = kv.Value;
-                    }
+                    _texts.Clear();
+                    _sourceCount = Sources.Count;
                 }
-                _texts[culture.Name] = texts;
+                if (!_texts.TryGetValue(culture.Name, out texts))
+                {
+                    texts = new Dictionary<string, string>();
+                    foreach (var language in Sources.ToArray().SelectMany(x => x.GetLanguages()).Where(x => x.Culture.Name == culture.Name))
+                    {
+                        foreach (var kv in language.Reader.Read(culture))
+                        {
+                            texts[kv.Key] = kv.Value;
+                        }
+                    }
+                    _texts[culture.Name] = texts;
+                }
             }
             return texts.TryGetValue(key, out var value) ? value : null;
         }
