@@ -28,22 +28,21 @@ namespace EasiCamera
         public VideoCaptureElement Camera { get; }
 
         /// <summary>
-        /// The frame shown now, or null while the camera shows no video.
+        /// The frame shown now, or null while the camera shows no video. Read on any thread: the
+        /// element is rendered on its own dispatcher and the frozen picture handed back.
         /// </summary>
-        public BitmapSource CurrentSnap
+        public BitmapSource CurrentSnap => Camera.Dispatcher.Invoke(() =>
         {
-            get
+            if (!Camera.HasVideo || Camera.ActualWidth < 1 || Camera.ActualHeight < 1)
             {
-                if (!Camera.HasVideo || Camera.ActualWidth < 1 || Camera.ActualHeight < 1)
-                {
-                    return null;
-                }
-
-                var snap = new RenderTargetBitmap((int)Camera.ActualWidth, (int)Camera.ActualHeight, 96, 96, PixelFormats.Pbgra32);
-                snap.Render(Camera);
-                return snap;
+                return null;
             }
-        }
+
+            var snap = new RenderTargetBitmap((int)Camera.ActualWidth, (int)Camera.ActualHeight, 96, 96, PixelFormats.Pbgra32);
+            snap.Render(Camera);
+            snap.Freeze();
+            return (BitmapSource)snap;
+        });
 
         public bool IsFreeze { get; private set; }
 

@@ -79,6 +79,7 @@ namespace EasiCamera.UI
             SlideLocation.SwitchToIndependentLocation(EC.BoardApi.Board);
 
             // 添加自定义的手势
+            GestureModeController.AddCustomMode(new NormalGestureMode(EC.BoardApi.Board));
             GestureModeController.AddCustomMode(new OpticalZoomGestureMode(EC.BoardApi.Board));
 
             // 智能笔；只有再画墨迹状态下才响应

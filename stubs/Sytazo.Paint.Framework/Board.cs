@@ -1,10 +1,14 @@
-// Stand-in for the maker's ink-board engine (Sytazo.Paint.Framework): only the members EasiCamera calls; it draws nothing.
+// Stand-in for the maker's ink-board engine (Sytazo.Paint.Framework): only the members EasiCamera calls; it draws no ink.
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
+using System.ComponentModel;
 using System.Linq;
+using System.Runtime.CompilerServices;
 using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Media;
+using Sytazo.Paint;
 
 namespace Sytazo.Paint.Framework
 {
@@ -18,9 +22,10 @@ namespace Sytazo.Paint.Framework
 
     /// <summary>
     /// The board control: holds the slides, the current slide and mode, the view offset and scale,
-    /// and one settings object per settings type. A new board holds one empty slide, its current one.
+    /// and one settings object per settings type. A new board holds one empty slide, its current one,
+    /// and shows the current slide inside a <see cref="SlideViewbox"/>.
     /// </summary>
-    public class Board : Control, IBoard
+    public class Board : Control, IBoard, INotifyPropertyChanged
     {
         public static readonly DependencyProperty ContentScaleProperty = DependencyProperty.Register(
             nameof(ContentScale), typeof(double), typeof(Board), new PropertyMetadata(1.0));
@@ -28,9 +33,11 @@ namespace Sytazo.Paint.Framework
         private readonly Dictionary<Type, object> _settings = new Dictionary<Type, object>();
         private Slide _currentSlide;
         private Mode _currentMode;
+        private readonly SlideViewbox _slideViewbox = new SlideViewbox();
 
         public Board()
         {
+            AddVisualChild(_slideViewbox);
             Insert(new Slide());
             GoTo(0);
         }
@@ -51,10 +58,19 @@ namespace Sytazo.Paint.Framework
 
         public event RoutedPropertyChangedEventHandler<Mode> ModeChanged;
 
+        /// <summary>
+        /// Raised for CurrentSlide and CurrentMode, so bindings on them follow.
+        /// </summary>
+        public event PropertyChangedEventHandler PropertyChanged;
+
         public Slide CurrentSlide
         {
             get => _currentSlide;
-            set => Change(ref _currentSlide, value, CurrentSlideChanged);
+            set
+            {
+                _slideViewbox.Child = value;
+                Change(ref _currentSlide, value, CurrentSlideChanged);
+            }
         }
 
         public Mode CurrentMode
@@ -89,14 +105,42 @@ namespace Sytazo.Paint.Framework
             return (T) settings;
         }
 
-        private void Change<T>(ref T field, T value, RoutedPropertyChangedEventHandler<T> handler) where T : class
+        protected override int VisualChildrenCount => 1;
+
+        protected override Visual GetVisualChild(int index) => _slideViewbox;
+
+        protected override Size MeasureOverride(Size constraint)
+        {
+            _slideViewbox.Measure(constraint);
+            return _slideViewbox.DesiredSize;
+        }
+
+        protected override Size ArrangeOverride(Size arrangeBounds)
+        {
+            _slideViewbox.Arrange(new Rect(arrangeBounds));
+            return arrangeBounds;
+        }
+
+        private void Change<T>(ref T field, T value, RoutedPropertyChangedEventHandler<T> handler,
+            [CallerMemberName] string propertyName = null) where T : class
         {
             var old = field;
             field = value;
             if (old != value)
             {
                 handler?.Invoke(this, new RoutedPropertyChangedEventArgs<T>(old, value));
+                PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
             }
         }
+    }
+}
+
+namespace Sytazo.Paint
+{
+    /// <summary>
+    /// The view box that shows the board's current slide, scaled to fit the board.
+    /// </summary>
+    public class SlideViewbox : Viewbox
+    {
     }
 }

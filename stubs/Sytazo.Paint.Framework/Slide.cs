@@ -1,4 +1,4 @@
-// Stand-in for the maker's ink-board engine (Sytazo.Paint.Framework): only the members EasiCamera calls; it draws nothing.
+// Stand-in for the maker's ink-board engine (Sytazo.Paint.Framework): only the members EasiCamera calls; it draws no ink.
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -13,25 +13,31 @@ using System.Windows.Media.Imaging;
 namespace Sytazo.Paint.Framework
 {
     /// <summary>
-    /// One page of the board, holding its elements.
+    /// One page of the board, holding its elements and showing them, each at its own size in the
+    /// middle of the slide.
     /// </summary>
     public class Slide : Control
     {
         private static readonly DependencyProperty SlideProperty =
             DependencyProperty.RegisterAttached("Slide", typeof(Slide), typeof(Slide));
 
+        private readonly Grid _elementsPanel = new Grid();
+
         public Slide()
         {
+            AddVisualChild(_elementsPanel);
             // Each element remembers the slide that holds it, for GetSlide.
             Elements.CollectionChanged += (sender, e) =>
             {
                 foreach (Element element in e.OldItems ?? new Element[0])
                 {
                     element.ClearValue(SlideProperty);
+                    _elementsPanel.Children.Remove(element);
                 }
                 foreach (Element element in e.NewItems ?? new Element[0])
                 {
                     element.SetValue(SlideProperty, this);
+                    _elementsPanel.Children.Add(element);
                 }
             };
         }
@@ -63,6 +69,22 @@ namespace Sytazo.Paint.Framework
         }
 
         public bool Contains(Element element) => Elements.Contains(element);
+
+        protected override int VisualChildrenCount => 1;
+
+        protected override Visual GetVisualChild(int index) => _elementsPanel;
+
+        protected override Size MeasureOverride(Size constraint)
+        {
+            _elementsPanel.Measure(constraint);
+            return _elementsPanel.DesiredSize;
+        }
+
+        protected override Size ArrangeOverride(Size arrangeBounds)
+        {
+            _elementsPanel.Arrange(new Rect(arrangeBounds));
+            return arrangeBounds;
+        }
 
         /// <summary>
         /// The slide that holds the element, or null.

@@ -1,6 +1,5 @@
 // Stand-in for the maker's ink-board engine (Sytazo.Paint): only the members EasiCamera calls; it draws nothing.
 using System;
-using System.Windows.Controls;
 using Sytazo.Paint.Framework;
 
 namespace Sytazo.Paint
@@ -35,13 +34,6 @@ namespace Sytazo.Paint
         public static event EventHandler<EraseStartEventArgs> EraseStart;
 
         public static event EventHandler<EraseCompleteEventArgs> EraseComplete;
-    }
-
-    /// <summary>
-    /// The view box that shows the board's current slide.
-    /// </summary>
-    public class SlideViewbox : Viewbox
-    {
     }
 
     public static class SlideLocation
