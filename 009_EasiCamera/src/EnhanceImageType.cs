@@ -13,9 +13,5 @@ namespace EasiCamera
         Original = 0x01,
         PrintPaper = 0x02,
         ColorPhoto = 0x04,
-        Paper = PrintPaper,
-        DocumentImage = PrintPaper,
-        Photo = ColorPhoto,
-        Other = ColorPhoto,
     }
 }

@@ -24,7 +24,5 @@ namespace EasiCamera
         /// 白板
         /// </summary>
         Whiteboard,
-        Paper = PrintPaper,
-        Photo = ColorPhoto,
     }
 }

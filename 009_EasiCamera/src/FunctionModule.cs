@@ -52,22 +52,11 @@ namespace EasiCamera
         /// 重新OCR
         /// </summary>
         OcrRepeat = 268435456,
-        CameraControlMode = MainWindow,
-        TableControlMode = MainWindow,
-        Camera = MainWindow,
-        Normal = MainWindow,
-        IE = ImageEnhance,
-        MedalMode = ContrastView,
-        ViewMode = ContrastView,
         SlidePreview = 2,
-        PaintingBoard = 4,
-        CameraFunction = 8,
         DeepFreeze = 32,
         WindowCapture = 64,
         HandwritingSubtitle = 128,
         InteractiveEducation = 512,
         Presentation = 1024,
-        Ink = 2048,
-        Cache = 8192,
     }
 }

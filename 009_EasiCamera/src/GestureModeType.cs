@@ -8,8 +8,5 @@ namespace EasiCamera
         Normal = 0,
 
         OpticalZoom = 1,
-        None = Normal,
-        Roam = Normal,
-        Picture = OpticalZoom,
     }
 }

@@ -25,19 +25,6 @@ namespace EasiCamera
 
         FirstError = 91, // 错位识别
 
-        SecondError = 92, // 非粗角识别,
-        Ready = ExitSearch,
-        Prepare = PrepareSearch,
-        Start = PrepareSearch,
-        Enhanced = PrepareSearch,
-        Tracing = Search,
-        Discern = Enhance,
-        Success = FinishEnhance,
-        Finished = FinishEnhance,
-        MovingAgain = Rescan,
-        Unrecognized = Rescan,
-        Aborted = 61,
-        ErrorFirst = FirstError,
-        ErrorSecond = SecondError,
+        SecondError = 92, // 非粗角识别
     }
 }

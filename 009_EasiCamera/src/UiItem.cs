@@ -239,7 +239,7 @@ namespace EasiCamera
             {"Annotate", $"{DefaultGroup}" + 1}, {"Eraser", $"{DefaultGroup}" + 1},
             {"Undo", $"{DefaultGroup}" + 1}, {"ScreenShot", $"{DefaultGroup}" + 2},
             {"TakePhoto", $"{DefaultGroup}" + 2}, {"TimeLapsePhoto", $"{DefaultGroup}" + 2},
-            {"ImageEnhance", $"{DefaultGroup}" + 2}, {"AIMenu", $"{DefaultGroup}" + 2}, { "ImageView", $"{DefaultGroup}" + 2 },
+            {"ImageEnhance", $"{DefaultGroup}" + 2}, {"AIMenu", $"{DefaultGroup}" + 2}, {"CompositionCorrection", $"{DefaultGroup}" + 2}, { "ImageView", $"{DefaultGroup}" + 2 },
             {"Light", $"{DefaultGroup}" + 2}, {"PictureSetting", $"{DefaultGroup}" + 2},
             {"Setting", $"{DefaultGroup}" + 2},
             {"Medal",$"{DefaultGroup}" + 2},

@@ -90,7 +90,7 @@ namespace EasiCamera.Business
 			CurrentSession.Status = ContrastViewStatus.ContrastMode;
 			
 			ViewStatusChanged?.Invoke(this, new ValueChangeEventArgs<ContrastViewStatus>(oldViewStatus, CurrentSession.Status));
-            EC.BoardApi.CurrentSidebarStatus = SidebarStatus.ContrastViewSidebar;
+            EC.BoardApi.CurrentSidebarStatus = SidebarStatus.ContrastView;
 
 		    var recorderViewSlide = EC.BoardApi.Slides.FirstOrDefault(x => x.Name == "ContrastViewSlide");
 		    if (recorderViewSlide != null)

@@ -35,7 +35,7 @@ namespace EasiCamera.Business
         }
 
         /// <summary>
-        /// Runs only while the status is Aborted, that is, after automatic detection has timed out.
+        /// Runs only while the status is SecondError, that is, after automatic detection has timed out.
         /// </summary>
         public void ImageFullEnhance(string inputImagePath)
         {
@@ -44,7 +44,7 @@ namespace EasiCamera.Business
             {
                 Sytazo.Composition.Container container = Sytazo.Composition.Container.Current;
                 var imageDiscernViewModel = container.Get<ImageDiscernViewModel>();
-                if (imageDiscernViewModel != null && imageDiscernViewModel.CurrentStatus == ImageDiscernStatus.Aborted)
+                if (imageDiscernViewModel != null && imageDiscernViewModel.CurrentStatus == ImageDiscernStatus.SecondError)
                 {
                     RotateFlipType rotateFlip = RotateFlipType.RotateNoneFlipNone;
                     if (EC.CameraApi.DeviceViewModel.MainPreViewElement.Camera.IsSpecificVelsatecCamera(VelsatecCameraType.Sc07))
@@ -75,8 +75,8 @@ namespace EasiCamera.Business
                         rotateFlip, ImageSavePath);
                     // Both calls write to the same output path, so the Photo result overwrites the
                     // Paper one.
-                    ImageEnhanceHelper.ImageFullEnhance(ImageSavePath, EnhancePaperImageSavePath,EnhanceType.Paper);
-                    ImageEnhanceHelper.ImageFullEnhance(ImageSavePath, EnhancePaperImageSavePath,EnhanceType.Photo);
+                    ImageEnhanceHelper.ImageFullEnhance(ImageSavePath, EnhancePaperImageSavePath,EnhanceType.PrintPaper);
+                    ImageEnhanceHelper.ImageFullEnhance(ImageSavePath, EnhancePaperImageSavePath,EnhanceType.ColorPhoto);
                 }
                 else
                 {
@@ -97,7 +97,7 @@ namespace EasiCamera.Business
                 return;
             }
             IsEnhanceRunning = true;
-            _viewModel.SetImageEnhanceStatus(ImageDiscernStatus.Start);
+            _viewModel.SetImageEnhanceStatus(ImageDiscernStatus.PrepareSearch);
 
             // An existing processor is reused; its Start cancels the worker that was running
             // before.

@@ -150,19 +150,19 @@ namespace EasiCamera.Business
                         // The 10-second budget starts at the first time paper is found, not when
                         // the worker is created.
                         TryStartWorkTimeMonitorTimer();
-                        SafeSetImageDiscernStatus(ImageDiscernStatus.Tracing);
+                        SafeSetImageDiscernStatus(ImageDiscernStatus.Search);
                     }
                     _viewModel.KeyPoints = detectPoints.ToObservablePoints();
                     _lastDetectPoints = detectPoints;
                 }
                 else
                 {
-                    // Losing the sheet after it had held still is reported as MovingAgain; the
+                    // Losing the sheet after it had held still is reported as Rescan; the
                     // sheet then has to hold still again before enhancement.
                     if (_isPaperDectectSuccess)
                     {
                         Sytazo.IO.Log.Info("[EnhanceWorker" + _workerId + "]" + "Paper detect stage is MovingAgain");
-                        SafeSetImageDiscernStatus(ImageDiscernStatus.MovingAgain);
+                        SafeSetImageDiscernStatus(ImageDiscernStatus.Rescan);
                     }
                     else
                     {
@@ -209,33 +209,33 @@ namespace EasiCamera.Business
         {
             Sytazo.IO.Log.Info("[EnhanceWorker" + _workerId + "]" + "Begin to enhance image.");
             // Stays true when the snapshot file is missing or an exception is thrown, so the loop
-            // also ends in those cases without a Success status.
+            // also ends in those cases without a FinishEnhance status.
             var result = true;
             if (File.Exists(_imageSavePath))
             {
                 _viewModel.ToEhanceImagePath = _imageSavePath;
                 try
                 {
-                    SafeSetImageDiscernStatus(ImageDiscernStatus.Discern);
+                    SafeSetImageDiscernStatus(ImageDiscernStatus.Enhance);
                     Sytazo.IO.Log.Info("[EnhanceWorker" + _workerId + "]" + "Enhance type is " + _types);
-                    if ((_types & EnhanceImageType.Photo) != 0)
+                    if ((_types & EnhanceImageType.ColorPhoto) != 0)
                     {
-                        var output = ImageEnhanceHelper.ImageEnhance(_imageSavePath, _enhancePhotoImageSavePath, _lastDetectPoints, EnhanceType.Photo);
+                        var output = ImageEnhanceHelper.ImageEnhance(_imageSavePath, _enhancePhotoImageSavePath, _lastDetectPoints, EnhanceType.ColorPhoto);
                         // Photo is handled first and its result is assigned; Paper then ANDs its
                         // own result in, so both must succeed.
                         result = output == EnhanceResult.Success;
-                        _enhanceResults[EnhanceType.Photo] = _enhancePhotoImageSavePath;
+                        _enhanceResults[EnhanceType.ColorPhoto] = _enhancePhotoImageSavePath;
                     }
-                    if ((_types & EnhanceImageType.Paper) != 0)
+                    if ((_types & EnhanceImageType.PrintPaper) != 0)
                     {
-                        var output = ImageEnhanceHelper.ImageEnhance(_imageSavePath, _enhancePaperImageSavePath, _lastDetectPoints, EnhanceType.Paper);
+                        var output = ImageEnhanceHelper.ImageEnhance(_imageSavePath, _enhancePaperImageSavePath, _lastDetectPoints, EnhanceType.PrintPaper);
                         result &= output == EnhanceResult.Success;
-                        _enhanceResults[EnhanceType.Paper] = _enhancePaperImageSavePath;
+                        _enhanceResults[EnhanceType.PrintPaper] = _enhancePaperImageSavePath;
                     }
                     if (result) // 以上都是将文档图像增强,接下来开始与VM交用得到的图像
                     {
                         // Stopping the timer here keeps a late timeout from switching a finished
-                        // result to Aborted.
+                        // result to SecondError.
                         _workTimeMonitor.Stop();
                         _viewModel.TempImageEnhanceResults = new List<EnhanceImageInfo>();
                         foreach (var result1 in _enhanceResults)
@@ -244,7 +244,7 @@ namespace EasiCamera.Business
                         }
                         // Selects the first entry of the enhanced images that were just listed.
                         _viewModel.SetIsChoose(0);
-                        SafeSetImageDiscernStatus(ImageDiscernStatus.Success);
+                        SafeSetImageDiscernStatus(ImageDiscernStatus.FinishEnhance);
                     }
 
                     GC.Collect();
@@ -273,9 +273,9 @@ namespace EasiCamera.Business
         /// <param name="status"></param>
         private void SafeSetImageDiscernStatus(ImageDiscernStatus status)
         {
-            // Once Aborted has been set it sticks; later status changes from this worker are
+            // Once SecondError (the timeout) has been set it sticks; later status changes from this worker are
             // dropped.
-            if (_cancelToken.IsCancellationRequested || _viewModel.CurrentStatus == status || _viewModel.CurrentStatus == ImageDiscernStatus.Aborted)
+            if (_cancelToken.IsCancellationRequested || _viewModel.CurrentStatus == status || _viewModel.CurrentStatus == ImageDiscernStatus.SecondError)
             {
                 return;
             }
@@ -295,12 +295,12 @@ namespace EasiCamera.Business
         {
             Sytazo.IO.Log.Info("[EnhanceWorker" + _workerId + "]" + "RoutineTerminate" + ": current status is " + _viewModel.CurrentStatus + " when begin");
             _workTimeMonitor.Stop();
-            // A Finished status means the user has already moved on, so neither Aborted nor the
+            // A FinishEnhance status means the user has already moved on, so neither SecondError nor the
             // cancel is issued.
-            if (_viewModel.CurrentStatus != ImageDiscernStatus.Finished)
+            if (_viewModel.CurrentStatus != ImageDiscernStatus.FinishEnhance)
             {
                 Sytazo.IO.Log.Info("[EnhanceWorker" + _workerId + "]" + "Enhance image Terminated.####");
-                SafeSetImageDiscernStatus(ImageDiscernStatus.Aborted);
+                SafeSetImageDiscernStatus(ImageDiscernStatus.SecondError);
                 _cancelToken.Cancel();
             }
             Sytazo.IO.Log.Info("[EnhanceWorker" + _workerId + "]" + "RoutineTerminate" + ": current status is " + _viewModel.CurrentStatus + " when end");

@@ -28,7 +28,7 @@ namespace EasiCamera.Business
             _currentResolution = CreateResolutionRect();
             RegionCalculator = CreateNewRegionCalculator();
             EC.CameraApi.ResolutionSwitched += CameraApi_ResolutionSwitched;
-            GestureModeController.SwitchGestureMode(GestureModeType.Picture);
+            GestureModeController.SwitchGestureMode(GestureModeType.OpticalZoom);
 
         }
 

@@ -120,7 +120,7 @@ namespace EasiCamera.Business
                 case SlideOperationType.Normal:
                     Modes.ChangeModeSwitcher(Modes.NormalModeSwitcher);
                     Modes.SwitchMode(Modes.RoamMode);
-                    GestureModeController.SwitchGestureMode(GestureModeType.Roam);
+                    GestureModeController.SwitchGestureMode(GestureModeType.Normal);
                     PictureOperateController.SwitchController(PictureOperateController.NormalServiceControllerTag
                        , EC.BoardApi.Board);
 
@@ -129,7 +129,7 @@ namespace EasiCamera.Business
                 case SlideOperationType.ContrastView:
                     Modes.ChangeModeSwitcher(Modes.ContrastViewModeSwitcher);
                     Modes.SwitchMode(Modes.NoMode);
-                    GestureModeController.SwitchGestureMode(GestureModeType.Roam);
+                    GestureModeController.SwitchGestureMode(GestureModeType.Normal);
                     PictureOperateController.SwitchController(PictureOperateController.ContrastViewServiceControllerTag
                         , EC.ContrastViewService.ContrastListBox);
                     break;
@@ -145,7 +145,7 @@ namespace EasiCamera.Business
                 case SlideOperationType.ImageEnhance:
                     Modes.ChangeModeSwitcher(Modes.NormalModeSwitcher);
                     Modes.SwitchMode(Modes.NoMode);
-                    GestureModeController.SwitchGestureMode(GestureModeType.Roam);
+                    GestureModeController.SwitchGestureMode(GestureModeType.Normal);
                     PictureOperateController.SwitchController(PictureOperateController.NormalServiceControllerTag
                        , EC.BoardApi.Board);
 
@@ -155,7 +155,7 @@ namespace EasiCamera.Business
                     {
                         Modes.ChangeModeSwitcher(Modes.NormalModeSwitcher);
                         Modes.SwitchMode(Modes.NoMode);
-                        GestureModeController.SwitchGestureMode(GestureModeType.Roam);
+                        GestureModeController.SwitchGestureMode(GestureModeType.Normal);
                         PictureOperateController.SwitchController(PictureOperateController.NormalServiceControllerTag
                            , EC.BoardApi.Board);
 

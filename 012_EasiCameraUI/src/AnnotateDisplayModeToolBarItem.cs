@@ -11,9 +11,8 @@ namespace EasiCamera.UI {
             Command = ECCommands.ToHardpenMode;
             SortHint = 51;
 
-            FunctionModule = FunctionModule.TableControlMode
-                | FunctionModule.CameraControlMode
-                | FunctionModule.MedalMode;
+            FunctionModule = FunctionModule.ContrastView
+                | FunctionModule.MainWindow;
         }
     }
 }

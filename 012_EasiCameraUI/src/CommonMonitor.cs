@@ -51,7 +51,7 @@ namespace EasiCamera.UI
                 // slide is inserted.
                 if (BoardApi.CurrentSidebarStatus == SidebarStatus.Sweep)
                 {
-                    BoardApi.CurrentSidebarStatus = SidebarStatus.SlideManager;
+                    BoardApi.CurrentSidebarStatus = SidebarStatus.Normal;
                     UiService.SideBarManager.SelectPictureItems();
                     UiService.SideBarManager.ShowSideBar();
                 }

@@ -8,7 +8,7 @@ namespace EasiCamera.UI {
     public class CompositionCorrectionDisplayToolBarItem : DisplayToolBarItem {
         public CompositionCorrectionDisplayToolBarItem() : base(false, ItemType.IconText){
             SortHint = 102;
-            FunctionModule = FunctionModule.CameraControlMode;
+            FunctionModule = FunctionModule.MainWindow;
 
             Command = new DelegateCommand(() => {
                 var grid = EC.UiService.TheMainGrid;

@@ -9,15 +9,14 @@ namespace EasiCamera.UI {
     /// </summary>
     public class ContrastViewDisplayToolBarItem : SidebarToolBarItem {
         public ContrastViewDisplayToolBarItem():base(false, ItemType.Icon) {
-            SidebarStatus = SidebarStatus.InsertToEn;
+            SidebarStatus = SidebarStatus.Hidden | SidebarStatus.Normal;
             SortHint = 201;
 
             IsVerticalLayoutOriention = false;
 
-            FunctionModule = FunctionModule.TableControlMode
-                | FunctionModule.CameraControlMode
-                | FunctionModule.MedalMode
-                | FunctionModule.IE;
+            FunctionModule = FunctionModule.ContrastView
+                | FunctionModule.MainWindow
+                | FunctionModule.ImageEnhance;
             IsEnabled = false;
             EC.BoardApi.Slides.CollectionChanged += Slides_CollectionChanged;
             EC.CameraApi.DeviceViewModel.WirelessCameras.CollectionChanged += WirelessCamerasOnCollectionChanged;

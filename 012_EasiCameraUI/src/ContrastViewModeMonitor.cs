@@ -112,7 +112,7 @@ namespace EasiCamera.UI
         {
             // Disconnects are ignored outside view mode; only the first comparison item showing
             // that IP is removed.
-            if (EC.BoardApi.CurrentFunctionModule != FunctionModule.ViewMode)
+            if (EC.BoardApi.CurrentFunctionModule != FunctionModule.ContrastView)
             {
                 return;
             }
@@ -332,7 +332,7 @@ namespace EasiCamera.UI
         {
             Application.Current.Dispatcher.Invoke(() =>
             {
-                if (EC.BoardApi.CurrentFunctionModule != FunctionModule.ViewMode)
+                if (EC.BoardApi.CurrentFunctionModule != FunctionModule.ContrastView)
                 {
                     return;
                 }
@@ -412,7 +412,7 @@ namespace EasiCamera.UI
         {
             Application.Current.Dispatcher.Invoke(async () =>
             {
-                if (EC.BoardApi.CurrentFunctionModule != FunctionModule.ViewMode)
+                if (EC.BoardApi.CurrentFunctionModule != FunctionModule.ContrastView)
                 {
                     return;
                 }
@@ -502,7 +502,7 @@ namespace EasiCamera.UI
                             await Task.Delay(1500);
                         }
                         // 如果caheslide为null或者不在对比视图中或者无法找到该索引slide，都无法完成摄像头分辨率切换
-                        if (cacheSlide != null && EC.BoardApi.CurrentFunctionModule == FunctionModule.ViewMode
+                        if (cacheSlide != null && EC.BoardApi.CurrentFunctionModule == FunctionModule.ContrastView
                            && EC.BoardApi.Slides.IndexOf(cacheSlide) != -1)
                         {
                             SlideHelper.InsertNewWirelessCamera(cacheSlide, waitAddVisualBrush, 1920, 1080);

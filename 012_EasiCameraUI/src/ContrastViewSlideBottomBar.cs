@@ -19,7 +19,7 @@ namespace EasiCamera.UI
             var exitButton = new Button { Content = Lang.Get("Lang.DisplayToolBar.ExitContrastView") };
             exitButton.Click += (sender, e) => EC.ContrastViewService.Exit();
             ButtonSlideBarHide = new Button { Content = Lang.Get("Lang.DisplayToolBar.HiddeSidebar") };
-            ButtonSlideBarHide.Click += (sender, e) => EC.BoardApi.CurrentSidebarStatus = SidebarStatus.ShowSidebar;
+            ButtonSlideBarHide.Click += (sender, e) => EC.BoardApi.CurrentSidebarStatus = SidebarStatus.Hidden;
             Children.Add(count);
             Children.Add(exitButton);
             Children.Add(ButtonSlideBarHide);

@@ -51,7 +51,7 @@ namespace EasiCamera.UI
 
         /// <summary>
         /// The enhance result view currently on the slide, or null; it is removed when the status
-        /// leaves Finished or enhancement exits.
+        /// leaves FinishEnhance or enhancement exits.
         /// </summary>
         private Sytazo.Paint.Framework.Element _element;
 
@@ -106,13 +106,13 @@ namespace EasiCamera.UI
         /// </summary>
         private void BoardApiOnFunctionModuleChanged(object sender, FunctionModuleChangedEventArgs e)
         {
-            if (e.NewFunctionModule == FunctionModule.PaintingBoard)
+            if (e.NewFunctionModule == FunctionModule.CompositionCorrection)
             {
                 CameraStackPanel.Children.Add(new CompositionToolBar());
             }
             else
             {
-                if (e.OldFunctionModule == FunctionModule.PaintingBoard)
+                if (e.OldFunctionModule == FunctionModule.CompositionCorrection)
                 {
                     var count = CameraStackPanel.Children.Count;
                     CameraStackPanel.Children.RemoveAt(count - 1);
@@ -165,7 +165,7 @@ namespace EasiCamera.UI
         private void DisplayToolbar_Loaded(object sender, RoutedEventArgs e)
         {
             var viewModel = Container.Current.Get<DisplayToolBarItemViewModel>();
-            EC.BoardApi.CurrentFunctionModule = FunctionModule.Camera;
+            EC.BoardApi.CurrentFunctionModule = FunctionModule.MainWindow;
             DataContext = viewModel;
             ContrastViewSideBar.ButtonSlideBarHide.Visibility = Visibility.Collapsed;
         }
@@ -250,7 +250,7 @@ namespace EasiCamera.UI
             // Puts the status back to Ready before the handlers are detached; a status change
             // raised here still reaches ImageEnhanceService_ImageDiscernStatusSwitched and clears
             // the adorners.
-            _viewModel.SetImageEnhanceStatus(ImageDiscernStatus.Ready);
+            _viewModel.SetImageEnhanceStatus(ImageDiscernStatus.ExitSearch);
             // Switches back to the slide's own operation type first and then restores the mode
             // stashed on entry; the order matches the stash taken in
             // ViewModel_EnteredImageEnhance.
@@ -319,10 +319,10 @@ namespace EasiCamera.UI
             {
                 ShowEnhancingImage();
             }
-            else if (e.NewValue.Equals(ImageDiscernStatus.Finished))
+            else if (e.NewValue.Equals(ImageDiscernStatus.FinishEnhance))
             {
                 Log.Info("Begin to show image result view.");
-                // A new result view is created for each Finished status, so the Contains check is
+                // A new result view is created for each FinishEnhance status, so the Contains check is
                 // always false for this fresh instance.
                 _element = new EnhanceImageResultView();
                 if (!EC.BoardApi.CurrentSlide.Contains(_element))
@@ -335,7 +335,7 @@ namespace EasiCamera.UI
                 var image = _viewModel.TempImageEnhanceResults.FirstOrDefault(s => s.IsChoosed);
                 if (image != null)
                 {
-                    EC.BoardApi.CurrentSidebarStatus = SidebarStatus.SlideBar;
+                    EC.BoardApi.CurrentSidebarStatus = SidebarStatus.Normal;
                     EC.UiService.SideBarManager.ShowSideBar();
                     // A random GUID name in the photo folder keeps each saved result from
                     // overwriting an earlier one.
@@ -349,7 +349,7 @@ namespace EasiCamera.UI
                     Log.Info("Can not find enhance result image in [ImageDiscernViewModel].");
                 }
             }
-            else if (e.NewValue != ImageDiscernStatus.Finished &&
+            else if (e.NewValue != ImageDiscernStatus.FinishEnhance &&
                      _element != null && EC.BoardApi.CurrentSlide.Contains(_element))
             {
                 EC.BoardApi.CurrentSlide.Remove(_element);
@@ -408,10 +408,10 @@ namespace EasiCamera.UI
                 case ImageDiscernStatus.Enhance:
                     EC.EventReporter.ReportEvent("ie_canEnhance");
                     break;
-                case ImageDiscernStatus.ErrorSecond:
+                case ImageDiscernStatus.SecondError:
                     EC.EventReporter.ReportEvent("ie_progressMoreThan10S");
                     break;
-                case ImageDiscernStatus.Finished:
+                case ImageDiscernStatus.FinishEnhance:
                     EC.EventReporter.ReportEvent("ie_sucessEnhance");
                     break;
             }
@@ -478,22 +478,22 @@ namespace EasiCamera.UI
         {
             switch (status)
             {
-                case ImageDiscernStatus.Ready:
+                case ImageDiscernStatus.ExitSearch:
                     return null;
-                case ImageDiscernStatus.Prepare:
+                case ImageDiscernStatus.PrepareSearch:
                     return new PrepareSearchAnimationAdorner(element);
                 case ImageDiscernStatus.Search:
                     return new SearchAnimationAdorner(element);
                 case ImageDiscernStatus.Enhance:
                     // Falls back to an empty text if the localized string is missing.
                     return new EnhanceAnimationAdorner(element, Lang.Get(@"Lang.ImageEnhance.EnhanceNotice1") ?? "");
-                case ImageDiscernStatus.Finished:
+                case ImageDiscernStatus.FinishEnhance:
                     return new FinishEnhanceAnimationAdorner(element);
-                case ImageDiscernStatus.ErrorFirst:
+                case ImageDiscernStatus.FirstError:
                     return new FirstErrorAnimationAdorner(element);
-                case ImageDiscernStatus.ErrorSecond:
+                case ImageDiscernStatus.SecondError:
                     return new SecondErrorAnimationAdorner(element);
-                case ImageDiscernStatus.Unrecognized:
+                case ImageDiscernStatus.Rescan:
                     return new RescanAnimationAdorner(element);
                 default:
                     return null;
@@ -731,7 +731,7 @@ namespace EasiCamera.UI
                 if (saveImagePanel.Visibility == Visibility.Visible ||
                     insertToEnPanel.Visibility == Visibility.Visible)
                 {
-                    EC.BoardApi.CurrentSidebarStatus = SidebarStatus.SlideBar;
+                    EC.BoardApi.CurrentSidebarStatus = SidebarStatus.Normal;
                     EC.UiService.SideBarManager.ShowSideBar();
                 }
                 RefreshItemState(false);
@@ -893,7 +893,7 @@ namespace EasiCamera.UI
                 button.Style = FindResource(@"Style.DisplayToolbarButton") as Style;
                 var border = SidebarUiItem.FindVisualDescendant<Border>();
                 var rec = SidebarUiItem.FindVisualDescendant<Rectangle>();
-                if (EC.BoardApi.CurrentSidebarStatus == SidebarStatus.Sidebar)
+                if (EC.BoardApi.CurrentSidebarStatus == SidebarStatus.Normal)
                 {
                     border.Background = FindResource(@"ToolBar.NormalBackgroundBrush") as SolidColorBrush;
                     rec.Visibility = Visibility.Visible;

@@ -9,8 +9,8 @@ namespace EasiCamera.UI {
             Command = ECCommands.Minimize;
             SortHint = 31;
 
-            FunctionModule = FunctionModule.TableControlMode
-                | FunctionModule.CameraControlMode;
+            FunctionModule = FunctionModule.ContrastView
+                | FunctionModule.MainWindow;
         }
     }
 }

@@ -50,7 +50,7 @@ namespace EasiCamera.UI
         private void ButtonPaperEnhance_Click(object sender, RoutedEventArgs e)
         {
             EC.EventReporter.ReportEvent("ie_PaperMode");
-            StartImageEnhance(EnhanceImageType.DocumentImage);
+            StartImageEnhance(EnhanceImageType.PrintPaper);
 
             Close();
         }
@@ -63,7 +63,7 @@ namespace EasiCamera.UI
         private void ButtonPhotoEnhance_Click(object sender, RoutedEventArgs e)
         {
             EC.EventReporter.ReportEvent("ie_PhotoMode");
-            StartImageEnhance(EnhanceImageType.Other);
+            StartImageEnhance(EnhanceImageType.ColorPhoto);
 
             Close();
         }
@@ -77,7 +77,7 @@ namespace EasiCamera.UI
             var imageDiscernViewModel = Container.Current.Get<ImageDiscernViewModel>();
             PictureOperateController.CurrentController.SizeUniform();
             imageDiscernViewModel.EnterImageEnhance(types);
-            imageDiscernViewModel.SetImageEnhanceStatus(ImageDiscernStatus.Enhanced);
+            imageDiscernViewModel.SetImageEnhanceStatus(ImageDiscernStatus.PrepareSearch);
         }
     }
 }

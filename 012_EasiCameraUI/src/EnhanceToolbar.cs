@@ -48,7 +48,7 @@ namespace EasiCamera.UI
         /// </summary>
         private static void ExitImageEnhance()
         {
-            EC.BoardApi.CurrentFunctionModule = FunctionModule.Normal;
+            EC.BoardApi.CurrentFunctionModule = FunctionModule.MainWindow;
 
             var imageEnhanceViewModel = Sytazo.Composition.Container.Current.Get<ImageDiscernViewModel>();
 

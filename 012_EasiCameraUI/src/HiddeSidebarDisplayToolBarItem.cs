@@ -8,17 +8,16 @@ namespace EasiCamera.UI {
     public class HiddeSidebarDisplayToolBarItem : SidebarToolBarItem {
         public HiddeSidebarDisplayToolBarItem() : base(true, ItemType.IconText) {
 
-            SidebarStatus = SidebarStatus.ShowSidebarPanel;
+            SidebarStatus = SidebarStatus.Normal;
             SortHint = 151;
-            FunctionModule = FunctionModule.TableControlMode
-                | FunctionModule.CameraControlMode
-                | FunctionModule.MedalMode
-                | FunctionModule.IE;            
+            FunctionModule = FunctionModule.ContrastView
+                | FunctionModule.MainWindow
+                | FunctionModule.ImageEnhance;            
         }
 
         protected override void OnNormalClick(object sender, RoutedEventArgs e) {
             base.OnNormalClick(sender, e);
-            EC.BoardApi.CurrentSidebarStatus = SidebarStatus.ShowSidebar; 
+            EC.BoardApi.CurrentSidebarStatus = SidebarStatus.Hidden; 
         }
     }
 }

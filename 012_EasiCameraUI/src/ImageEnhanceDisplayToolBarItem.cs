@@ -13,7 +13,7 @@ namespace EasiCamera.UI {
 
             SortHint = 101;
 
-            FunctionModule = FunctionModule.CameraControlMode;
+            FunctionModule = FunctionModule.MainWindow;
             // The converter is given VelsatecHalfUsbCamera, so visibility depends on the camera
             // being compared with that type.
             var binding = new Binding {

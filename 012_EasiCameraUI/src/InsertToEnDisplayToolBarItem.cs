@@ -10,12 +10,12 @@ namespace EasiCamera.UI {
     public class InsertToEnDisplayToolBarItem : SidebarToolBarItem {
         public InsertToEnDisplayToolBarItem() : base(true, ItemType.Text) {
 
-            SidebarStatus = SidebarStatus.InsertToEn;
+            SidebarStatus = SidebarStatus.Hidden | SidebarStatus.Normal;
             SortHint = 211;
 
-            FunctionModule = FunctionModule.CameraControlMode
-                | FunctionModule.MedalMode
-                | FunctionModule.IE;
+            FunctionModule = FunctionModule.MainWindow
+                | FunctionModule.ContrastView
+                | FunctionModule.ImageEnhance;
 
             IsVerticalLayoutOriention = false;
 
@@ -33,7 +33,7 @@ namespace EasiCamera.UI {
 
         protected override void OnNormalClick(object sender, RoutedEventArgs e) {
             base.OnNormalClick(sender, e);
-            EC.BoardApi.CurrentSidebarStatus = SidebarStatus.InsertToEnPanel; 
+            EC.BoardApi.CurrentSidebarStatus = SidebarStatus.InsertToEn; 
         }
     }
 }

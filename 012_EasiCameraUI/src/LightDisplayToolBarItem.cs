@@ -11,7 +11,7 @@ namespace EasiCamera.UI {
         public LightDisplayToolBarItem() : base(false, ItemType.IconText){
             SortHint = 121;
 
-            FunctionModule = FunctionModule.CameraControlMode;
+            FunctionModule = FunctionModule.MainWindow;
 
             var binding = new Binding {
                 Path = new PropertyPath("Camera"),

@@ -55,6 +55,7 @@ namespace EasiCamera.UI
         {
             HideMainMenu();
             EC.EventReporter.ReportEvent("mm_exit");
+            ECCommands.ExecuteCommand(ECCommands.Close);
         }
 
         /// <summary>

@@ -10,7 +10,7 @@ namespace EasiCamera.UI {
     public class MedalDisplayToolBarItem : DisplayToolBarItem {
         public MedalDisplayToolBarItem() : base(false, ItemType.IconText){
             SortHint = 122;
-            FunctionModule = FunctionModule.TableControlMode;
+            FunctionModule = FunctionModule.ContrastView;
             EC.ContrastViewService.ViewStatusChanged += ContrastViewService_ViewStatusChanged;
         }
 

@@ -12,8 +12,8 @@ namespace EasiCamera.UI {
         public MenuDisplayToolBarItem() : base(false, ItemType.IconText) {
             SortHint = 1;
 
-            FunctionModule = FunctionModule.TableControlMode
-                | FunctionModule.CameraControlMode;
+            FunctionModule = FunctionModule.ContrastView
+                | FunctionModule.MainWindow;
         }
 
         protected override void OnNormalClick(object sender, RoutedEventArgs e) {

@@ -14,7 +14,7 @@ namespace EasiCamera.UI {
 
         public MoreDisplayToolBarItem() : base(false, ItemType.IconText) {
 
-            SidebarStatus = SidebarStatus.InsertToEn;
+            SidebarStatus = SidebarStatus.Hidden | SidebarStatus.Normal;
             SortHint = 231;
 
             FunctionModule = FunctionModule.Presentation;
@@ -56,7 +56,7 @@ namespace EasiCamera.UI {
 
         protected override void OnNormalClick(object sender, RoutedEventArgs e) {
             base.OnNormalClick(sender, e);
-            EC.BoardApi.CurrentSidebarStatus = SidebarStatus.OpenSaveImagePanel; 
+            EC.BoardApi.CurrentSidebarStatus = SidebarStatus.Export; 
         }
     }
 }

@@ -13,9 +13,8 @@ namespace EasiCamera.UI {
             Command = ECCommands.ToRoamMode;
             SortHint = 41;
 
-            FunctionModule = FunctionModule.TableControlMode
-                | FunctionModule.CameraControlMode 
-                | FunctionModule.MedalMode;
+            FunctionModule = FunctionModule.ContrastView
+                | FunctionModule.MainWindow;
         }
     }
 }

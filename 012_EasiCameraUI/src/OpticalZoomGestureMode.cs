@@ -92,7 +92,7 @@ namespace EasiCamera.UI
             // any handler is wired, so Detach must tolerate a partial Attach.
             if (camera == null || camera.IsSpecificVelsatecCamera(VelsatecCameraType.Sc07) == false)
             {
-                GestureModeController.SwitchGestureMode(GestureModeType.None);
+                GestureModeController.SwitchGestureMode(GestureModeType.Normal);
                 return;
             }
             IsGestureModeEnabled = true;

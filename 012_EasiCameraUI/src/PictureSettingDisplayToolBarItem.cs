@@ -10,8 +10,8 @@ namespace EasiCamera.UI {
     public class PictureSettingDisplayToolBarItem : DisplayToolBarItem {
         public PictureSettingDisplayToolBarItem() : base(false, ItemType.IconText){
             SortHint = 131;
-            FunctionModule = FunctionModule.TableControlMode
-                | FunctionModule.CameraControlMode;
+            FunctionModule = FunctionModule.ContrastView
+                | FunctionModule.MainWindow;
 
             EC.ContrastViewService.ViewStatusChanged += ContrastViewService_ViewStatusChanged;
         }

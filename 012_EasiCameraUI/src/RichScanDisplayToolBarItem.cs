@@ -17,7 +17,7 @@ namespace EasiCamera.UI {
             });
 
             SortHint = 32;
-            FunctionModule = FunctionModule.CameraControlMode;
+            FunctionModule = FunctionModule.MainWindow;
 
             var isEnableBinding = new Binding {
                 Path = new PropertyPath("Count"),

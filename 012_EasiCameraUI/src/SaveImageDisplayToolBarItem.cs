@@ -11,13 +11,12 @@ namespace EasiCamera.UI {
 
         public SaveImageDisplayToolBarItem() : base(false, ItemType.IconText) {
 
-            SidebarStatus = SidebarStatus.InsertToEn;
+            SidebarStatus = SidebarStatus.Hidden | SidebarStatus.Normal;
             SortHint = 221;
 
-            FunctionModule = FunctionModule.TableControlMode
-                | FunctionModule.CameraControlMode
-                | FunctionModule.MedalMode
-                | FunctionModule.IE;
+            FunctionModule = FunctionModule.ContrastView
+                | FunctionModule.MainWindow
+                | FunctionModule.ImageEnhance;
 
             IsVerticalLayoutOriention = false;
 
@@ -46,7 +45,7 @@ namespace EasiCamera.UI {
 
         protected override void OnNormalClick(object sender, RoutedEventArgs e) {
             base.OnNormalClick(sender, e);
-            EC.BoardApi.CurrentSidebarStatus = SidebarStatus.OpenSaveImagePanel; 
+            EC.BoardApi.CurrentSidebarStatus = SidebarStatus.Export; 
         }
     }
 }

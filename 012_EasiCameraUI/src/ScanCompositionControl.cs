@@ -76,7 +76,7 @@ namespace EasiCamera.UI
                 }
 
                 Exit();
-                EC.BoardApi.StoreFunctionModule(FunctionModule.PaintingBoard);
+                EC.BoardApi.StoreFunctionModule(FunctionModule.CompositionCorrection);
                 EC.BoardApi.GoToSlide(ResultSlideIndex);
                 EC.BoardApi.Slides[ResultSlideIndex].Add(new CorrectionResultElement(result, text, ocr.TextInfo.Title));
                 EC.UndoRedo.BeginTempBranch(ResultSlideIndex);

@@ -9,7 +9,7 @@ namespace EasiCamera.UI {
     public class ScreenProjectionDisplayToolBarItem : DisplayToolBarItem {
         public ScreenProjectionDisplayToolBarItem() : base(false, ItemType.IconText) {
             SortHint = 136;
-            FunctionModule = FunctionModule.CameraControlMode;
+            FunctionModule = FunctionModule.MainWindow;
 
             var binding = new Binding {
                 Path = new PropertyPath("Count"),

@@ -12,7 +12,7 @@ namespace EasiCamera.UI {
         public SettingDisplayToolBarItem() : base(false, ItemType.IconText) {
             SortHint = 132;
 
-            FunctionModule = FunctionModule.CameraControlMode;
+            FunctionModule = FunctionModule.MainWindow;
 
             var slideBinding = new Binding {
                 Path = new PropertyPath("CurrentSlide"),

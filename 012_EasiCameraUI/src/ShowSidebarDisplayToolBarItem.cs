@@ -9,20 +9,19 @@ namespace EasiCamera.UI {
 
         public ShowSidebarDisplayToolBarItem() : base(true, ItemType.IconText) {
 
-            SidebarStatus = SidebarStatus.ShowSidebar;
+            SidebarStatus = SidebarStatus.Hidden;
             SortHint = 141;
 
             
-            FunctionModule = FunctionModule.TableControlMode
-                | FunctionModule.CameraControlMode 
-                | FunctionModule.MedalMode
-                | FunctionModule.IE;            
+            FunctionModule = FunctionModule.ContrastView
+                | FunctionModule.MainWindow
+                | FunctionModule.ImageEnhance;            
         }
 
         protected override void OnNormalClick(object sender, RoutedEventArgs e) {
             base.OnNormalClick(sender, e);
             // Sets the status before ShowSideBar runs.
-            EC.BoardApi.CurrentSidebarStatus = SidebarStatus.ShowSidebarPanel;
+            EC.BoardApi.CurrentSidebarStatus = SidebarStatus.Normal;
             EC.UiService.SideBarManager.ShowSideBar();
         }
     }

@@ -76,17 +76,17 @@ namespace EasiCamera.UI
 
         private void ButtonBase_OnClick(object sender, RoutedEventArgs e)
         {
-            if (BoardApi.CurrentSidebarStatus == SidebarStatus.Insert)
+            if (BoardApi.CurrentSidebarStatus == SidebarStatus.InsertToEn)
             {
                 EventReporter.ReportEvent("Slidebar_CancelInsert");
             }
-            else if (BoardApi.CurrentSidebarStatus == SidebarStatus.Save)
+            else if (BoardApi.CurrentSidebarStatus == SidebarStatus.Export)
             {
                 EventReporter.ReportEvent("Slidebar_CancelSave");
             }
 
             // Any cancel returns the sidebar to the plain slide manager whichever mode it was in.
-            BoardApi.CurrentSidebarStatus = SidebarStatus.SlideManager;
+            BoardApi.CurrentSidebarStatus = SidebarStatus.Normal;
             UiService.SideBarManager.ShowSideBar();
         }
     }

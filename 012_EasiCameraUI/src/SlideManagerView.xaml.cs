@@ -88,7 +88,7 @@ namespace EasiCamera.UI
 
             if (BoardApi.CurrentSidebarStatus == SidebarStatus.Sweep)
             {
-                BoardApi.CurrentSidebarStatus = SidebarStatus.SlideManager;
+                BoardApi.CurrentSidebarStatus = SidebarStatus.Normal;
                 UiService.SideBarManager.ShowSideBar();
             }
 

@@ -116,19 +116,19 @@ namespace EasiCamera.UI
 
         private void BoardApi_SidebarStatusChanged(object sender, ValueChangeEventArgs<SidebarStatus> e)
         {
-            // Import and QR save visibility are reset on every status change, so only SaveImage
+            // Import and QR save visibility are reset on every status change, so only Export
             // differs from the default.
             GridImport.Visibility = Visibility.Visible;
             ButtonSaveByQrCode.Visibility = Visibility.Collapsed;
             switch (e.NewValue)
             {
-                case SidebarStatus.InsertToEN:
+                case SidebarStatus.InsertToEn:
                     SlideModeManager.SwitchMonitor(_insertToEnMultipleSlideMode);
                     InsertToEnPanel.Visibility = Visibility.Visible;
                     EC.EventReporter.ReportEvent("Slidebar_InsertToEn");
                     ShowSlidePanel();
                     break;
-                case SidebarStatus.SaveImage:
+                case SidebarStatus.Export:
                     GridImport.Visibility = Visibility.Hidden;
                     ButtonSaveByQrCode.Visibility = Visibility.Visible;
                     ButtonSaveByQrCode.IsEnabled = false;
@@ -143,7 +143,7 @@ namespace EasiCamera.UI
                     ContrastViewPanel.Visibility = Visibility.Visible;
                     SlideModeManager.SwitchMonitor(_contrastViewSlideMode);
                     break;
-                // The Hide status also falls through here, restoring normal mode before the panel
+                // The Hidden status also falls through here, restoring normal mode before the panel
                 // is hidden below.
                 default:
                     InsertToEnPanel.Visibility = Visibility.Collapsed;
@@ -152,7 +152,7 @@ namespace EasiCamera.UI
                     SlideModeManager.SwitchMonitor(_normalSlideMode);
                     break;
             }
-            if (e.NewValue == SidebarStatus.Hide)
+            if (e.NewValue == SidebarStatus.Hidden)
                 HiddenSlidePanel();
         }
 
@@ -205,7 +205,7 @@ namespace EasiCamera.UI
             EC.EventReporter.ReportEvent("Slidebar_Hide");
             // Setting the status raises SidebarStatusChanged again; the flag cleared above makes
             // that nested hide return early.
-            EC.BoardApi.CurrentSidebarStatus = SidebarStatus.Hide;
+            EC.BoardApi.CurrentSidebarStatus = SidebarStatus.Hidden;
         }
 
         /// <summary>
@@ -259,7 +259,7 @@ namespace EasiCamera.UI
             // The panel is collapsed only after the hide animation finishes, so the slide-out
             // stays visible. A show that starts before then changes the status, so the panel is
             // not collapsed.
-            if (EC.BoardApi.CurrentSidebarStatus == SidebarStatus.Hide)
+            if (EC.BoardApi.CurrentSidebarStatus == SidebarStatus.Hidden)
             {
                 Visibility = Visibility.Collapsed;
             }
@@ -325,7 +325,7 @@ namespace EasiCamera.UI
             else if (e.AddedItems.Contains(PicturesItem))
             {
                 // In save mode, the multi-selection is left alone.
-                if (EC.BoardApi.CurrentSidebarStatus == SidebarStatus.SaveImage)
+                if (EC.BoardApi.CurrentSidebarStatus == SidebarStatus.Export)
                 {
                     return;
                 }

@@ -15,7 +15,7 @@ namespace EasiCamera.UI {
             Command = ECCommands.CaptureImage;
             SortHint = 91;
 
-            FunctionModule = FunctionModule.CameraControlMode;
+            FunctionModule = FunctionModule.MainWindow;
 
             Binding binding = new Binding {
                 Path = new PropertyPath("Count"),

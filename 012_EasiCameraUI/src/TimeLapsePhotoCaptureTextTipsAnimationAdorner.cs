@@ -179,7 +179,7 @@ namespace EasiCamera.UI
             RemoveTipsAdorner();
 
             EC.BoardApi.CurrentSlide.Elements.OfType<Ink>().ForEach(x => x.Visibility = Visibility.Visible);
-            EC.BoardApi.CurrentFunctionModule = FunctionModule.Ink;
+            EC.BoardApi.CurrentFunctionModule = FunctionModule.MainWindow;
             (Application.Current.MainWindow as IUiService).DisplayToolBar.Show();
             SlideOperationManager.SwitchSlideOperation(SlideOperationManager.RetrieveCurrentSlideOperationType());
             // The cached mode is popped only after the operation is switched back, in the same

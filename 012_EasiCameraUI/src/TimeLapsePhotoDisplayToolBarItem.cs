@@ -14,7 +14,7 @@ namespace EasiCamera.UI {
 
             SortHint = 92;
 
-            FunctionModule = FunctionModule.CameraControlMode;
+            FunctionModule = FunctionModule.MainWindow;
 
             var binding = new Binding {
                 Path = new PropertyPath("Count"),

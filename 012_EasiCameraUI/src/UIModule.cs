@@ -157,7 +157,7 @@ namespace EasiCamera.UI
                             var compressPath = x.Optimization(EC.Path.TempFolder, 4000, 2900);
                             Application.Current.Dispatcher.BeginInvoke(() =>
                             {
-                                EC.BoardApi.CurrentSidebarStatus = SidebarStatus.SidebarShown;
+                                EC.BoardApi.CurrentSidebarStatus = SidebarStatus.Normal;
                                 EC.UiService.SideBarManager.ShowSideBar();
                                 SlideHelper.InsertPictureSlide(new ImageModel(x, compressPath, ImageOriginalSource.Import), false);
                             });
@@ -226,7 +226,7 @@ namespace EasiCamera.UI
             if (!EC.CameraApi.DeviceViewModel.IsCurrentWirelessCamera)
             {
                 // 先前显示的不是无线摄像头(为普通摄像头)
-                if (EC.BoardApi.CurrentFunctionModule == FunctionModule.CameraFunction ||
+                if (EC.BoardApi.CurrentFunctionModule == FunctionModule.MainWindow ||
                     EC.BoardApi.CurrentFunctionModule == FunctionModule.DeepFreeze)
                 {
                     // Only switches when the camera shown has disappeared and the first slide is

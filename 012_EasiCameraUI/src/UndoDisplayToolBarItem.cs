@@ -8,9 +8,8 @@ namespace EasiCamera.UI {
 
             SortHint = 71;
 
-            FunctionModule = FunctionModule.TableControlMode
-                | FunctionModule.CameraControlMode
-                | FunctionModule.MedalMode;
+            FunctionModule = FunctionModule.ContrastView
+                | FunctionModule.MainWindow;
         }
     }
 }

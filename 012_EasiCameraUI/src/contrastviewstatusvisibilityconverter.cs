@@ -43,7 +43,7 @@ namespace EasiCamera.UI
             var sessionValue = EC.ContrastViewService?.CurrentSession;
             if (sessionValue != null &&
                 sessionValue.Status != ContrastViewStatus.Closed &&
-                EC.BoardApi.CurrentSidebarStatus == SidebarStatus.Open)
+                EC.BoardApi.CurrentSidebarStatus == SidebarStatus.Normal)
             {
                     return Visibility.Visible;
             }

@@ -153,7 +153,7 @@ namespace EasiCamera.UI
 
             // Function module and mode are stored here and restored in ExitRichScan, so each
             // Loaded needs a matching exit.
-            EC.BoardApi.StoreFunctionModule(FunctionModule.Cache);
+            EC.BoardApi.StoreFunctionModule(FunctionModule.RichScan);
             EC.BoardApi.StoreMode(Modes.RoamMode);
 
             DeviceServiceManager.UsbDeviceUpdated.DeviceUpdated += UsbDeviceUpdatedOnDeviceUpdated;

@@ -334,7 +334,7 @@ namespace EasiCamera.UI.Exploer
                 Application.Current.Dispatcher.Invoke(() =>
                 {
                     if (IsVisible) Hide();
-                    EC.BoardApi.CurrentSidebarStatus = SidebarStatus.Folded;
+                    EC.BoardApi.CurrentSidebarStatus = SidebarStatus.Hidden;
                 });
                 // This reports the number of images still selected when the save ends, not the
                 // number actually copied.
