@@ -286,7 +286,7 @@ namespace EasiCamera.Shell
 
         protected override void OnExit(ExitEventArgs e)
         {
-            EC.Account.ClearAccountInfo();
+            EC.Account?.ClearAccountInfo();
             EC.CameraApi?.CurrentCameraController.HidComponent?.Release();
             Thread.Sleep(500);
             EC.AppConfig?.ConfigData?.Flush();
