@@ -104,6 +104,12 @@ namespace EasiCamera.Communication
         public void FindDevice(int times = 5)
         {
             if (!_isInitialized) return;
+            // A named address is sent to from this machine, whatever its interfaces.
+            if (Environment.GetEnvironmentVariable("EASICAMERA_DISCOVERY_ADDRESS") != null)
+            {
+                if (!_stopFindDevice) SendUdpBroadcast(IPAddress.Any, times);
+                return;
+            }
             var interfaces = NetworkInterface.GetAllNetworkInterfaces().Where(x =>
                 x.NetworkInterfaceType == NetworkInterfaceType.Wireless80211).ToList();
             foreach (var networkInterface in interfaces)

@@ -16,27 +16,37 @@ namespace EasiCamera.Tests.Communication
     public class DiscoveryAndHidTests
     {
         [Fact]
-        public void Discovery_PassesACameraAnswerToTheCallback_AndDropsItsOwnProbe()
+        public void Discovery_SendsItsProbeToTheNamedAddress_PassesTheAnswerToTheCallback_AndDropsItsOwnProbe()
         {
             // The probe goes to this machine, not to the broadcast address.
             Environment.SetEnvironmentVariable("EASICAMERA_DISCOVERY_ADDRESS", "127.0.0.1");
             Ec.Set(nameof(EC.CameraApi), null);
             var found = new BlockingCollection<string>();
-            var discovery = new UdpCommunication(found.Add);
+            const string probe = "v=1\\r\\nc=1\\r\\n";
             const string answer = "{\"v\":\"1\",\"c\":\"2\",\"ip\":\"127.0.0.1\",\"com_port\":8008}";
+            // The camera listens on 7877 of that address; the discovery binds that port on any address.
+            var camera = new UdpClient { ExclusiveAddressUse = false };
+            camera.Client.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.ReuseAddress, true);
+            camera.Client.Bind(new IPEndPoint(IPAddress.Loopback, 7877));
+            camera.Client.ReceiveTimeout = 5000;
+            var discovery = new UdpCommunication(found.Add);
             try
             {
+                var prober = new IPEndPoint(IPAddress.Any, 0);
+                Assert.Equal(probe, Encoding.Default.GetString(camera.Receive(ref prober)));
+                // The camera stops listening, or it would hear its own answer. The prober's socket
+                // shares the port for a moment, so the answer is sent until heard, each time from
+                // another port, after an echo of the probe.
+                camera.Close();
                 string message = null;
-                // The receiver binds on its own thread; the camera answers until it is heard, each
-                // time from another port, as another program on this machine may listen on 7877 too.
                 for (var i = 0; i < 50 && message == null; i++)
                 {
-                    using (var camera = new UdpClient(new IPEndPoint(IPAddress.Loopback, 0)))
+                    using (var reply = new UdpClient(new IPEndPoint(IPAddress.Loopback, 0)))
                     {
-                        foreach (var text in new[] { "v=1\\r\\nc=1\\r\\n", answer })
+                        foreach (var text in new[] { probe, answer })
                         {
                             var data = Encoding.Default.GetBytes(text);
-                            camera.Send(data, data.Length, new IPEndPoint(IPAddress.Loopback, 7877));
+                            reply.Send(data, data.Length, prober);
                         }
                     }
                     found.TryTake(out message, 100);
@@ -45,6 +55,7 @@ namespace EasiCamera.Tests.Communication
             }
             finally
             {
+                camera.Close();
                 discovery.DisposeClients();
                 Environment.SetEnvironmentVariable("EASICAMERA_DISCOVERY_ADDRESS", null);
             }
