@@ -1,8 +1,11 @@
-// Stand-in for the maker's localisation (Sytazo.Windows.Localization): only the members EasiCamera calls; texts come from the added language sources.
+// Stand-in for the maker's localisation (Sytazo.Windows.Localization): only the members EasiCamera calls; texts come from the added language sources
+// and are published in the application's resources for {DynamicResource Lang.*}.
 using System;
 using System.Collections.Generic;
+using System.Collections.ObjectModel;
 using System.Globalization;
 using System.Linq;
+using System.Windows;
 
 namespace Sytazo.Windows.Localization
 {
@@ -12,20 +15,47 @@ namespace Sytazo.Windows.Localization
 
         private static int _sourceCount;
 
+        private static CultureInfo _current = CultureInfo.CurrentUICulture;
+
+        private static CultureInfo _default;
+
+        private static List<string> _publishedKeys = new List<string>();
+
+        static Lang()
+        {
+            Sources.CollectionChanged += (sender, e) => Publish();
+        }
+
         /// <summary>
         /// The language of the texts.
         /// </summary>
-        public static CultureInfo Current { get; set; } = CultureInfo.CurrentUICulture;
+        public static CultureInfo Current
+        {
+            get => _current;
+            set
+            {
+                _current = value;
+                Publish();
+            }
+        }
 
         /// <summary>
         /// The language asked when the current one lacks a key.
         /// </summary>
-        public static CultureInfo Default { get; set; }
+        public static CultureInfo Default
+        {
+            get => _default;
+            set
+            {
+                _default = value;
+                Publish();
+            }
+        }
 
         /// <summary>
         /// Where the languages are read from.
         /// </summary>
-        public static List<ILanguageSource> Sources { get; } = new List<ILanguageSource>();
+        public static ObservableCollection<ILanguageSource> Sources { get; } = new ObservableCollection<ILanguageSource>();
 
         public static event Func<object, LanguageKeyNotFoundEventArgs, string> CurrentLanguageKeyNotFound;
 
@@ -50,11 +80,13 @@ namespace Sytazo.Windows.Localization
             return value != null;
         }
 
-        private static string Find(CultureInfo culture, string key)
+        private static string Find(CultureInfo culture, string key) => Texts(culture).TryGetValue(key, out var value) ? value : null;
+
+        private static Dictionary<string, string> Texts(CultureInfo culture)
         {
             if (culture == null)
             {
-                return null;
+                return new Dictionary<string, string>();
             }
             Dictionary<string, string> texts;
             // Tests and the start read texts on several threads while sources are added.
@@ -79,7 +111,36 @@ namespace Sytazo.Windows.Localization
                     _texts[culture.Name] = texts;
                 }
             }
-            return texts.TryGetValue(key, out var value) ? value : null;
+            return texts;
+        }
+
+        /// <summary>
+        /// Puts the texts in the application's resources under their keys, the current language's
+        /// over the default's, in place of those put there before; no application, nothing to do.
+        /// </summary>
+        private static void Publish()
+        {
+            var application = Application.Current;
+            if (application != null)
+            {
+                Publish(application);
+            }
+        }
+
+        private static void Publish(Application application)
+        {
+            var resources = application.Resources;
+            var texts = new Dictionary<string, string>();
+            foreach (var kv in Texts(Default).Concat(Texts(Current)))
+            {
+                texts[kv.Key] = kv.Value;
+            }
+            _publishedKeys.ForEach(resources.Remove);
+            foreach (var kv in texts)
+            {
+                resources[kv.Key] = kv.Value;
+            }
+            _publishedKeys = texts.Keys.ToList();
         }
     }
 

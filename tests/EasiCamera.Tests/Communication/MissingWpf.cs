@@ -5,8 +5,8 @@ using System.Reflection.Emit;
 namespace EasiCamera.Tests.Communication
 {
     /// <summary>
-    /// Mono has no WPF. The WPF members that the link code and 009's ReservedValues and IImageService
-    /// name are declared here, doing nothing, so that those load and the link code runs.
+    /// Mono has no WPF. The WPF members that the link code, 009's ReservedValues and IImageService and
+    /// the Lang stand-in name are declared here, doing nothing (no application), so that those load and run.
     /// </summary>
     internal static class MissingWpf
     {

@@ -5,6 +5,7 @@ using System.Linq;
 using System.Text.RegularExpressions;
 using EasiCamera.Shell.Localizations;
 using EasiCamera.Shell.Localizations.Yaml;
+using EasiCamera.Tests.Communication;
 using Sytazo.Windows.Localization;
 using Xunit;
 
@@ -14,6 +15,8 @@ namespace EasiCamera.Tests.Shell
     /// The language job as CultureExtension starts it: CultureUtils.InitCulture reads the YAML files
     /// of the Localizations folder into Lang.
     /// </summary>
+    // With the link tests, which use MissingWpf too: Mono aborts when two threads resolve its types at once.
+    [Collection("Communication")]
     public class LanguageTests
     {
         private static readonly string Bin = Path.GetDirectoryName(typeof(LanguageTests).Assembly.Location);
@@ -21,6 +24,8 @@ namespace EasiCamera.Tests.Shell
         [Fact]
         public void InitCulture_ReadsTheYamlIntoDottedKeys_AndAMissingKeyGivesItsLastPart()
         {
+            // Lang publishes the texts in the WPF application's resources; Mono has no WPF, and no application is running.
+            MissingWpf.Declare();
             CultureUtils.InitCulture();
             // The test host's base folder is not the program's, so the copied Localizations folder is added as well.
             Lang.Sources.Add(new YamlLanguageSource(Path.Combine(Bin, "Localizations")));
@@ -45,11 +50,19 @@ namespace EasiCamera.Tests.Shell
                 .Where(x => x.EndsWith(".cs") || x.EndsWith(".xaml"))
                 .Where(x => !x.Substring(root.Length).Split(Path.DirectorySeparatorChar).Any(skip.Contains));
             var pattern = new Regex("\"(Lang\\.[A-Za-z0-9_.]*[A-Za-z0-9_])\"|\\{DynamicResource (Lang\\.[A-Za-z0-9_.]+)\\}");
+            // Keys built from names: "Lang.ImageMenu." + each button ImageMenu adds, "Lang.Update." + each progress UpdateDialogViewModel shows.
+            var button = new Regex("AddButton\\(\"(\\w+)\"");
             var missing = files
-                .SelectMany(file => pattern.Matches(File.ReadAllText(file)).Cast<Match>()
-                    .Select(m => m.Groups[1].Success ? m.Groups[1].Value : m.Groups[2].Value)
-                    .Select(key => key + " (" + Path.GetFileName(file) + ")")
-                    .Where(x => !texts.ContainsKey(x.Split(' ')[0]) && !x.StartsWith("Lang.EasiExplorer.No ")))
+                .SelectMany(file =>
+                {
+                    var text = File.ReadAllText(file);
+                    return pattern.Matches(text).Cast<Match>()
+                        .Select(m => m.Groups[1].Success ? m.Groups[1].Value : m.Groups[2].Value)
+                        .Concat(button.Matches(text).Cast<Match>().Select(m => "Lang.ImageMenu." + m.Groups[1].Value))
+                        .Select(key => key + " (" + Path.GetFileName(file) + ")");
+                })
+                .Concat(Enum.GetValues(typeof(CheckingProgress)).Cast<CheckingProgress>().Select(x => "Lang.Update." + x + " (UpdateDialogViewModel.cs)"))
+                .Where(x => !texts.ContainsKey(x.Split(' ')[0]) && !x.StartsWith("Lang.EasiExplorer.No "))
                 .Distinct().ToList();
 
             Assert.True(missing.Count == 0, "Missing: " + string.Join(", ", missing));
