@@ -1,6 +1,7 @@
 using System;
 using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Media;
 using System.Windows.Media.Imaging;
 
 namespace DrareNex
@@ -17,7 +18,11 @@ namespace DrareNex
 
         public ImageButton()
         {
-            Template = new ControlTemplate(typeof(ImageButton)) { VisualTree = new FrameworkElementFactory(typeof(ContentPresenter)) };
+            // A transparent background under the image, so the button takes clicks over its whole area.
+            var background = new FrameworkElementFactory(typeof(Border));
+            background.SetValue(Border.BackgroundProperty, Brushes.Transparent);
+            background.AppendChild(new FrameworkElementFactory(typeof(ContentPresenter)));
+            Template = new ControlTemplate(typeof(ImageButton)) { VisualTree = background };
             Content = _image;
         }
 

@@ -108,6 +108,8 @@ namespace DrareNex
         public UpdateInfoWindow()
         {
             InitializeComponent();
+            MinimizeButton.NormalImage = Langer.GetLan("MinimizePath");
+            MinimizeButton.PressedImage = Langer.GetLan("MinimizePath");
             // The icon starts hidden and uses the running application's own executable icon. It is
             // shown only while this window is not visible.
             _taskbarIcon = new NotifyIcon
