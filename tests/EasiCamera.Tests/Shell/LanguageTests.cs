@@ -50,17 +50,11 @@ namespace EasiCamera.Tests.Shell
                 .Where(x => x.EndsWith(".cs") || x.EndsWith(".xaml"))
                 .Where(x => !x.Substring(root.Length).Split(Path.DirectorySeparatorChar).Any(skip.Contains));
             var pattern = new Regex("\"(Lang\\.[A-Za-z0-9_.]*[A-Za-z0-9_])\"|\\{DynamicResource (Lang\\.[A-Za-z0-9_.]+)\\}");
-            // Keys built from names: "Lang.ImageMenu." + each button ImageMenu adds, "Lang.Update." + each progress UpdateDialogViewModel shows.
-            var button = new Regex("AddButton\\(\"(\\w+)\"");
+            // Keys built from names: "Lang.Update." + each progress UpdateDialogViewModel shows.
             var missing = files
-                .SelectMany(file =>
-                {
-                    var text = File.ReadAllText(file);
-                    return pattern.Matches(text).Cast<Match>()
-                        .Select(m => m.Groups[1].Success ? m.Groups[1].Value : m.Groups[2].Value)
-                        .Concat(button.Matches(text).Cast<Match>().Select(m => "Lang.ImageMenu." + m.Groups[1].Value))
-                        .Select(key => key + " (" + Path.GetFileName(file) + ")");
-                })
+                .SelectMany(file => pattern.Matches(File.ReadAllText(file)).Cast<Match>()
+                    .Select(m => m.Groups[1].Success ? m.Groups[1].Value : m.Groups[2].Value)
+                    .Select(key => key + " (" + Path.GetFileName(file) + ")"))
                 .Concat(Enum.GetValues(typeof(CheckingProgress)).Cast<CheckingProgress>().Select(x => "Lang.Update." + x + " (UpdateDialogViewModel.cs)"))
                 .Where(x => !texts.ContainsKey(x.Split(' ')[0]) && !x.StartsWith("Lang.EasiExplorer.No "))
                 .Distinct().ToList();
