@@ -39,11 +39,27 @@ namespace EasiCamera.Tests.Business
 
         private string[] Written(int count)
         {
-            for (var i = 0; i < 50 && (!File.Exists(_written) || File.ReadAllLines(_written).Length < count); i++)
+            for (var i = 0; i < 50 && Lines().Length < count; i++)
             {
                 Thread.Sleep(50);
             }
-            return File.ReadAllLines(_written);
+            return Lines();
+        }
+
+        /// <summary>
+        /// Reads the file open to writing: the device's write fails, and is lost, while a reader
+        /// keeps it out (Mono checks sharing within the process).
+        /// </summary>
+        private string[] Lines()
+        {
+            if (!File.Exists(_written))
+            {
+                return new string[0];
+            }
+            using (var reader = new StreamReader(new FileStream(_written, FileMode.Open, FileAccess.Read, FileShare.ReadWrite)))
+            {
+                return reader.ReadToEnd().Split(new[] { Environment.NewLine }, StringSplitOptions.RemoveEmptyEntries);
+            }
         }
 
         [Fact]
