@@ -70,7 +70,15 @@ namespace EasiCamera.Tests.Communication
             try
             {
                 Assert.True(await Task.Run(() => link.TryStartTcpClientAsync("127.0.0.1", ((IPEndPoint)camera.LocalEndpoint).Port)));
-                using (var first = camera.AcceptTcpClient())
+                // A connect the link waited on longer than 800 ms (a busy machine) it closed and made
+                // again: the camera takes the last connection, the one the link keeps.
+                var accepted = camera.AcceptTcpClient();
+                while (camera.Pending())
+                {
+                    accepted.Close();
+                    accepted = camera.AcceptTcpClient();
+                }
+                using (var first = accepted)
                 {
                     var stream = first.GetStream();
                     stream.ReadTimeout = 10000;
