@@ -87,6 +87,7 @@ namespace HidLibrary
         private const int PollMilliseconds = 20;
         private readonly CancellationTokenSource _disposed = new CancellationTokenSource();
         private readonly object _writeLock = new object();
+        private readonly object _readLock = new object();
 
         internal HidDevice(string devicePath, int vendorId, int productId)
         {
@@ -120,9 +121,17 @@ namespace HidLibrary
                     var next = Directory.Exists(inbox) ? Directory.GetFiles(inbox).OrderBy(f => f, StringComparer.Ordinal).FirstOrDefault() : null;
                     if (next != null)
                     {
-                        var data = File.ReadAllBytes(next);
-                        File.Delete(next);
-                        callback(new HidReport(this, data, HidDeviceData.ReadStatus.Success));
+                        // Taken and handed on under the lock Dispose takes: a device disposed
+                        // meanwhile leaves the report to the next reader.
+                        lock (_readLock)
+                        {
+                            if (!_disposed.IsCancellationRequested)
+                            {
+                                var data = File.ReadAllBytes(next);
+                                File.Delete(next);
+                                callback(new HidReport(this, data, HidDeviceData.ReadStatus.Success));
+                            }
+                        }
                         return;
                     }
                     try
@@ -161,8 +170,11 @@ namespace HidLibrary
 
         public void Dispose()
         {
-            IsOpen = false;
-            _disposed.Cancel();
+            lock (_readLock)
+            {
+                IsOpen = false;
+                _disposed.Cancel();
+            }
         }
 
         public override string ToString()
