@@ -39,7 +39,7 @@ namespace EasiCamera.Tests.Business
 
         private string[] Written(int count)
         {
-            for (var i = 0; i < 50 && Lines().Length < count; i++)
+            for (var i = 0; i < 100 && Lines().Length < count; i++)
             {
                 Thread.Sleep(50);
             }

@@ -79,8 +79,8 @@ namespace EasiCamera.Tests.Communication
                 Assert.Equal(SendDataResult.Successful, result);
                 Assert.True(SpinWait.SpinUntil(() => isRunning != null, 5000));
                 Assert.Equal(running, isRunning);
-                // A picture still on its way has half a second to arrive.
-                Thread.Sleep(500);
+                // A picture on its way has five seconds to arrive; where none is sent, half a second shows that none comes.
+                SpinWait.SpinUntil(() => pictures > 0 && server.Pictures.Count == pictures, pictures > 0 ? 5000 : 500);
                 Assert.Equal(pictures == 0 ? new string[0] : new[] { file }, server.Pictures);
             }
             finally

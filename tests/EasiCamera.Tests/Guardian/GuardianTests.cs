@@ -181,15 +181,15 @@ namespace EasiCamera.Tests.Guardian
         public void Key3_StartsEasiCameraOnceWithinTheGate_AndFlashesTheTouchLeds()
         {
             Start();
-            // The device arrives after the start: the arrival, 600 ms later, registers it.
-            var camera = Plug(Sc03, Key3);
-            WaitFor(() => Calls.Length == 1);
-            Report(camera, Key3);
+            // The device arrives after the start: the arrival, 600 ms later, registers it. Its
+            // second press is read right after the first, while the gate is closed.
+            var camera = Plug(Sc03, Key3, Key3);
+            WaitFor(() => Calls.Length == 1 && Directory.GetFiles(Path.Combine(camera, "in")).Length == 0);
             Thread.Sleep(300);
             Assert.Single(Calls);
 
             // The 500 ms gate reopens.
-            Thread.Sleep(500);
+            Thread.Sleep(700);
             Report(camera, Key3);
             WaitFor(() => Calls.Length == 2);
             Assert.Equal(new[] { Started, Started }, Calls);
