@@ -21,12 +21,13 @@ namespace EasiCamera.Communication
     {
         private UdpClient _udpRecvClient;
         private const int DefaultPort = 7877;
+        private const string DiscoveryAddressVariable = "EASICAMERA_DISCOVERY_ADDRESS";
         /// <summary>
         /// The probe goes to the broadcast address, or to the address that the environment variable
         /// EASICAMERA_DISCOVERY_ADDRESS names.
         /// </summary>
         private static IPEndPoint BroadcastEndPoint => new IPEndPoint(
-            IPAddress.Parse(Environment.GetEnvironmentVariable("EASICAMERA_DISCOVERY_ADDRESS") ?? "255.255.255.255"), DefaultPort);
+            IPAddress.Parse(Environment.GetEnvironmentVariable(DiscoveryAddressVariable) ?? "255.255.255.255"), DefaultPort);
         private List<IPAddress> _hostIps;
         /// <summary>
         /// In a regular C# string "\\r\\n" gives a backslash followed by r and n, not a CR LF line
@@ -105,7 +106,7 @@ namespace EasiCamera.Communication
         {
             if (!_isInitialized) return;
             // A named address is sent to from this machine, whatever its interfaces.
-            if (Environment.GetEnvironmentVariable("EASICAMERA_DISCOVERY_ADDRESS") != null)
+            if (Environment.GetEnvironmentVariable(DiscoveryAddressVariable) != null)
             {
                 if (!_stopFindDevice) SendUdpBroadcast(IPAddress.Any, times);
                 return;

@@ -247,7 +247,7 @@ namespace EasiCamera.UI
             EC.EventReporter.ReportEvent("ie_TotalTime",
                 DiagnosticsLog.ConvertImageEnhanceServiceTimeToString((DateTime.Now - _enterTime).TotalSeconds));
 
-            // Puts the status back to Ready before the handlers are detached; a status change
+            // Puts the status back to ExitSearch before the handlers are detached; a status change
             // raised here still reaches ImageEnhanceService_ImageDiscernStatusSwitched and clears
             // the adorners.
             _viewModel.SetImageEnhanceStatus(ImageDiscernStatus.ExitSearch);
@@ -472,7 +472,7 @@ namespace EasiCamera.UI
         }
 
         /// <summary>
-        /// One tips adorner for each status; Ready, and any status not listed, show no tips.
+        /// One tips adorner for each status; ExitSearch, and any status not listed, show no tips.
         /// </summary>
         private Adorner GetTipsAdorner(ImageDiscernStatus status, FrameworkElement element)
         {

@@ -69,7 +69,7 @@ namespace EasiCamera.UI
         }
 
         /// <summary>
-        /// Sizes are made uniform before entering enhance mode, and the status is set to Enhanced
+        /// Sizes are made uniform before entering enhance mode, and the status is set to PrepareSearch
         /// only after the mode is entered.
         /// </summary>
         private void StartImageEnhance(EnhanceImageType types)

@@ -127,6 +127,8 @@ namespace Sytazo.Windows.Localization
             }
         }
 
+        // Apart from Publish(): a method is compiled whole, and where WPF is missing (the tests under
+        // Mono) only Application.Current is declared.
         private static void Publish(Application application)
         {
             var resources = application.Resources;
