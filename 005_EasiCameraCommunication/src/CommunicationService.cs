@@ -282,7 +282,7 @@ namespace EasiCamera.Communication
             try
             {
                 _actionMessageClient.Init();
-                // Successful means the handshake and server-info request were sent; queued
+                // Success means the handshake and server-info request were sent; queued
                 // messages go out only from the reply handlers.
                 var connectResult = _actionMessageClient.Connect("127.0.0.1", 3123);
                 if (connectResult)
@@ -291,18 +291,18 @@ namespace EasiCamera.Communication
                     _actionMessageClient.SendMessage(new AppHandshakeMessage { AppName = AppName });
                     _actionMessageClient.Start();
                     _actionMessageClient.SendMessage(new RequestServerInfoMessage());
-                    return CommunicationModel.SendDataResult.Successful;
+                    return CommunicationModel.SendDataResult.Success;
                 }
                 else
                 {
                     Log.Info("[SendMessage]Connect fail.");
-                    return CommunicationModel.SendDataResult.ConnectFail;
+                    return CommunicationModel.SendDataResult.ProgramServerConnectFail;
                 }
             }
             catch (Exception ex)
             {
                 Log.Warn("error sending message to swenserver:" + ex);
-                return CommunicationModel.SendDataResult.ExceptionOccur;
+                return CommunicationModel.SendDataResult.OtherException;
             }
         }
         private void MessageReceivedCallBack(object sender, MessageEventArgs<ResponseNoteInfo2Message> args)

@@ -18,6 +18,5 @@ namespace EasiCamera
         /// 工作不正常
         /// </summary>
         Exceptional = 2,
-        NormalWarning = Exceptional,
     }
 }

@@ -35,11 +35,6 @@ namespace EasiCamera
         /// 有可更新的版本，检查到更新包
         /// </summary>
         UpdateReady ,
-        Checking = IsChecking,
-        Error = BadNetwrok,
-        UpToDate = IsNewest,
-        Found = UpdateChecked,
-        Succeed = UpdateReady,
     }
 
     /// <summary>
@@ -52,8 +47,5 @@ namespace EasiCamera
         Ready,
         Running,
         Completed,
-        Waiting = Ready,
-        Checking = Running,
-        Checked = Completed,
     }
 }

@@ -37,10 +37,6 @@ namespace EasiCamera
             /// 其他异常
             /// </summary>
             OtherException,
-            Successful = Success,
-            Accept = CmdSuccess,
-            ConnectFail = ProgramServerConnectFail,
-            ExceptionOccur = OtherException,
             AllFilePathNotFound,
         };
     }

@@ -16,13 +16,5 @@ namespace EasiCamera
         FullScreen = 0x02,
 
         Exited = 0x04,
-        Idle = None,
-        Initializing = None,
-        Initiating = None,
-        ContrastMode = Normal,
-        Displaying = Normal,
-        FullScreenMode = FullScreen,
-        Exiting = Exited,
-        Closed = Exited,
     }
 }

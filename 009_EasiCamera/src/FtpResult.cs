@@ -12,9 +12,5 @@ namespace EasiCamera
         DiskError,
 
         UnknownError,
-        Succeed = Success,
-        Failed = WebError,
-        TransmitFortbid = DiskError,
-        Other = UnknownError,
     }
 }

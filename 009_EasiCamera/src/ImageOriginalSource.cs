@@ -29,9 +29,5 @@ namespace EasiCamera
         /// 视频
         /// </summary>
         Video,
-        FromCamera = Capture,
-        ImageEnhance = Enhance,
-        LocalVideoOpen = Video,
-        Remote = VelsatecLink,
     }
 }

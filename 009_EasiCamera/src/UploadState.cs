@@ -12,10 +12,5 @@ namespace EasiCamera
         UploadSuccess,
 
         UploadFailed,
-        Readied = NotStarting,
-        NotStart = NotStarting,
-        Succeed = UploadSuccess,
-        UploadSucc = UploadSuccess,
-        Failed = UploadFailed,
     }
 }

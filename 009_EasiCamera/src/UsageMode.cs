@@ -24,9 +24,5 @@ namespace EasiCamera
         Document,
         OnlyStorage,
         PreviewAndStorage,
-        Video = DynamicMode,
-        Text = TextMode,
-        Photo = PhotoMode,
-        Auto = NoMode,
     }
 }

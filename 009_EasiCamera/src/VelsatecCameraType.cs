@@ -98,17 +98,6 @@ namespace EasiCamera
         /// The next free bit after this one is 0x20000.
         /// </summary>
         SC13 = 0x10000,
-        Unknown = None,
-        Sc01 = SC01,
-        Sc02 = SC02,
-        Sc03 = SC03,
-        Sc03C = SC03C,
-        Sc05 = SC05,
-        A3 = SC05,
-        Sc07 = SC07,
-        Sc08 = SC08_USB,
-        F2 = F2Camera,
-        F3 = F3Camera,
         CamSmall = 0x20000,
         CamUSB = 0x40000,
         Cam90Orientation = 0x80000,

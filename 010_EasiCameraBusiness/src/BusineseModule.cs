@@ -245,17 +245,17 @@ namespace EasiCamera.Business
                 });
             ECCommands.ToDynamicMode = new DelegateCommand(() =>
             {
-                EC.CameraApi.ChangeCameraUsageMode(UsageMode.Video);
+                EC.CameraApi.ChangeCameraUsageMode(UsageMode.DynamicMode);
                 EC.EventReporter.ReportEvent("adj_dynamicMode");
             });
             ECCommands.ToTextMode = new DelegateCommand(() =>
             {
-                EC.CameraApi.ChangeCameraUsageMode(UsageMode.Text);
+                EC.CameraApi.ChangeCameraUsageMode(UsageMode.TextMode);
                 EC.EventReporter.ReportEvent("adj_textMode");
             });
             ECCommands.ToPhotoMode = new DelegateCommand(() =>
             {
-                EC.CameraApi.ChangeCameraUsageMode(UsageMode.Photo);
+                EC.CameraApi.ChangeCameraUsageMode(UsageMode.PhotoMode);
             });
 
             ECCommands.ResetViewToUniform = new DelegateCommand(SizeUniform);
@@ -275,7 +275,7 @@ namespace EasiCamera.Business
             // The A3 model has its light driven through the BacklightCompensation video proc-amp
             // property, set to 1 for on and 0 for off. Other models use the HID component, which
             // may be null; in that case only the flag is toggled.
-            var isSpecificSeeCam = element.Camera.IsSpecificVelsatecCamera(VelsatecCameraType.A3);
+            var isSpecificSeeCam = element.Camera.IsSpecificVelsatecCamera(VelsatecCameraType.SC05);
             if (EC.CameraApi.IsLedOn)
             {
                 // A3单独处理
@@ -349,7 +349,7 @@ namespace EasiCamera.Business
                         // Both Success and Accept count as delivered for the success notice. The
                         // result is logged in every case.
                         if (result == CommunicationModel.SendDataResult.Success ||
-                            result == CommunicationModel.SendDataResult.Accept)
+                            result == CommunicationModel.SendDataResult.CmdSuccess)
                         {
                             EC.BoardApi.RaiseCaptureSuccessfully(true);
                         }
@@ -395,7 +395,7 @@ namespace EasiCamera.Business
             if (cameraInstance.IsFreeze == false)
             {
                 // Sc07摄像头单独处理
-                if (cameraInfo.IsSpecificVelsatecCamera(VelsatecCameraType.Sc07))
+                if (cameraInfo.IsSpecificVelsatecCamera(VelsatecCameraType.SC07))
                 {
                     if (cameraInstance.HasVideoFrame == false)
                     {

@@ -53,7 +53,7 @@ namespace EasiCamera.Business
 		    // In full screen the list is restored later from _tempCacheItems, so items added
 		    // meanwhile must also go into the cache or they would be lost when the view is
 		    // resized.
-		    if (CurrentSession.Status == ContrastViewStatus.FullScreenMode && _tempCacheItems != null && !_tempCacheItems.Contains(viewItem))
+		    if (CurrentSession.Status == ContrastViewStatus.FullScreen && _tempCacheItems != null && !_tempCacheItems.Contains(viewItem))
 		    {
 			    if (_tempCacheItems.Contains(ContrastViewItem.EmptyViewItem))
 			        _tempCacheItems.Remove(ContrastViewItem.EmptyViewItem);
@@ -87,7 +87,7 @@ namespace EasiCamera.Business
 
 			CurrentSession = session ?? new ContrastViewSession();
 			var oldViewStatus = CurrentSession.Status;
-			CurrentSession.Status = ContrastViewStatus.ContrastMode;
+			CurrentSession.Status = ContrastViewStatus.Normal;
 			
 			ViewStatusChanged?.Invoke(this, new ValueChangeEventArgs<ContrastViewStatus>(oldViewStatus, CurrentSession.Status));
             EC.BoardApi.CurrentSidebarStatus = SidebarStatus.ContrastView;
@@ -218,7 +218,7 @@ namespace EasiCamera.Business
 			    throw new ArgumentNullException("viewItem");
 
 			var oldViewStatus = CurrentSession.Status;
-			CurrentSession.Status = ContrastViewStatus.FullScreenMode;
+			CurrentSession.Status = ContrastViewStatus.FullScreen;
 		    SlideOperationManager.StashOldModeForCurrentOperationType();
             EC.BoardApi.CurrentSidebarStatus = SidebarStatus.FullScreenSidebar;
 
@@ -242,7 +242,7 @@ namespace EasiCamera.Business
                 // The status is checked again after the delays because the user may have left full
                 // screen meanwhile. Existing brushes are closed and replaced by a single 3840x2160
                 // brush, under LockObject.
-                if (EC.ContrastViewService.CurrentSession.Status == ContrastViewStatus.FullScreenMode)
+                if (EC.ContrastViewService.CurrentSession.Status == ContrastViewStatus.FullScreen)
                 {
                     lock (LockObject)
                     {
@@ -367,7 +367,7 @@ namespace EasiCamera.Business
 		/// </summary>
 		private void HideSideBar()
 		{
-            if (CurrentSession.Status != ContrastViewStatus.ContrastMode ||
+            if (CurrentSession.Status != ContrastViewStatus.Normal ||
 				CurrentSession.ContrastViewItems.Count(x => !x.Equals(ContrastViewItem.EmptyViewItem)) <= 1)
 			    return;
 		    if (PenModeProvider.IsPenMode(EC.BoardApi.CurrentMode) ||

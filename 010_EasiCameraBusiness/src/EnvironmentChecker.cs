@@ -88,9 +88,9 @@ namespace EasiCamera.Business
 		{
 		    Log.Info("To start enviroment checker.");
 		    CurrentNoticeText = Lang.Get("Lang.EnvironmentCheck.CheckingNotice");
-			CheckingStatus = CheckingStatus.Checking;
+			CheckingStatus = CheckingStatus.Running;
 
-			CheckItems.ForEach(c => c.CheckingStatus = CheckingStatus.Waiting);
+			CheckItems.ForEach(c => c.CheckingStatus = CheckingStatus.Ready);
             _cancelTokenSource = new CancellationTokenSource();
 			Task.Run(() =>
 			{
@@ -98,7 +98,7 @@ namespace EasiCamera.Business
 			    {
 			        for (var i = 0; !_cancelTokenSource.IsCancellationRequested && i < CheckItems.Count; i++)
 			        {
-			            if (CheckItems[i].CheckItemStatus() == CheckingResultStatus.NormalWarning)
+			            if (CheckItems[i].CheckItemStatus() == CheckingResultStatus.Exceptional)
 			                AllCheckItemPass = false;
 			        }
 			        if (_cancelTokenSource.IsCancellationRequested)
@@ -119,7 +119,7 @@ namespace EasiCamera.Business
 			{
 			    if (!r.IsCanceled && r.Exception == null)
                 {
-                    CheckingStatus = CheckingStatus.Checked;
+                    CheckingStatus = CheckingStatus.Completed;
                     CurrentNoticeText = Lang.Get(_allCheckItemPass ? "Lang.EnvironmentCheck.WorkingWellNotice" : "Lang.EnvironmentCheck.ExceptionalMainNotice");
 			    }
 			});

@@ -458,7 +458,7 @@ namespace EasiCamera.Business
                 // Resolutions is shared and holds the list of the last camera passed in.
                 Resolutions.Clear();
                 VelsatecCameraType velsatecCameraType;
-                if (cameraInfo.IsVelsatecCamera(out velsatecCameraType) && velsatecCameraType == VelsatecCameraType.Sc08)
+                if (cameraInfo.IsVelsatecCamera(out velsatecCameraType) && velsatecCameraType == VelsatecCameraType.SC08_USB)
                 {
                     // For SC08 devices, sizes whose dimensions sum to 2000 or 2240 are dropped.
                     resolutions.RemoveAll(r => r.DimensionSum() == 2000 || r.DimensionSum() == 2240);
@@ -546,9 +546,9 @@ namespace EasiCamera.Business
                 // Cameras, in either direction.
                 return
                     devices.Except(Cameras, comparer)
-                        .Any(c => c.IsSpecificVelsatecCamera(VelsatecCameraType.Sc03)) ||
+                        .Any(c => c.IsSpecificVelsatecCamera(VelsatecCameraType.SC03)) ||
                     Cameras.Except(devices, comparer)
-                        .Any(c => c.IsSpecificVelsatecCamera(VelsatecCameraType.Sc03));
+                        .Any(c => c.IsSpecificVelsatecCamera(VelsatecCameraType.SC03));
             }
             return false;
         }

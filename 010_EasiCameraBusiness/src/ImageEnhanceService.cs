@@ -47,7 +47,7 @@ namespace EasiCamera.Business
                 if (imageDiscernViewModel != null && imageDiscernViewModel.CurrentStatus == ImageDiscernStatus.SecondError)
                 {
                     RotateFlipType rotateFlip = RotateFlipType.RotateNoneFlipNone;
-                    if (EC.CameraApi.DeviceViewModel.MainPreViewElement.Camera.IsSpecificVelsatecCamera(VelsatecCameraType.Sc07))
+                    if (EC.CameraApi.DeviceViewModel.MainPreViewElement.Camera.IsSpecificVelsatecCamera(VelsatecCameraType.SC07))
                     {
                         // Adding 36000 before the modulo keeps negative angles positive; for
                         // example -90 gives 35910 % 360 = 270. Angles that are not right angles

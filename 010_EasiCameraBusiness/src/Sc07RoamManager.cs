@@ -77,7 +77,7 @@ namespace EasiCamera.Business
             WindowSize = new Size(EC.BoardApi.Board.ActualWidth, EC.BoardApi.Board.ActualHeight);
             _currentSldie = EC.BoardApi.CurrentSlide as TransformSlide;
             _sc07CameraInfo = EC.CameraApi.DeviceViewModel.MainPreViewElement.Camera;
-            if (!_sc07CameraInfo.IsSpecificVelsatecCamera(VelsatecCameraType.Sc07))
+            if (!_sc07CameraInfo.IsSpecificVelsatecCamera(VelsatecCameraType.SC07))
                 throw new InvalidOperationException("当前展台并非是SC07展台，无法使用该Sc07RoamManager实例");
             _sc07CameraController = EC.CameraApi.DeviceViewModel.MainPreViewElement.CameraInstance;
             // A zero camera zoom is read as 1 so the multiplicative zoom in Zoom can grow from it.

@@ -248,7 +248,7 @@ namespace EasiCamera.Business
                 {
                     Application.Current.Dispatcher.Invoke(() =>
                     {
-                        var imageModel = new ImageModel(filePath, s, ImageOriginalSource.LocalVideoOpen);
+                        var imageModel = new ImageModel(filePath, s, ImageOriginalSource.Video);
                         EC.ImageApi.ImagesViewModel.Images.Add(imageModel);
                         MediaExtension.SetModel(slide, imageModel);
                     });

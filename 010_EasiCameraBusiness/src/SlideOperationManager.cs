@@ -176,7 +176,7 @@ namespace EasiCamera.Business
             if (EC.BoardApi.CurrentSlide.Equals(EC.BoardApi.Board.GetCameraSlide()))
             {
                 var currentCameraInfo = EC.CameraApi.DeviceViewModel.MainPreViewElement?.Camera;
-                if (currentCameraInfo != null && currentCameraInfo.IsSpecificVelsatecCamera(VelsatecCameraType.Sc07))
+                if (currentCameraInfo != null && currentCameraInfo.IsSpecificVelsatecCamera(VelsatecCameraType.SC07))
                 {
                     operationType = SlideOperationType.Sc07;
                 }

@@ -55,7 +55,7 @@ namespace EasiCamera.UI
                     UiService.SideBarManager.SelectPictureItems();
                     UiService.SideBarManager.ShowSideBar();
                 }
-                SlideHelper.InsertPictureSlide(new ImageModel(e, ImageOriginalSource.FromCamera), true);
+                SlideHelper.InsertPictureSlide(new ImageModel(e, ImageOriginalSource.Capture), true);
             });
         }
     }

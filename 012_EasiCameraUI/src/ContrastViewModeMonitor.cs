@@ -35,7 +35,7 @@ namespace EasiCamera.UI
 
         #region Private Variables
         /// <summary>
-        /// Null means the default item has not been chosen for this session; the Initiating status
+        /// Null means the default item has not been chosen for this session; the None status
         /// resets it to null so the next switch-on chooses again, and it becomes false once the
         /// default slide is deselected.
         /// </summary>
@@ -58,7 +58,7 @@ namespace EasiCamera.UI
             CameraListBox.IsEnabled = true;
             switch (e.NewValue)
             {
-                case ContrastViewStatus.Initiating:
+                case ContrastViewStatus.None:
                     {
                         _isDefaultSelectedItemExisted = null;
                         _defaultSelectedItem = null;

@@ -342,7 +342,7 @@ namespace EasiCamera.UI
                     var fileName = System.IO.Path.Combine(EC.Path.CurrentPhotoSaveFolder, $@"{Guid.NewGuid():N}.jpg");
                     ImageHelper.SaveBitmapSourceAsJpg(ImageHelper.BitmapImageFromFile(image.FilePath),
                         ImageHelper.ImageRotateFlipType, fileName);
-                    SlideHelper.InsertPictureSlide(new ImageModel(fileName, ImageOriginalSource.ImageEnhance), true);
+                    SlideHelper.InsertPictureSlide(new ImageModel(fileName, ImageOriginalSource.Enhance), true);
                 }
                 else
                 {
@@ -720,7 +720,7 @@ namespace EasiCamera.UI
             else if (item is ContrastViewDisplayToolBarItem)
             {
                 // Removed again in ContrastViewService_ViewStatusChanged when the status becomes
-                // Idle or Closed; clicking again before then adds a second handler.
+                // None or Exited; clicking again before then adds a second handler.
                 EC.ContrastViewService.ViewStatusChanged += ContrastViewService_ViewStatusChanged;
             }
             else if (item is RichScanDisplayToolBarItem || item is CompositionCorrectionDisplayToolBarItem)
@@ -761,12 +761,12 @@ namespace EasiCamera.UI
 
         /// <summary>
         /// While a comparison session is active, the sidebar items are hidden and the comparison
-        /// bar is bound to the session; once it is Idle or Closed, the handler detaches itself.
+        /// bar is bound to the session; once it is None or Exited, the handler detaches itself.
         /// </summary>
         private void ContrastViewService_ViewStatusChanged(
             object sender, ValueChangeEventArgs<ContrastViewStatus> e)
         {
-            if (e.NewValue == ContrastViewStatus.Idle || e.NewValue == ContrastViewStatus.Closed)
+            if (e.NewValue == ContrastViewStatus.None || e.NewValue == ContrastViewStatus.Exited)
             {
                 ContrastViewSideBar.DataContext = null;
                 EC.ContrastViewService.ViewStatusChanged -= ContrastViewService_ViewStatusChanged;

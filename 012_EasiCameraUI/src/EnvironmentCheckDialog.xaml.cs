@@ -49,7 +49,7 @@ namespace EasiCamera.UI
         private void ButtonCheckNow_Click(object sender, RoutedEventArgs e)
         {
             //首次监测，判监测中状态
-            if (_viewModel.Checker.CheckingStatus != CheckingStatus.Checking)
+            if (_viewModel.Checker.CheckingStatus != CheckingStatus.Running)
             {
                 EC.EventReporter.ReportEvent("EnviromentCheck_Start");
                 _viewModel.Checker.CheckStart();

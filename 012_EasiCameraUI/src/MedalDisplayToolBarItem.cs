@@ -19,7 +19,7 @@ namespace EasiCamera.UI {
         /// on exit the binding is cleared so the button no longer takes it.
         /// </summary>
         private void ContrastViewService_ViewStatusChanged(object sender, ValueChangeEventArgs<ContrastViewStatus> e) {
-            if (e.NewValue == ContrastViewStatus.Displaying) {
+            if (e.NewValue == ContrastViewStatus.Normal) {
                 var converter = new IntToBoolConverter {
                     IsLessThanParameterDefault = true
                 };
@@ -30,7 +30,7 @@ namespace EasiCamera.UI {
                     ConverterParameter = "1"
                 };
                 this.SetBinding(IsCanClickDisabledProperty, binding);
-            } else if (e.NewValue == ContrastViewStatus.Exiting){
+            } else if (e.NewValue == ContrastViewStatus.Exited){
                 this.ClearValue(IsCanClickDisabledProperty);
                 
             }

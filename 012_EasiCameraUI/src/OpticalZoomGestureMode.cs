@@ -90,7 +90,7 @@ namespace EasiCamera.UI
             var camera = EC.CameraApi.DeviceViewModel.MainPreViewElement?.Camera;
             // Any camera other than an Sc07 switches straight to the None mode and returns before
             // any handler is wired, so Detach must tolerate a partial Attach.
-            if (camera == null || camera.IsSpecificVelsatecCamera(VelsatecCameraType.Sc07) == false)
+            if (camera == null || camera.IsSpecificVelsatecCamera(VelsatecCameraType.SC07) == false)
             {
                 GestureModeController.SwitchGestureMode(GestureModeType.Normal);
                 return;

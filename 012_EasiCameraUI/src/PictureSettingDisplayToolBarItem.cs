@@ -21,7 +21,7 @@ namespace EasiCamera.UI {
         /// only applies inside that view.
         /// </summary>
         private void ContrastViewService_ViewStatusChanged(object sender, ValueChangeEventArgs<ContrastViewStatus> e) {
-            if (e.NewValue == ContrastViewStatus.Displaying) {
+            if (e.NewValue == ContrastViewStatus.Normal) {
                 
                 var binding = new Binding {
                     Path = new PropertyPath("SelectedViewItem"),
@@ -29,7 +29,7 @@ namespace EasiCamera.UI {
                     Converter = new SelectedContrastViewItemToBoolConverter()
                 };
                 this.SetBinding(IsCanClickDisabledProperty, binding);
-            } else if (e.NewValue == ContrastViewStatus.Exiting){
+            } else if (e.NewValue == ContrastViewStatus.Exited){
                 this.ClearValue(IsCanClickDisabledProperty);
             }
         }

@@ -43,8 +43,8 @@ namespace EasiCamera.UI
 
         private void OnChecking(CheckingEventArgs e)
         {
-            IsBadNetwork = e.Progress == CheckingProgress.Error;
-            Message = e.Progress == CheckingProgress.Found && e.DownLoadPercent > 0
+            IsBadNetwork = e.Progress == CheckingProgress.BadNetwrok;
+            Message = e.Progress == CheckingProgress.UpdateChecked && e.DownLoadPercent > 0
                 ? e.DownLoadPercent + "%"
                 : Lang.Get("Lang.Update." + e.Progress);
             foreach (var name in new[] { nameof(HasUpdate), nameof(IsUpdateReady), nameof(IsBadNetwork), nameof(NewVersion), nameof(Message) })

@@ -20,7 +20,7 @@ namespace EasiCamera.UI
             // Visible only while a session exists and is still initializing; any other status, or
             // no session, collapses it.
             if (EC.ContrastViewService?.CurrentSession != null &&
-                contrastViewStatus == ContrastViewStatus.Initializing)
+                contrastViewStatus == ContrastViewStatus.None)
             {
                 return Visibility.Visible;
             }
@@ -42,7 +42,7 @@ namespace EasiCamera.UI
             // state, so it refreshes only when the binding re-evaluates.
             var sessionValue = EC.ContrastViewService?.CurrentSession;
             if (sessionValue != null &&
-                sessionValue.Status != ContrastViewStatus.Closed &&
+                sessionValue.Status != ContrastViewStatus.Exited &&
                 EC.BoardApi.CurrentSidebarStatus == SidebarStatus.Normal)
             {
                     return Visibility.Visible;

@@ -143,7 +143,7 @@ namespace EasiCamera.Business.Services
             IsUpdateReady = false;
             NewVersion = new Version();
 
-            OnChecking(CheckingProgress.Checking);
+            OnChecking(CheckingProgress.IsChecking);
             try
             {
                 var service = new WebService();
@@ -151,22 +151,22 @@ namespace EasiCamera.Business.Services
                 if (_updateResponse.StatusCode == System.Net.HttpStatusCode.BadGateway || !_updateResponse.Success)
                 {
                     Log.Info("Can not get update response from Myou!!");
-                    OnChecking(CheckingProgress.Error);
+                    OnChecking(CheckingProgress.BadNetwrok);
                 }
 
                 else if (_updateResponse.NewVersion == null || _updateResponse.NewVersion == new Version())
-                    OnChecking(CheckingProgress.UpToDate);
+                    OnChecking(CheckingProgress.IsNewest);
                 else
                 {
                     NewVersion = _updateResponse.NewVersion;
-                    OnChecking(CheckingProgress.Found);
+                    OnChecking(CheckingProgress.UpdateChecked);
                     CheckFromEasiUpdate(isAuto);
                 }
             }
             catch (Exception e)
             {
                 Log.Warn("Check update error.", e);
-                OnChecking(CheckingProgress.Error);
+                OnChecking(CheckingProgress.BadNetwrok);
                 EC.MyouService.PostException(e, "AutoUpdate");
             }
             _isChecking = false;
@@ -291,7 +291,7 @@ namespace EasiCamera.Business.Services
                                 // The percentage is derived from the file sizes: 30 MB of a 120 MB
                                 // package gives (int)(0.25 * 100) = 25.
                                 var percent = (int)((float)info.Length / _updateResponse.FileSize * 100);
-                                OnChecking(CheckingProgress.Found, percent);
+                                OnChecking(CheckingProgress.UpdateChecked, percent);
                             }
                         }
                     }
@@ -304,13 +304,13 @@ namespace EasiCamera.Business.Services
                 else
                 {
                     Log.Info("No EasiUpdate Running!");
-                    OnChecking(CheckingProgress.Error);
+                    OnChecking(CheckingProgress.BadNetwrok);
                 }
             }
             catch (Exception e)
             {
                 Log.Error(e);
-                OnChecking(CheckingProgress.Error);
+                OnChecking(CheckingProgress.BadNetwrok);
                 EC.MyouService.PostException(e, "AutoUpdate");
             }
             _isCheckingFromEasiUpdate = false;
@@ -349,14 +349,14 @@ namespace EasiCamera.Business.Services
                 if (theVersion != null && theVersion != new Version())
                 {
                     IsUpdateReady = true;
-                    OnChecking(CheckingProgress.Succeed);
+                    OnChecking(CheckingProgress.UpdateReady);
                     return;
                 }
             }
             else
             {
                 Log.Info("No Update.exe!");
-                OnChecking(CheckingProgress.Error);
+                OnChecking(CheckingProgress.BadNetwrok);
             }
         }
 

@@ -72,9 +72,9 @@ namespace EasiCamera.Business.Services
                 // The outgoing camera's parameters are reset before the preview element is pointed
                 // at the new camera.
                 DeviceViewModel.MainPreViewElement.CameraInstance?.ResetCameraParameters();
-                // The new camera always starts in Auto usage mode, so it never inherits Document
+                // The new camera always starts in NoMode usage mode, so it never inherits Document
                 // mode from the previous camera.
-                PictureFrameParatmeters.UserUsageMode = UsageMode.Auto;
+                PictureFrameParatmeters.UserUsageMode = UsageMode.NoMode;
                 var oldCamera = DeviceViewModel.MainPreViewElement.Camera;
                 // A null old or new camera leaves the stored name unchanged, so the config keeps
                 // the last real camera names.
@@ -103,7 +103,7 @@ namespace EasiCamera.Business.Services
                     // This runs after SwitchCameraController, so the heartbeat goes out through
                     // the Sc03C controller's HID component, which CreateCameraController attaches
                     // to that model.
-                    if (camera.IsSpecificVelsatecCamera(VelsatecCameraType.Sc03C))
+                    if (camera.IsSpecificVelsatecCamera(VelsatecCameraType.SC03C))
                     {
                         // 发送心跳响应指令给SC03C
                         CurrentCameraController.HidComponent.SendCommand(CommonCommandSet.HeartbeatResponse);
@@ -150,7 +150,7 @@ namespace EasiCamera.Business.Services
 
             if (!cameraInfo.IsVelsatecCamera(out var velsatecCameraType))
             {
-                velsatecCameraType = VelsatecCameraType.Unknown;
+                velsatecCameraType = VelsatecCameraType.None;
             }
 
             if (_velsatecCameraControllers.ContainsKey(velsatecCameraType))
@@ -207,15 +207,15 @@ namespace EasiCamera.Business.Services
             var mainPreView = EC.CameraApi.DeviceViewModel.MainPreViewElement;
             PictureFrameParatmeters.UserUsageMode = mode;
             CameraController controller;
-            // Cameras that are not Velsatec and Velsatec cameras of Unknown type both use the
-            // Unknown controller.
-            if (openingCamera.IsVelsatecCamera(out var type) && type != VelsatecCameraType.Unknown)
+            // Cameras that are not Velsatec and Velsatec cameras of type None both use the
+            // None controller.
+            if (openingCamera.IsVelsatecCamera(out var type) && type != VelsatecCameraType.None)
             {
                 _velsatecCameraControllers.TryGetValue(type, out controller);
             }
             else
             {
-                _velsatecCameraControllers.TryGetValue(VelsatecCameraType.Unknown, out controller);
+                _velsatecCameraControllers.TryGetValue(VelsatecCameraType.None, out controller);
             }
 
             if (controller == null)
@@ -240,21 +240,21 @@ namespace EasiCamera.Business.Services
             // the stored entry. Types not listed in the switch get no controller.
             if (!cameraInfo.IsVelsatecCamera(out var velsatecCameraType))
             {
-                velsatecCameraType = VelsatecCameraType.Unknown;
+                velsatecCameraType = VelsatecCameraType.None;
             }
 
             switch (velsatecCameraType)
             {
-                case VelsatecCameraType.Unknown:
+                case VelsatecCameraType.None:
                     _velsatecCameraControllers[velsatecCameraType] = new OtherCameraController(cameraInfo);
                     break;
-                case VelsatecCameraType.Sc01:
+                case VelsatecCameraType.SC01:
                     _velsatecCameraControllers[velsatecCameraType] = new Sc01CameraController(cameraInfo);
                     break;
-                case VelsatecCameraType.Sc02:
+                case VelsatecCameraType.SC02:
                     _velsatecCameraControllers[velsatecCameraType] = new Sc02CameraController(cameraInfo);
                     break;
-                case VelsatecCameraType.Sc03:
+                case VelsatecCameraType.SC03:
                     {
                         var controller = new Sc03CameraController(cameraInfo);
                         // Each HID-capable model gets its own vendor/product pair. The component
@@ -265,7 +265,7 @@ namespace EasiCamera.Business.Services
                         break;
                     }
 
-                case VelsatecCameraType.Sc03C:
+                case VelsatecCameraType.SC03C:
                     {
                         var controller = new Sc03CCameraController(cameraInfo);
                         controller.HidComponent = new CommonHidComponent(0x1FF7, 0x0F05);
@@ -274,10 +274,10 @@ namespace EasiCamera.Business.Services
                         break;
                     }
 
-                case VelsatecCameraType.Sc05:
+                case VelsatecCameraType.SC05:
                     _velsatecCameraControllers[velsatecCameraType] = new Sc05CameraController(cameraInfo);
                     break;
-                case VelsatecCameraType.Sc07:
+                case VelsatecCameraType.SC07:
                     {
                         var controller = new Sc07CameraController(cameraInfo);
                         _velsatecCameraControllers[velsatecCameraType] = controller;
@@ -286,10 +286,10 @@ namespace EasiCamera.Business.Services
                         break;
                     }
 
-                case VelsatecCameraType.F2:
+                case VelsatecCameraType.F2Camera:
                     _velsatecCameraControllers[velsatecCameraType] = new F2CameraController(cameraInfo);
                     break;
-                case VelsatecCameraType.F3:
+                case VelsatecCameraType.F3Camera:
                     _velsatecCameraControllers[velsatecCameraType] = new F3CameraController(cameraInfo);
                     break;
             }
@@ -303,7 +303,7 @@ namespace EasiCamera.Business.Services
         {
             if (!cameraInfo.IsVelsatecCamera(out var velsatecCameraType))
             {
-                velsatecCameraType = VelsatecCameraType.Unknown;
+                velsatecCameraType = VelsatecCameraType.None;
             }
 
             // The HID component is released before the entry is removed. Clearing a type that has

@@ -19,7 +19,7 @@ namespace EasiCamera.Business.Services
         /// <summary>
         /// Downloads every photo under /VELSATEC into per-day local folders, skipping files already
         /// present with the same size and deleting remote files older than 30 days. Maps
-        /// WebException to Failed, IOException to TransmitFortbid and anything else to Other.
+        /// WebException to WebError, IOException to DiskError and anything else to UnknownError.
         /// </summary>
         public static async Task<FtpResult> HandleWirelessCameraFilesAsync(string ip, string mac, string userName = "root", string password = "<ftp-password>")
         {
@@ -73,22 +73,22 @@ namespace EasiCamera.Business.Services
 
                 DeleteEmptyDirectories(client, folders);
                 Log.Info("完成下载无线展台文件，展台mac为" + mac + "，ip为" + ip);
-                return FtpResult.Succeed;
+                return FtpResult.Success;
             }
             catch (WebException ex)
             {
                 Log.Error("下载无线展台文件出错，展台mac为" + mac + "，ip为" + ip, ex);
-                return FtpResult.Failed;
+                return FtpResult.WebError;
             }
             catch (IOException ex)
             {
                 Log.Error("下载无线展台文件出错，展台mac为" + mac + "，ip为" + ip, ex);
-                return FtpResult.TransmitFortbid;
+                return FtpResult.DiskError;
             }
             catch (Exception ex)
             {
                 Log.Error("下载无线展台文件出错，展台mac为" + mac + "，ip为" + ip, ex);
-                return FtpResult.Other;
+                return FtpResult.UnknownError;
             }
         }
 

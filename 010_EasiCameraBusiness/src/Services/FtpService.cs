@@ -13,7 +13,7 @@ namespace EasiCamera.Business.Services
 {
     /// <summary>
     /// Runs one FTP download task per camera IP; when all finish it reports the overall result,
-    /// sets the state back to Readied after three seconds and polls again ten seconds later.
+    /// sets the state back to NotStarting after three seconds and polls again ten seconds later.
     /// </summary>
     public class FtpService : IFtpService
     {
@@ -50,7 +50,7 @@ namespace EasiCamera.Business.Services
         /// </summary>
         public void StartUpload()
         {
-            if (UploadState != UploadState.Readied) return;
+            if (UploadState != UploadState.NotStarting) return;
             // Fires the poll immediately, once; later polls are scheduled from ContinuationAction.
             _ftpTimer.Change(0, -1);
         }
@@ -67,7 +67,7 @@ namespace EasiCamera.Business.Services
                 UploadState = UploadState.Uploading;
             }
             var cts = new CancellationTokenSource();
-            FtpResult result = FtpResult.Other;
+            FtpResult result = FtpResult.UnknownError;
             var task = Task.Run(async () =>
                 {
                     // result is a captured local written inside the task; the continuation reads
@@ -157,7 +157,7 @@ namespace EasiCamera.Business.Services
             };
             _resetTimer.Tick += (sender, args) =>
             {
-                UploadState = UploadState.Readied;
+                UploadState = UploadState.NotStarting;
                 _resetTimer.Stop();
             };
         }
@@ -177,11 +177,11 @@ namespace EasiCamera.Business.Services
             // The overall state is decided only once no task is left.
             if (!_tasks.Any())
             {
-                // Any single non-Succeed result, including from earlier rounds kept in _results,
-                // makes the whole round Failed.
-                UploadState = _results.All(pair => pair.Value == FtpResult.Succeed)
-                    ? UploadState.Succeed
-                    : UploadState.Failed;
+                // Any single non-Success result, including from earlier rounds kept in _results,
+                // makes the whole round UploadFailed.
+                UploadState = _results.All(pair => pair.Value == FtpResult.Success)
+                    ? UploadState.UploadSuccess
+                    : UploadState.UploadFailed;
                 // Raised again explicitly because the setter skips the event when the state is
                 // unchanged.
                 OnUploadStateChanged();

@@ -26,13 +26,13 @@ namespace EasiCamera.UI.Converters
                     switch(state)
                     {
 
-                        case UploadState.NotStart:
+                        case UploadState.NotStarting:
                             return Lang.Get("Lang.FileExplorer.StartFileUpload"); 
                         case UploadState.Uploading:
                             // Progress text takes finished size before total size, so the
                             // localized format must use the same argument order.
                             return Lang.Get("Lang.FileExplorer.FileUploading", finishedSize, totalSize); 
-                        case UploadState.UploadSucc:
+                        case UploadState.UploadSuccess:
                             return Lang.Get("Lang.FileExplorer.FileUploadSuccess");
                         case UploadState.UploadFailed:
                             return Lang.Get("Lang.FileExplorer.FileUploadFailed", errCode); 

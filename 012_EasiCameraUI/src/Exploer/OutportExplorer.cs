@@ -253,7 +253,7 @@ namespace EasiCamera.UI.Exploer
                             throw new DirectoryNotFoundException();
                         }
                         await FileHelper.CopyFileAsync(oldPath, saveImageDictionary[index]);
-                        if (model.OriginalSource != ImageOriginalSource.Remote)
+                        if (model.OriginalSource != ImageOriginalSource.VelsatecLink)
                         {
                             // Slides are offset by 3 from the image index, so image 0 pairs with
                             // slide 3. Remote images have no slide of their own and are skipped

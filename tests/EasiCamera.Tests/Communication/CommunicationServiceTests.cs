@@ -76,7 +76,7 @@ namespace EasiCamera.Tests.Communication
             {
                 var result = service.SendImageToEasinote(new List<string> { file, file + ".missing" });
 
-                Assert.Equal(SendDataResult.Successful, result);
+                Assert.Equal(SendDataResult.Success, result);
                 Assert.True(SpinWait.SpinUntil(() => isRunning != null, 5000));
                 Assert.Equal(running, isRunning);
                 // A picture on its way has five seconds to arrive; where none is sent, half a second shows that none comes.
@@ -99,7 +99,7 @@ namespace EasiCamera.Tests.Communication
             try
             {
                 Assert.Equal(SendDataResult.AllFilePathNotFound, service.SendImageToEasinote(new List<string> { file + ".missing" }));
-                Assert.Equal(SendDataResult.ConnectFail, service.SendImageToEasinote(new List<string> { file }));
+                Assert.Equal(SendDataResult.ProgramServerConnectFail, service.SendImageToEasinote(new List<string> { file }));
             }
             finally
             {

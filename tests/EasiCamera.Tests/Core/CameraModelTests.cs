@@ -29,7 +29,7 @@ namespace EasiCamera.Tests.Core
         [Fact]
         public void OlderModels_AreKnownByName()
         {
-            Assert.True(Camera("SC02-Pro", "vid_046d&pid_0825").IsSpecificVelsatecCamera(VelsatecCameraType.Sc02));
+            Assert.True(Camera("SC02-Pro", "vid_046d&pid_0825").IsSpecificVelsatecCamera(VelsatecCameraType.SC02));
             Assert.True(Camera("sco1", "vid_046d&pid_0825").IsSpecificVelsatecCamera(VelsatecCameraType.SC01));
         }
 
@@ -37,7 +37,7 @@ namespace EasiCamera.Tests.Core
         public void OtherCamera_IsUnknown()
         {
             Assert.False(Camera("Integrated Webcam", "vid_046d&pid_0825").IsVelsatecCamera(out var found));
-            Assert.Equal(VelsatecCameraType.Unknown, found);
+            Assert.Equal(VelsatecCameraType.None, found);
         }
 
         [Fact]

@@ -88,7 +88,7 @@ namespace EasiCamera.Tests.Network
             var old = Photo(Path.Combine(_camera, "VELSATEC", "0002"), day.AddDays(-40), "old photo");
             using (var server = new FtpServer(_camera, "root", "<ftp-password>"))
             {
-                Assert.Equal((FtpResult.Succeed, UploadState.Succeed), Download(server));
+                Assert.Equal((FtpResult.Success, UploadState.UploadSuccess), Download(server));
             }
             var store = Path.Combine(_photos, day.ToString("yyyy-MM-dd"), day.ToString("MM-dd") + "-09-04-05_AABBCCDDEEFF.jpg");
             Assert.Equal("recent photo", File.ReadAllText(store));
@@ -106,7 +106,7 @@ namespace EasiCamera.Tests.Network
             Photo(Path.Combine(_camera, "VELSATEC", "0001"), DateTime.Today, "photo");
             using (var server = new FtpServer(_camera, "root", "another password"))
             {
-                Assert.Equal((FtpResult.Failed, UploadState.Failed), Download(server));
+                Assert.Equal((FtpResult.WebError, UploadState.UploadFailed), Download(server));
             }
             Assert.Empty(Directory.GetFileSystemEntries(_photos));
         }
@@ -120,7 +120,7 @@ namespace EasiCamera.Tests.Network
             File.WriteAllText(store, "SAME SIZE");
             using (var server = new FtpServer(_camera, "root", "<ftp-password>"))
             {
-                Assert.Equal((FtpResult.Succeed, UploadState.Succeed), Download(server));
+                Assert.Equal((FtpResult.Success, UploadState.UploadSuccess), Download(server));
             }
             Assert.Equal("SAME SIZE", File.ReadAllText(store));
             Assert.True(File.Exists(photo));

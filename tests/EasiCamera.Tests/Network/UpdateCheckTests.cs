@@ -44,7 +44,7 @@ namespace EasiCamera.Tests.Network
             Assert.Equal(new Version(2, 1, 0), EC.AutoUpdateService.NewVersion);
             Assert.True(EC.AutoUpdateService.HasUpdate);
             // Found; no EasiUpdate service here to have the package ready.
-            Assert.Equal(new[] { CheckingProgress.Checking, CheckingProgress.Found, CheckingProgress.Error }, _progress.ToArray());
+            Assert.Equal(new[] { CheckingProgress.IsChecking, CheckingProgress.UpdateChecked, CheckingProgress.BadNetwrok }, _progress.ToArray());
             Assert.False(EC.AutoUpdateService.IsUpdateReady);
         }
 
@@ -58,7 +58,7 @@ namespace EasiCamera.Tests.Network
 
             Assert.Equal(new Version(), EC.AutoUpdateService.NewVersion);
             Assert.False(EC.AutoUpdateService.HasUpdate);
-            Assert.Equal(new[] { CheckingProgress.Checking, CheckingProgress.Error }, _progress.ToArray());
+            Assert.Equal(new[] { CheckingProgress.IsChecking, CheckingProgress.BadNetwrok }, _progress.ToArray());
         }
     }
 }

@@ -50,12 +50,14 @@ namespace EasiCamera.Tests.Shell
                 .Where(x => x.EndsWith(".cs") || x.EndsWith(".xaml"))
                 .Where(x => !x.Substring(root.Length).Split(Path.DirectorySeparatorChar).Any(skip.Contains));
             var pattern = new Regex("\"(Lang\\.[A-Za-z0-9_.]*[A-Za-z0-9_])\"|\\{DynamicResource (Lang\\.[A-Za-z0-9_.]+)\\}");
-            // Keys built from names: "Lang.Update." + each progress UpdateDialogViewModel shows.
+            // Keys built from names: "Lang.Update." + each progress UpdateDialogViewModel shows, and
+            // "Lang.FtpUpload." + each failed result FtpUploadViewModel shows.
             var missing = files
                 .SelectMany(file => pattern.Matches(File.ReadAllText(file)).Cast<Match>()
                     .Select(m => m.Groups[1].Success ? m.Groups[1].Value : m.Groups[2].Value)
                     .Select(key => key + " (" + Path.GetFileName(file) + ")"))
                 .Concat(Enum.GetValues(typeof(CheckingProgress)).Cast<CheckingProgress>().Select(x => "Lang.Update." + x + " (UpdateDialogViewModel.cs)"))
+                .Concat(Enum.GetValues(typeof(FtpResult)).Cast<FtpResult>().Where(x => x != FtpResult.Success).Select(x => "Lang.FtpUpload." + x + " (FtpUploadViewModel.cs)"))
                 .Where(x => !texts.ContainsKey(x.Split(' ')[0]) && !x.StartsWith("Lang.EasiExplorer.No "))
                 .Distinct().ToList();
 
