@@ -162,7 +162,7 @@ namespace DrareNex
             var pType = (PathType)pathType;
 
             // 无需升级
-            if (type == UpdateType.None)
+            if (type == UpdateType.NoUpdate)
             {
                 // 处理 提前退出 提前升级
                 OnUpdateFinished(UpdateWindowType.IsNewest);

@@ -55,11 +55,6 @@ namespace DrareNex
         NoUpdate,
 
         /// <summary>
-        /// The name EasiUpdater checks for "no update".
-        /// </summary>
-        None = NoUpdate,
-
-        /// <summary>
         /// 强制更新
         /// </summary>
         ForceUpdate,
