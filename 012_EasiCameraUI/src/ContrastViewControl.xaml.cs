@@ -34,6 +34,9 @@ namespace EasiCamera.UI
         public ContrastViewControl()
         {
             InitializeComponent();
+            // The service needs the list at the first Enter, which switches the slide before this
+            // control is loaded.
+            EC.ContrastViewService.ContrastListBox = ListBoxViewItems;
             Loaded += ContrastViewControl_Loaded;
             Unloaded += ContrastViewControl_Unloaded;
         }

@@ -52,7 +52,10 @@ namespace Sytazo.Paint.Framework
             set => SetValue(ContentScaleProperty, value);
         }
 
-        public Size SlideSize { get; set; }
+        /// <summary>
+        /// The size of a slide, 1920×1080 unless set.
+        /// </summary>
+        public Size SlideSize { get; set; } = new Size(1920, 1080);
 
         public event RoutedPropertyChangedEventHandler<Slide> CurrentSlideChanged;
 
@@ -70,13 +73,37 @@ namespace Sytazo.Paint.Framework
             {
                 _slideViewbox.Child = value;
                 Change(ref _currentSlide, value, CurrentSlideChanged);
+                foreach (var operation in PrepareOperations(_currentMode))
+                {
+                    operation.CurrentSlide = value;
+                }
             }
         }
 
+        /// <summary>
+        /// The board's mode; the old mode's prepare operations are switched off and the new one's
+        /// switched on, with the current slide, before <see cref="ModeChanged"/>.
+        /// </summary>
         public Mode CurrentMode
         {
             get => _currentMode;
-            set => Change(ref _currentMode, value, ModeChanged);
+            set
+            {
+                if (value == _currentMode)
+                {
+                    return;
+                }
+                foreach (var operation in PrepareOperations(_currentMode))
+                {
+                    operation.OnSwitchOff();
+                }
+                foreach (var operation in PrepareOperations(value))
+                {
+                    operation.CurrentSlide = CurrentSlide;
+                    operation.OnSwitchOn();
+                }
+                Change(ref _currentMode, value, ModeChanged);
+            }
         }
 
         public int CurrentSlideIndex => Slides.IndexOf(CurrentSlide);
@@ -120,6 +147,9 @@ namespace Sytazo.Paint.Framework
             _slideViewbox.Arrange(new Rect(arrangeBounds));
             return arrangeBounds;
         }
+
+        private static IEnumerable<IModePrepareOperation> PrepareOperations(Mode mode) =>
+            (mode as CompositeMode)?.ModeOperations.OfType<IModePrepareOperation>() ?? Enumerable.Empty<IModePrepareOperation>();
 
         private void Change<T>(ref T field, T value, RoutedPropertyChangedEventHandler<T> handler,
             [CallerMemberName] string propertyName = null) where T : class

@@ -53,8 +53,19 @@ namespace Sytazo.Paint.Framework
     {
     }
 
+    /// <summary>
+    /// An operation that readies the board while its mode is the board's mode.
+    /// </summary>
     public interface IModePrepareOperation : IModeOperation
     {
+        /// <summary>
+        /// The board's current slide, kept up to date while the mode is on.
+        /// </summary>
+        Slide CurrentSlide { get; set; }
+
+        void OnSwitchOn();
+
+        void OnSwitchOff();
     }
 
     public class ModeChangeEventArgs : EventArgs
