@@ -5,15 +5,25 @@ using System.Reflection.Emit;
 namespace EasiCamera.Tests.Communication
 {
     /// <summary>
-    /// Mono has no WPF. The WPF members that the link code, 009's ReservedValues and IImageService and
-    /// the Lang stand-in name are declared here, doing nothing (no application), so that those load and run.
+    /// Mono has no WPF. The WPF members that the link code, 009's ReservedValues and IImageService,
+    /// ImageHelper's BitmapImageFromFile (a picture of size 0 x 0) and the Lang stand-in name are declared
+    /// here, doing nothing (no application), so that those load and run.
     /// </summary>
     internal static class MissingWpf
     {
         private static readonly Lazy<Assembly> PresentationCore = new Lazy<Assembly>(() =>
         {
             var module = Module("PresentationCore");
-            module.DefineType("System.Windows.Media.ImageSource", TypeAttributes.Public).CreateType();
+            var source = module.DefineType("System.Windows.Media.ImageSource", TypeAttributes.Public);
+            Method(source, "get_Width", typeof(double), false);
+            Method(source, "get_Height", typeof(double), false);
+            var cache = module.DefineEnum("System.Windows.Media.Imaging.BitmapCacheOption", TypeAttributes.Public, typeof(int));
+            var image = module.DefineType("System.Windows.Media.Imaging.BitmapImage", TypeAttributes.Public, source.CreateType());
+            Method(image, "BeginInit", typeof(void), false);
+            Method(image, "EndInit", typeof(void), false);
+            Method(image, "set_CacheOption", typeof(void), false, cache.CreateType());
+            Method(image, "set_StreamSource", typeof(void), false, typeof(System.IO.Stream));
+            image.CreateType();
             var color = module.DefineType("System.Windows.Media.Color", TypeAttributes.Public | TypeAttributes.Sealed, typeof(ValueType));
             Method(color, "FromRgb", color, true, typeof(byte), typeof(byte), typeof(byte));
             color.CreateType();
@@ -54,12 +64,15 @@ namespace EasiCamera.Tests.Communication
         }
 
         /// <summary>
-        /// A method that returns the default of its type.
+        /// A method that returns the default of its type (nothing for void).
         /// </summary>
         private static void Method(TypeBuilder type, string name, Type result, bool isStatic, params Type[] parameters)
         {
             var il = type.DefineMethod(name, MethodAttributes.Public | (isStatic ? MethodAttributes.Static : 0), result, parameters).GetILGenerator();
-            il.Emit(OpCodes.Ldloc, il.DeclareLocal(result));
+            if (result != typeof(void))
+            {
+                il.Emit(OpCodes.Ldloc, il.DeclareLocal(result));
+            }
             il.Emit(OpCodes.Ret);
         }
     }
