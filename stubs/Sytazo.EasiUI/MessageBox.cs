@@ -35,7 +35,7 @@ namespace Sytazo.EasiUI.Controls
     /// </summary>
     public class EasiMessageBox : Window
     {
-        private readonly TaskCompletionSource<bool> _closed = new TaskCompletionSource<bool>();
+        private readonly TaskCompletionSource<bool> _shown = new TaskCompletionSource<bool>();
 
         public EasiMessageBox(MessageDialog dialog)
         {
@@ -54,18 +54,25 @@ namespace Sytazo.EasiUI.Controls
                 buttons.Children.Add(button);
             }
             Content = new StackPanel { Children = { new ContentControl { Content = dialog.Content }, buttons } };
-            Closed += (sender, args) => _closed.TrySetResult(true);
+            Closed += (sender, args) => _shown.TrySetResult(true);
+            IsVisibleChanged += (sender, args) =>
+            {
+                if (!IsVisible)
+                {
+                    _shown.TrySetResult(true);
+                }
+            };
         }
 
         public IMessageCommand Result { get; private set; }
 
         /// <summary>
-        /// Shows the box; the task ends when it closes.
+        /// Shows the box; the task ends when it is hidden or closed.
         /// </summary>
         public Task ShowAsync()
         {
             Show();
-            return _closed.Task;
+            return _shown.Task;
         }
     }
 
