@@ -4,7 +4,7 @@ using Sytazo.Net.Http;
 
 namespace EasiCamera.Business
 {
-    [Request("/short_composition_correction", RequestMethods.Post)]
+    [Request("/short_composition_correction", RequestMethods.POST)]
     [DataContract]
     public class CorrectEnglishCompositionByTextRequest : JsonRequest
     {
@@ -16,7 +16,7 @@ namespace EasiCamera.Business
     /// The path starts with a port, so it is joined to Host to give a different port than the text
     /// request.
     /// </summary>
-    [Request(":8802/short_composition_correction", RequestMethods.Post)]
+    [Request(":8802/short_composition_correction", RequestMethods.POST)]
     [DataContract]
     class CorrectEnglishCompositionByImageRequest : JsonRequest
     {

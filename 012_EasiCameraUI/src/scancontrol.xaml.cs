@@ -183,7 +183,7 @@ namespace EasiCamera.UI
         private void UsbDeviceUpdatedOnDeviceUpdated(object sender, DeviceUpdatedEventArgs e)
         {
             // Only removals matter; the scanner closes once no camera remains.
-            if (e.UsbDeviceUpdatedType != DeviceUpdatedType.Remove)
+            if (e.UsbDeviceUpdatedType != DeviceUpdatedType.DeviceRemoveComplete)
             {
                 return;
             }

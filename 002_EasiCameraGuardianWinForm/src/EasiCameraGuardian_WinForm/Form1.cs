@@ -426,7 +426,7 @@ namespace EasiCameraGuardian_WinForm
         private void UsbDeviceUpdated_DeviceUpdated(object sender, DeviceUpdatedEventArgs e)
         {
             // Only arrivals cause re-registration; removals are ignored.
-            if (e.UsbUpdatedType== DeviceUpdatedType.Arrival)
+            if (e.UsbUpdatedType== DeviceUpdatedType.DeviceArrival)
             {
                 Log.Info("---------------------device changed");
                 // Stop and Start restart the interval, so a burst of arrivals leads to one

@@ -499,7 +499,7 @@ namespace EasiCamera.UI.Exploer
         private async void UsbDeviceUpdated_DeviceUpdated(object sender, Sytazo.Windows.UsbDevice.DeviceUpdatedEventArgs e)
         {
 
-            if (e.UsbDeviceUpdatedType == Sytazo.Windows.UsbDevice.DeviceUpdatedType.DbtDeviceremovecomplete)
+            if (e.UsbDeviceUpdatedType == Sytazo.Windows.UsbDevice.DeviceUpdatedType.DeviceRemoveComplete)
             {
                 await RefreshDirectorySource_OnPlugOut();
             }

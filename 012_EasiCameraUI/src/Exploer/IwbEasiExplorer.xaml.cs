@@ -479,7 +479,7 @@ namespace EasiCamera.UI.Exploer
 
         private async void UsbDeviceUpdated_DeviceUpdated(object sender, DeviceUpdatedEventArgs e)
         {
-            if (e.UsbDeviceUpdatedType == DeviceUpdatedType.DeviceRemoved)
+            if (e.UsbDeviceUpdatedType == DeviceUpdatedType.DeviceRemoveComplete)
             {
                 await RefreshDirectorySource_OnPlugOut();
             }

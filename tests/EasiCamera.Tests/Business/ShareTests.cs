@@ -16,8 +16,9 @@ namespace EasiCamera.Tests.Business
     /// The QR share as its dialog runs it: ShareService publishes the selected pictures and the
     /// dialog downloads the QR code from the link it answers.
     /// </summary>
-    // With the other tests that use MissingWpf: Mono aborts when two threads resolve its types at once.
-    [Collection("Communication")]
+    // Apart from the other tests, as the business tests run: Mono aborts when two threads resolve
+    // MissingWpf's types at once, and when RemotingTests unloads a domain after they were declared.
+    [Collection("Business")]
     public class ShareTests
     {
         private readonly string _folder = Program.NewFolder();

@@ -9,8 +9,7 @@ namespace Sytazo.Net.Http
     public enum RequestMethods
     {
         GET,
-        POST,
-        Post = POST
+        POST
     }
 
     [AttributeUsage(AttributeTargets.Class, Inherited = true)]

@@ -45,11 +45,11 @@ namespace Sytazo.Windows.UsbDevice
                 _devices = devices;
                 if (arrived)
                 {
-                    context.Post(s => raise(DeviceUpdatedType.Arrival), null);
+                    context.Post(s => raise(DeviceUpdatedType.DeviceArrival), null);
                 }
                 if (removed)
                 {
-                    context.Post(s => raise(DeviceUpdatedType.Remove), null);
+                    context.Post(s => raise(DeviceUpdatedType.DeviceRemoveComplete), null);
                 }
             }, null, PollMilliseconds, PollMilliseconds);
         }

@@ -9,16 +9,12 @@ using System.IO;
 namespace Sytazo.Windows.UsbDevice
 {
     /// <summary>
-    /// What happened to a device (the WM_DEVICECHANGE event); the removal names are one value.
+    /// What happened to a device (the WM_DEVICECHANGE event).
     /// </summary>
     public enum DeviceUpdatedType
     {
         DeviceArrival = 0x8000,
-        Arrival = DeviceArrival,
-        DeviceRemoveComplete = 0x8004,
-        DeviceRemoved = DeviceRemoveComplete,
-        DbtDeviceremovecomplete = DeviceRemoveComplete,
-        Remove = DeviceRemoveComplete
+        DeviceRemoveComplete = 0x8004
     }
 
     public class DeviceUpdatedEventArgs : EventArgs
