@@ -458,7 +458,7 @@ namespace EasiCamera.Communication
                         current.WifiSignal = Convert.ToInt16(data[13]);
                         // Scales by 20, so a byte of 3 gives 60.
                         current.BatteryInfo = Convert.ToInt16(data[14]) * 20;
-                        if (Enum.TryParse(Convert.ToInt16(data[15]).ToString(), out WirelessCameraMode mode))
+                        if (Enum.TryParse(Convert.ToInt16(data[15]).ToString(), out CameraMode mode))
                         {
                             current.Mode = mode;
                             OnModeChanged(mode);
@@ -469,7 +469,7 @@ namespace EasiCamera.Communication
                     case MessageType.ModeSwitch:
                     {
                         LogInfo("收到模式切换消息");
-                        if (current is null || data.Count <= 8 || Enum.TryParse(Convert.ToInt16(data[8]).ToString(), out WirelessCameraMode mode) == false)
+                        if (current is null || data.Count <= 8 || Enum.TryParse(Convert.ToInt16(data[8]).ToString(), out CameraMode mode) == false)
                         {
                             return;
                         }
@@ -477,7 +477,7 @@ namespace EasiCamera.Communication
                         current.Mode = mode;
                         // The mode is stored in every case. Modes other than WirelessTeacherMode
                         // stop projection, unless the main window is minimized.
-                        if (current.Mode == WirelessCameraMode.WirelessTeacherMode)
+                        if (current.Mode == CameraMode.WirelessTeacherMode)
                         {
                             return;
                         }
@@ -507,7 +507,7 @@ namespace EasiCamera.Communication
 
         public event EventHandler<string> Rotate;
 
-        public event EventHandler<(string cameraIp, WirelessCameraMode mode)> ModeChanged;
+        public event EventHandler<(string cameraIp, CameraMode mode)> ModeChanged;
 
         private void OnStartProjection()
         {
@@ -534,7 +534,7 @@ namespace EasiCamera.Communication
             Connected?.Invoke(this, _ip);
         }
 
-        private void OnModeChanged(WirelessCameraMode mode)
+        private void OnModeChanged(CameraMode mode)
         {
             ModeChanged?.Invoke(this, (_ip, mode));
         }

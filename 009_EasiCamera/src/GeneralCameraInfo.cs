@@ -21,7 +21,7 @@ namespace EasiCamera
         private string _displayName;
         private bool _isMainCamera;
         private CamResolution _currentResolution;
-        private WirelessCameraMode _mode;
+        private CameraMode _mode;
 
         /// <summary>
         /// 摄像头名称（用于显示在界面）
@@ -110,7 +110,7 @@ namespace EasiCamera
         /// <summary>
         /// 白板演示类型
         /// </summary>
-        public WirelessCameraMode Mode
+        public CameraMode Mode
         {
             get => _mode;
             set

@@ -182,7 +182,7 @@ namespace EasiCamera.Business
                 var wirelessCameraInfo = EC.CameraApi.DeviceViewModel.WirelessCameras.FirstOrDefault(w => w.Ip == ip);
                 // Also true when the camera is not listed (null), so unknown addresses fall into
                 // the mode tip.
-                if (wirelessCameraInfo?.Mode != WirelessCameraMode.Camera && wirelessCameraInfo?.Mode != WirelessCameraMode.ScreenShare)
+                if (wirelessCameraInfo?.Mode != CameraMode.WirelessTeacherMode)
                 {
                     slideIndex = -1;
                     NotifyUtil.ShowChangeModeTip();

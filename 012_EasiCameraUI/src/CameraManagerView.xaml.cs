@@ -295,10 +295,9 @@ namespace EasiCamera.UI
 
         private bool TryInsertAndGotoWirelessCameraSlide(WirelessCameraInfo wirelessCameraInfo)
         {
-            // Only the VGA and Jpeg modes can be projected; for any other mode the selection is
+            // Only the WirelessTeacherMode can be projected; for any other mode the selection is
             // put back and the user is told to change the mode.
-            if (wirelessCameraInfo.Mode != WirelessCameraMode.VGA &&
-                wirelessCameraInfo.Mode != WirelessCameraMode.Jpeg)
+            if (wirelessCameraInfo.Mode != CameraMode.WirelessTeacherMode)
             {
                 CameraListBox.SelectedIndex = _lastIndex;
                 NotifyUtil.ShowChangeModeTip();

@@ -205,7 +205,7 @@ namespace EasiCamera.UI
                     if (wirelessCameraInfo != null)
                     {
                         // 非wifi摄像头模式，禁止投射
-                        if (wirelessCameraInfo.Mode != WirelessCameraMode.WifiCamera && wirelessCameraInfo.Mode != WirelessCameraMode.WifiCameraVersion1)
+                        if (wirelessCameraInfo.Mode != CameraMode.WirelessTeacherMode)
                         {
                             NotifyUtil.ShowChangeModeTip();
                             CameraListBox.SelectedItems.Remove(item);

@@ -63,7 +63,7 @@ namespace EasiCamera.Business.Services
                 Ip = "192.168.199.1",
                 DisplayName = "SC08",
                 FirstConnected = "0",
-                Mode = WirelessCameraMode.FourK,
+                Mode = CameraMode.WirelessTeacherMode,
                 CurrentResolution = ReservedValues.FourKResolution
             });
         }
@@ -148,9 +148,9 @@ namespace EasiCamera.Business.Services
 
         /// <summary>
         /// Closes the live image only when the camera on the current slide switches to a mode other
-        /// than PC or FourK.
+        /// than WirelessTeacherMode.
         /// </summary>
-        private void TcpCommunicationOnModeChanged(object sender, (string ip, WirelessCameraMode mode) e)
+        private void TcpCommunicationOnModeChanged(object sender, (string ip, CameraMode mode) e)
         {
             var (ip, mode) = e;
             // The handler can run off the UI thread, so slide access is marshalled to the
@@ -158,7 +158,7 @@ namespace EasiCamera.Business.Services
             Application.Current.Dispatcher.InvokeAsync(() =>
             {
                 var currentBrush = EC.BoardApi.CurrentSlide.Elements.OfType<WirelessCameraVisualBrush>().FirstOrDefault();
-                if (currentBrush?.Camera?.Ip == ip && mode != WirelessCameraMode.PC && mode != WirelessCameraMode.FourK)
+                if (currentBrush?.Camera?.Ip == ip && mode != CameraMode.WirelessTeacherMode)
                 {
                     currentBrush?.Close();
                     NotifyUtil.ShowChangeModeTip();

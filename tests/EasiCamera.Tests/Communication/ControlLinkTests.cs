@@ -96,7 +96,7 @@ namespace EasiCamera.Tests.Communication
                     Assert.True(SpinWait.SpinUntil(() => images.Calls.Contains("CaptureImage"), 5000));
                     stream.Write(Hex("FE 01 08 00 00 00 03 0A 01 01 00 04 00 03 04 01 CD D5"), 0, 18);
                     Assert.True(events.TryTake(out var mode, 5000));
-                    Assert.Equal("ModeChanged " + WirelessCameraMode.Photo, mode);
+                    Assert.Equal("ModeChanged " + CameraMode.Photo, mode);
                     Assert.Equal(ReservedValues.FourKResolution, info.CurrentResolution);
                     Assert.Equal(80, info.BatteryInfo);
 
