@@ -35,8 +35,8 @@ namespace EasiCamera.UI
 
         #region Private Variables
         /// <summary>
-        /// Null means the default item has not been chosen for this session; the None status
-        /// resets it to null so the next switch-on chooses again, and it becomes false once the
+        /// Null means the default item has not been chosen for this session; a session's start (the
+        /// change from None) resets it to null so the next switch-on chooses again, and it becomes false once the
         /// default slide is deselected.
         /// </summary>
         private bool? _isDefaultSelectedItemExisted;
@@ -56,20 +56,21 @@ namespace EasiCamera.UI
             // a teacher can change the selection in any other status.
             SlidelistBox.IsEnabled = true;
             CameraListBox.IsEnabled = true;
+            // A new session starts on the change from None, before the sidebar switches this
+            // monitor on, so the switch-on chooses the session's default items again.
+            if (e.OldValue == ContrastViewStatus.None)
+            {
+                _isDefaultSelectedItemExisted = null;
+                _defaultSelectedItem = null;
+                // On the first slide or with a wireless camera current, the slide list
+                // starts with nothing selected.
+                if (EC.BoardApi.CurrentSlideIndex == 0 || EC.CameraApi.DeviceViewModel.IsCurrentWirelessCamera)
+                {
+                    SlidelistBox.SelectedIndex = -1;
+                }
+            }
             switch (e.NewValue)
             {
-                case ContrastViewStatus.None:
-                    {
-                        _isDefaultSelectedItemExisted = null;
-                        _defaultSelectedItem = null;
-                        // On the first slide or with a wireless camera current, the slide list
-                        // starts with nothing selected.
-                        if (EC.BoardApi.CurrentSlideIndex == 0 || EC.CameraApi.DeviceViewModel.IsCurrentWirelessCamera)
-                        {
-                            SlidelistBox.SelectedIndex = -1;
-                        }
-                        break;
-                    }
                 case ContrastViewStatus.Normal:
                     {
                         SlidelistBox.IsEnabled = false;
