@@ -16,20 +16,14 @@ namespace Sytazo.EasiUI.Controls.Explorer
     public enum FileType
     {
         File,
-        Folder,
         Directory,
         Drive,
-        UsbDrive,
-        UsbDisk,
         Usb,
         Disk,
         CloudDisk,
         Document,
         DeskTop,
-        Desktop,
-        Image,
-        Shortcut,
-        fAsr
+        Shortcut
     }
 
     public enum FileStatus
@@ -41,7 +35,6 @@ namespace Sytazo.EasiUI.Controls.Explorer
 
     public enum ViewState
     {
-        List,
         Icon,
         ListView
     }

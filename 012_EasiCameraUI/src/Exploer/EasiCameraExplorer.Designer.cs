@@ -236,14 +236,14 @@ namespace EasiCamera.UI.Exploer
 
         private void FilesView_OnDoubleClicked(object sender, ClickedEventArgs e)
         {
-            if (e.FileType == FileType.Image)
+            if (e.FileType == FileType.File)
             {
                 FileNames = new[] { e.FileName };
                 OnDoubleSelected(e.FileName);
                 return;
             }
 
-            if (e.FileType == FileType.Folder)
+            if (e.FileType == FileType.Directory)
             {
                 if (_useBackDirectoryStack)
                 {
@@ -299,7 +299,7 @@ namespace EasiCamera.UI.Exploer
             };
             UsbDriveItems = new System.Collections.ObjectModel.ObservableCollection<Sytazo.EasiUI.Controls.Explorer.DriveItem>();
             FilesView.ResetSortDescriptionList(sortDescriptions);
-            ExplorerSelectType = FileType.Image;
+            ExplorerSelectType = FileType.File;
 
             FilesView.HasCheckBox = true;
 
@@ -644,7 +644,7 @@ namespace EasiCamera.UI.Exploer
 
             foreach (var item in diskItems.Reverse()) //先取排在后面，也就是先插的
             {
-                if (item.Type == FileType.UsbDisk)
+                if (item.Type == FileType.Usb)
                 {
                     RootSystemListBox.SelectedIndex = -1;
                     RootDiskListBox.SelectedItem = item;
@@ -861,7 +861,7 @@ namespace EasiCamera.UI.Exploer
 
         private void ListViewButton_OnClick(object sender, RoutedEventArgs e)
         {
-            CurrentViewState = ViewState.List;
+            CurrentViewState = ViewState.ListView;
             OnOperationRecorded(new OperationRecord { Type = DmFileExplorerFileView, Value = List });
         }
 

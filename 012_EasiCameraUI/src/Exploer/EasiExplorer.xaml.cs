@@ -262,7 +262,7 @@ namespace EasiCamera.UI.Exploer
                 FileNames = new string[] {e.FileName};
                 OnDoubleSelected(e.FileName);
             }
-            else if (e.FileType == FileType.Folder)
+            else if (e.FileType == FileType.Directory)
             {
                 // A folder opened while the stack is in use records the place to return to.
                 // Outside that mode, Back simply goes to the parent folder.
@@ -650,7 +650,7 @@ namespace EasiCamera.UI.Exploer
         {
             // Only the button for the other view is shown, and it gets focus so the keyboard can
             // switch back.
-            if (state == ViewState.List)
+            if (state == ViewState.ListView)
             {
                 ListViewButton.Visibility = System.Windows.Visibility.Collapsed;
                 TileViewButton.Visibility = System.Windows.Visibility.Visible;
@@ -666,7 +666,7 @@ namespace EasiCamera.UI.Exploer
 
         private void ListViewButton_OnClick(object sender, RoutedEventArgs e)
         {
-            CurrentViewState = ViewState.List;
+            CurrentViewState = ViewState.ListView;
             OnOperationRecorded(new OperationRecord{ Type = ExplorerFileView, Value = List});
         }
 

@@ -19,8 +19,8 @@ namespace EasiCamera.UI.Exploer
         public override object GroupNameFromItem(object item, int level, CultureInfo culture)
         {
             var fileItem = item as FileItem;
-            // Only fAsr files are grouped by camera.
-            if (fileItem != null && fileItem.Type == FileType.fAsr)
+            // Only files are grouped by camera.
+            if (fileItem != null && fileItem.Type == FileType.File)
             {
                 return GroupFile(fileItem);
             }

@@ -632,7 +632,7 @@ namespace EasiCamera.UI.Exploer
             // Reversed so the last listed USB drive is chosen when several are attached.
             foreach (DriveItem item in source.Reverse())
             {
-                if (item.Type == FileType.UsbDrive)
+                if (item.Type == FileType.Usb)
                 {
                     RootSystemListBox.SelectedIndex = -1;
                     RootDiskListBox.SelectedItem = item;
@@ -847,7 +847,7 @@ namespace EasiCamera.UI.Exploer
 
         private void SetViewButtonState(ViewState state)
         {
-            if (state == ViewState.List)
+            if (state == ViewState.ListView)
             {
                 ListViewButton.Visibility = Visibility.Collapsed;
                 TileViewButton.Visibility = Visibility.Visible;
@@ -863,7 +863,7 @@ namespace EasiCamera.UI.Exploer
 
         private void ListViewButton_OnClick(object sender, RoutedEventArgs e)
         {
-            CurrentViewState = ViewState.List;
+            CurrentViewState = ViewState.ListView;
             //记录itemsView
             OnOperationRecorded(new OperationRecord { Type = DmFileExplorerFileView, Value = List });
         }

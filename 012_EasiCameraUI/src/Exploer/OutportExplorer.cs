@@ -173,7 +173,7 @@ namespace EasiCamera.UI.Exploer
                     ListBoxSelector.SetEnabled(listBox, false);
                 }
             });
-            EasiExplorer.ExplorerSelectType = FileType.Folder;
+            EasiExplorer.ExplorerSelectType = FileType.Directory;
             SetEasiExplorerFilter("Image");
             EasiExplorer.LoadFileTypeFilter = FileFilterExtension.MediaFilter;
             Console.WriteLine(Microsoft.WindowsAPICodePack.Controls.PaneVisibilityState.DoNotCare);
@@ -427,7 +427,7 @@ namespace EasiCamera.UI.Exploer
             var selectedItem = listBox.SelectedItem as FileItem;
             // Saving is allowed when nothing is selected (saving goes to the current folder) or
             // when a file is selected. A selected folder switches the button to Open instead.
-            e.CanExecute = listBox.SelectedItem == null || selectedItem.Type != FileType.Folder;
+            e.CanExecute = listBox.SelectedItem == null || selectedItem.Type != FileType.Directory;
             if (e.CanExecute)
             {
                 InsertImageButton.Visibility = Visibility.Visible;
@@ -481,7 +481,7 @@ namespace EasiCamera.UI.Exploer
                 {
                     Name = Lang.Get("Lang.EasiExplorer.Desktop"),
                     Path = Environment.GetFolderPath(Environment.SpecialFolder.Desktop),
-                    Type = FileType.Desktop,
+                    Type = FileType.DeskTop,
                     SelecedBrush = RootDirectoryUtil.DesktopBrush,
                     Geometry = RootDirectoryUtil.GetItemGeometry("Geometry.EasiExplorer.Desktop")
                 }
@@ -602,7 +602,7 @@ namespace EasiCamera.UI.Exploer
             var selectedItem = listBox.SelectedItem as FileItem;
             if (selectedItem != null)
             {
-                e.CanExecute = listBox.SelectedItem != null && selectedItem.Type == FileType.Folder;
+                e.CanExecute = listBox.SelectedItem != null && selectedItem.Type == FileType.Directory;
             }
 
             if (e.CanExecute)
