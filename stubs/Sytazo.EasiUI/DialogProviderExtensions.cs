@@ -1,4 +1,6 @@
-// Stand-in for the maker's dialog service (Sytazo.Windows.Notifications): shows the dialogs as plain WPF and Windows dialogs.
+// Stand-in for the maker's dialog service (Sytazo.Windows.Notifications): shows the dialogs as plain WPF and Windows dialogs;
+// a message box closed without a button answers its default command.
+using System.Linq;
 using System.Threading.Tasks;
 using System.Windows;
 using Sytazo.EasiUI.Controls;
@@ -8,13 +10,14 @@ namespace Sytazo.Windows.Notifications
     public static class DialogProviderExtensions
     {
         /// <summary>
-        /// Shows the message box; the answer is the command clicked, or null when it was closed.
+        /// Shows the message box; the answer is the command clicked, or the dialog's default command
+        /// (IsDefault) when it was closed without a button.
         /// </summary>
         public static async Task<IMessageCommand> ShowAsync(this IDialogProvider provider, MessageDialog dialog)
         {
             var box = new EasiMessageBox(dialog);
             await box.ShowAsync();
-            return box.Result;
+            return box.Result ?? dialog.Commands?.OfType<MessageCommand>().FirstOrDefault(command => command.IsDefault);
         }
 
         public static void ShowInfo(this IDialogProvider provider, string info)
