@@ -36,8 +36,8 @@ namespace EasiCamera.UI
         #region Private Variables
         /// <summary>
         /// Null means the default item has not been chosen for this session; a session's start (the
-        /// change from None) resets it to null so the next switch-on chooses again, and it becomes false once the
-        /// default slide is deselected.
+        /// change from None) resets it to null so the next switch-on chooses again, and it becomes
+        /// false once the default slide is deselected.
         /// </summary>
         private bool? _isDefaultSelectedItemExisted;
         private Slide _defaultSelectedItem;

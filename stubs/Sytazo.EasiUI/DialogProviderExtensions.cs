@@ -1,6 +1,4 @@
-// Stand-in for the maker's dialog service (Sytazo.Windows.Notifications): shows the dialogs as plain WPF and Windows dialogs;
-// a message box closed without a button answers its default command.
-using System.Linq;
+// Stand-in for the maker's dialog service (Sytazo.Windows.Notifications): shows the dialogs as plain WPF and Windows dialogs.
 using System.Threading.Tasks;
 using System.Windows;
 using Sytazo.EasiUI.Controls;
@@ -17,7 +15,7 @@ namespace Sytazo.Windows.Notifications
         {
             var box = new EasiMessageBox(dialog);
             await box.ShowAsync();
-            return box.Result ?? dialog.Commands?.OfType<MessageCommand>().FirstOrDefault(command => command.IsDefault);
+            return box.Result;
         }
 
         public static void ShowInfo(this IDialogProvider provider, string info)

@@ -1,4 +1,5 @@
 // Stand-in for the maker's EasiUI controls (Sytazo.EasiUI.Controls): only the members EasiCamera calls; plain WPF windows.
+// A message box closed without a button answers its default command.
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
@@ -31,7 +32,7 @@ namespace Sytazo.EasiUI.Controls
 
     /// <summary>
     /// A window with the dialog's content and one button per command; Result is the command
-    /// clicked.
+    /// clicked, or the default command (IsDefault) when it was closed without a button.
     /// </summary>
     public class EasiMessageBox : Window
     {
@@ -42,6 +43,7 @@ namespace Sytazo.EasiUI.Controls
             Title = dialog.Title;
             Owner = dialog.OwnerWindow;
             SizeToContent = SizeToContent.WidthAndHeight;
+            Result = dialog.Commands?.OfType<MessageCommand>().FirstOrDefault(command => command.IsDefault);
             var buttons = new StackPanel { Orientation = Orientation.Horizontal };
             foreach (var command in dialog.Commands ?? Enumerable.Empty<IMessageCommand>())
             {
