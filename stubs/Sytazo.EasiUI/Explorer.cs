@@ -1,5 +1,5 @@
 // Stand-in for the maker's EasiUI file explorer parts (Sytazo.EasiUI.Controls.Explorer): only the members EasiCamera calls.
-// Files and drives are read from the file system; no shell icons, thumbnails, shortcuts or USB notices here.
+// Files and drives are read from the file system; pictures get thumbnails; no shell icons, shortcuts or USB notices here.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -9,6 +9,7 @@ using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
+using System.Windows.Media.Imaging;
 using System.Windows.Threading;
 
 namespace Sytazo.EasiUI.Controls.Explorer
@@ -56,9 +57,9 @@ namespace Sytazo.EasiUI.Controls.Explorer
     }
 
     /// <summary>
-    /// A file name as the list shows it.
+    /// A file name as the list shows it; sorted by its name.
     /// </summary>
-    public class FileNameString
+    public class FileNameString : IComparable
     {
         public FileNameString(string name)
         {
@@ -68,6 +69,8 @@ namespace Sytazo.EasiUI.Controls.Explorer
         public string Name { get; }
 
         public override string ToString() => Name;
+
+        public int CompareTo(object obj) => string.Compare(Name, (obj as FileNameString)?.Name, StringComparison.CurrentCulture);
     }
 
     /// <summary>
@@ -223,7 +226,7 @@ namespace Sytazo.EasiUI.Controls.Explorer
     {
         private const string ImageFilter = "*.png;*.jpeg;*.jpg;*.bmp";
 
-        public const string AvFilter = "*.rm;*.rmvb;*.wmv;*.avi;*.mp4;*.3gp;*.mkv;*.flv";
+        public const string AvFilter = "*.mp4;*.avi;*.wmv;*.mov;*.mkv";
 
         public const string MediaFilter = ImageFilter + ";" + AvFilter;
     }
@@ -360,15 +363,46 @@ namespace Sytazo.EasiUI.Controls.Explorer
     }
 
     /// <summary>
-    /// Shell icons and thumbnails; the shell is not here, so there are none.
+    /// Shell icons and thumbnails; the shell is not here, so there are no icons, and only pictures
+    /// have thumbnails.
     /// </summary>
     public static class ThumbnailIconUtil
     {
+        private static readonly string[] PictureExtensions = { ".png", ".jpeg", ".jpg", ".bmp" };
+
         public static ImageSource GetSmallIcon(string path) => null;
 
         public static ImageSource GetLargeIcon(string path) => null;
 
-        public static ImageSource GetThumbnail(string path) => null;
+        /// <summary>
+        /// A small picture of a picture file, frozen so that any thread can hand it on; null for
+        /// other files and for a picture that can't be read.
+        /// </summary>
+        public static ImageSource GetThumbnail(string path)
+        {
+            if (!PictureExtensions.Contains(System.IO.Path.GetExtension(path)?.ToLowerInvariant()))
+            {
+                return null;
+            }
+            try
+            {
+                using (var stream = File.OpenRead(path))
+                {
+                    var image = new BitmapImage();
+                    image.BeginInit();
+                    image.CacheOption = BitmapCacheOption.OnLoad;
+                    image.DecodePixelWidth = 128;
+                    image.StreamSource = stream;
+                    image.EndInit();
+                    image.Freeze();
+                    return image;
+                }
+            }
+            catch (Exception e) when (e is IOException || e is UnauthorizedAccessException || e is NotSupportedException || e is FormatException)
+            {
+                return null;
+            }
+        }
 
         public static void ReplaceDispatcher(ImageSource image, Dispatcher dispatcher)
         {

@@ -174,8 +174,8 @@ namespace EasiCamera.UI.Exploer
             this.InitializeComponent();
             InitialValue();
 
-            // Looked up once here; if the template is not applied yet the field is null, and later
-            // scrolling then throws.
+            // Looked up once here; the lookup applies the list's template, so the scroll viewer is
+            // found before the list is laid out.
             UpdateScrollViewer();
             ExplorerSelectType = FileType.File;
 
