@@ -12,10 +12,20 @@ using System.Windows.Media;
 namespace Sytazo.EasiUI.Controls
 {
     /// <summary>
-    /// The about window: product, version, links and the new version's state.
+    /// The about window: the product's picture, name and version, the new version with its update
+    /// button, and the update check's message. No links or legal texts here.
     /// </summary>
     public class EasiAboutDialog : Window
     {
+        public static readonly DependencyProperty AppImageSourceProperty = DependencyProperty.Register(
+            "AppImageSource", typeof(ImageSource), typeof(EasiAboutDialog));
+
+        public static readonly DependencyProperty AppNameProperty = DependencyProperty.Register(
+            "AppName", typeof(string), typeof(EasiAboutDialog));
+
+        public static readonly DependencyProperty CurrentVersionProperty = DependencyProperty.Register(
+            "CurrentVersion", typeof(string), typeof(EasiAboutDialog));
+
         public static readonly DependencyProperty NewVersionProperty = DependencyProperty.Register(
             "NewVersion", typeof(string), typeof(EasiAboutDialog));
 
@@ -33,13 +43,39 @@ namespace Sytazo.EasiUI.Controls
                     _shown?.TrySetResult(true);
                 }
             };
+            var image = new Image { Width = 64, Height = 64 };
+            image.SetBinding(Image.SourceProperty, OwnBinding(AppImageSourceProperty));
+            var update = new Button { Margin = new Thickness(8, 0, 0, 0), Padding = new Thickness(8, 2, 8, 2) };
+            update.SetResourceReference(ContentProperty, "Lang.EnvironmentCheck.Update");
+            update.Click += (sender, e) => UpdateCalled?.Invoke(this, EventArgs.Empty);
+            UpdatePanel = new StackPanel { Orientation = Orientation.Horizontal, Margin = new Thickness(0, 8, 0, 0) };
+            UpdatePanel.Children.Add(Line(NewVersionProperty));
+            UpdatePanel.Children.Add(update);
+            var panel = new StackPanel { Margin = new Thickness(16) };
+            foreach (var element in new UIElement[] { image, Line(AppNameProperty), Line(CurrentVersionProperty), UpdatePanel, Line(CheckMessageProperty) })
+            {
+                panel.Children.Add(element);
+            }
+            Content = panel;
         }
 
-        public ImageSource AppImageSource { get; set; }
+        public ImageSource AppImageSource
+        {
+            get => (ImageSource) GetValue(AppImageSourceProperty);
+            set => SetValue(AppImageSourceProperty, value);
+        }
 
-        public string AppName { get; set; }
+        public string AppName
+        {
+            get => (string) GetValue(AppNameProperty);
+            set => SetValue(AppNameProperty, value);
+        }
 
-        public string CurrentVersion { get; set; }
+        public string CurrentVersion
+        {
+            get => (string) GetValue(CurrentVersionProperty);
+            set => SetValue(CurrentVersionProperty, value);
+        }
 
         public ImageSource HeaderBackground { get; set; }
 
@@ -50,6 +86,11 @@ namespace Sytazo.EasiUI.Controls
         public bool IsContinueEnabled { get; set; }
 
         public List<Inline> CopyRightInlines { get; set; }
+
+        /// <summary>
+        /// The new version and the update button.
+        /// </summary>
+        protected StackPanel UpdatePanel { get; }
 
         /// <summary>
         /// Raised when the user asks to update.
@@ -65,16 +106,27 @@ namespace Sytazo.EasiUI.Controls
             Show();
             return _shown.Task;
         }
+
+        private Binding OwnBinding(DependencyProperty property) =>
+            new Binding { Source = this, Path = new PropertyPath(property) };
+
+        private TextBlock Line(DependencyProperty property)
+        {
+            var text = new TextBlock { Margin = new Thickness(0, 4, 0, 0), TextWrapping = TextWrapping.Wrap };
+            text.SetBinding(TextBlock.TextProperty, OwnBinding(property));
+            return text;
+        }
     }
 
     /// <summary>
-    /// The about window whose update, ready and bad-network parts are shown through the given
-    /// visibility bindings.
+    /// The about window whose update part is shown through the given visibility binding; the
+    /// check message tells of a ready update or a bad network, so those two bindings are not used.
     /// </summary>
     public class EasiIwbAboutDialog : EasiAboutDialog
     {
         public EasiIwbAboutDialog(Binding updateVisibility, Binding readyVisibility, Binding badNetworkVisibility)
         {
+            UpdatePanel.SetBinding(VisibilityProperty, updateVisibility);
         }
     }
 
