@@ -224,7 +224,7 @@ namespace Sytazo.EasiUI.Controls.Explorer
 
     public static class FileFilterExtension
     {
-        private const string ImageFilter = "*.png;*.jpeg;*.jpg;*.bmp";
+        internal const string ImageFilter = "*.png;*.jpeg;*.jpg;*.bmp";
 
         public const string AvFilter = "*.mp4;*.avi;*.wmv;*.mov;*.mkv";
 
@@ -368,8 +368,6 @@ namespace Sytazo.EasiUI.Controls.Explorer
     /// </summary>
     public static class ThumbnailIconUtil
     {
-        private static readonly string[] PictureExtensions = { ".png", ".jpeg", ".jpg", ".bmp" };
-
         public static ImageSource GetSmallIcon(string path) => null;
 
         public static ImageSource GetLargeIcon(string path) => null;
@@ -380,7 +378,7 @@ namespace Sytazo.EasiUI.Controls.Explorer
         /// </summary>
         public static ImageSource GetThumbnail(string path)
         {
-            if (!PictureExtensions.Contains(System.IO.Path.GetExtension(path)?.ToLowerInvariant()))
+            if (!FileFilterExtension.ImageFilter.Split(';').Contains("*" + System.IO.Path.GetExtension(path).ToLowerInvariant()))
             {
                 return null;
             }
