@@ -160,9 +160,9 @@ namespace ValsaTix
             // Positive native codes fold into 0, so the caller sees 0 or a negative error.
             int rint = r < 0 ? r : 0;
             Console.WriteLine(rint + " " + string.Join(",", result));
-            // A native 0 gives a null Result, while a positive code keeps the eight values. For
-            // example, native 1 gives ReturnCode 0 with a filled Result.
-            if (r == 0)
+            // A native 1 gives a null Result, while a native 0 keeps the eight values. For
+            // example, native 1 gives ReturnCode 0 with a null Result.
+            if (r == 1)
             {
                 // 正常，未找到纸张，分割全图
                 result = null;
@@ -209,9 +209,9 @@ namespace ValsaTix
             var r = DetectPaperByBuffer(bmpByte, bmpByte.Length, result, width_height);
             // Positive native codes fold into 0; negatives pass through unchanged.
             int rint = r < 0 ? r : 0;
-            // After a native 0 the out array is null. After a positive code it holds eight
+            // After a native 1 the out array is null. After a native 0 it holds eight
             // coordinates.
-            if (r == 0)
+            if (r == 1)
             {
                 // 正常，未找到纸张，分割全图
                 result = null;

@@ -2,13 +2,14 @@
  * Stand-in for the native paper SDK Garvitia\libGarvitiaPaper.dll (001 ValsaTix's GarvitiaSdk imports
  * it). It does no image processing: detection reports the corners of the whole image, read from the
  * image's header (BMP, PNG or JPEG), and enhancement hands the input image back unchanged.
- * Return codes follow the SDK's: 1 no paper found, -1 image missing, -3 detection failed, -10 unknown.
+ * Return codes follow the SDK's: 0 paper found (the whole image), -1 image missing, -3 detection failed,
+ * -10 unknown.
  */
 #include <stdio.h>
 #include <stdlib.h>
 #include <string.h>
 
-#define NOT_FOUND 1
+#define FOUND 0
 #define ERR_PATH -1
 #define ERR_DETECT -3
 #define ERR_UNKNOWN -10
@@ -82,7 +83,7 @@ int detectPaperByBuffer(const unsigned char *imgBuf, int bufLen, int *paper, int
     /* Corners 0-1 along the top, 3-2 along the bottom. */
     int corners[8] = { 0, 0, w, 0, w, h, 0, h };
     memcpy(paper, corners, sizeof corners);
-    return NOT_FOUND;
+    return FOUND;
 }
 
 int detectPaperByPath(const char *inputImgPath, int *paper, int paperLen)
