@@ -262,5 +262,22 @@ namespace EasiCamera.Tests.Guardian
             WaitFor(() => Calls.Length == 1);
             Assert.Equal(new[] { string.Empty }, Calls);
         }
+
+        [Fact]
+        public void TcpLink_ClosedWhileConnecting_ReturnsFalse()
+        {
+            var probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            var port = ((IPEndPoint)probe.LocalEndpoint).Port;
+            probe.Stop();
+            var link = new EasiCameraGuardian_WinForm.Communication.GuardianTcpCommunication();
+
+            var attempt = link.TryStartTcpClientAsync("127.0.0.1", port);
+            Thread.Sleep(500);
+            link.Close();
+
+            Assert.True(attempt.Wait(5000));
+            Assert.False(attempt.Result);
+        }
     }
 }

@@ -65,10 +65,11 @@ namespace EasiCameraGuardian_WinForm.Communication
         private async void HeartBeatTimer_OnTick(object sender, EventArgs e)
         {
             var data = GetSeqAndCrcByteList(HeartBeatCmd).ToArray();
-            if (_client == null) return;
+            var client = _client;
+            if (client == null) return;
             // A send failure is ignored while a connect is in progress, so the heartbeat path does
             // not start a second reconnect.
-            if (!_client.TrySendDataSync(data) && !_isConnecting)
+            if (!client.TrySendDataSync(data) && !_isConnecting)
             {
                 Log.Info("Send Heart Beat Error!");
                 Close();
@@ -138,13 +139,14 @@ namespace EasiCameraGuardian_WinForm.Communication
             _isConnecting = true;
             await Task.Run(async () =>
             {
-                // Keeps retrying while the ping succeeds; a failed ping raises Disconnected and
-                // stops the loop, and _isConnecting then stays true.
+                // Keeps retrying while the ping succeeds; a failed ping clears _isConnecting,
+                // raises Disconnected and stops the loop.
                 while (!tryConnect)
                 {
                     var isPingOk = await TryPingNetwork();
                     if (!isPingOk)
                     {
+                        _isConnecting = false;
                         OnDisConnected();
                         break;
                     }
@@ -199,14 +201,15 @@ namespace EasiCameraGuardian_WinForm.Communication
             _client = new TcpSocketClient();
             var tryConnect = false;
             _isConnecting = true;
+            _continue = true;
             await Task.Run(async () =>
             {
                 tryConnect = _client.TryConnect(IPAddress.Parse(ip), port);
                 // Unlike Reconnect, this loop never checks the network, so it retries every 200 ms
-                // until the connection succeeds.
-                while (!tryConnect)
+                // until the connection succeeds or Close is called.
+                while (!tryConnect && _continue)
                 {
-                    _client.Close();
+                    _client?.Close();
                     await Task.Delay(200);
                     _client = new TcpSocketClient();
                     tryConnect = _client.TryConnect(IPAddress.Parse(ip), port);
@@ -223,6 +226,7 @@ namespace EasiCameraGuardian_WinForm.Communication
                 _isConnecting = false;
                 return true;
             }
+            _isConnecting = false;
             return false;
         }
 
