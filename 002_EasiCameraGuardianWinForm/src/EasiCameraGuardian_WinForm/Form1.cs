@@ -48,6 +48,10 @@ namespace EasiCameraGuardian_WinForm
         /// Pid of the last EasiCamera that StopEasiCamera asked to close.
         /// </summary>
         private int _lastStopCameraPid;
+        /// <summary>
+        /// Pid of the EasiCamera whose exit restarts communication.
+        /// </summary>
+        private int _watchedCameraPid;
         private IContainer components;
 
         public Form1()
@@ -175,6 +179,7 @@ namespace EasiCameraGuardian_WinForm
                     // Exited is raised only when EnableRaisingEvents is set.
                     process.EnableRaisingEvents = true;
                     process.Exited += ProcessOnExited;
+                    _watchedCameraPid = process.Id;
                 }
             }
             catch (Exception exception)
@@ -461,8 +466,10 @@ namespace EasiCameraGuardian_WinForm
                     // ms to exit before it is killed. Any other running instance is left alone.
                     if (camera == null || camera.Id == _lastStopCameraPid)
                     {
-                        camera?.WaitForExit(500);
-                        camera?.Kill();
+                        if (camera != null && !camera.WaitForExit(500))
+                        {
+                            camera.Kill();
+                        }
                         var easicameraPath = Path.Combine(Application.StartupPath, "EasiCamera.exe");
                         if (File.Exists(easicameraPath))
                         {
@@ -480,6 +487,7 @@ namespace EasiCameraGuardian_WinForm
                             };
                             camera.Exited += ProcessOnExited;
                             camera.Start();
+                            _watchedCameraPid = camera.Id;
 
                             // The flash is sent only after a launch has been started.
                             _sc03Api?.WriteCmdToHardware(Cmds.SetTouchLedFlash);
@@ -500,8 +508,15 @@ namespace EasiCameraGuardian_WinForm
                     }
                     else
                     {
-                        // Another instance is already running, so only communication is stopped.
+                        // Another instance is already running, so communication is stopped until
+                        // that instance exits.
                         _communicationManager.StopCommunication();
+                        if (camera.Id != _watchedCameraPid)
+                        {
+                            _watchedCameraPid = camera.Id;
+                            camera.EnableRaisingEvents = true;
+                            camera.Exited += ProcessOnExited;
+                        }
                     }
                 }
             }
