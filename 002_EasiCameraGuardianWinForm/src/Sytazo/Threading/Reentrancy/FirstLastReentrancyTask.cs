@@ -75,12 +75,12 @@ namespace Sytazo.Threading.Reentrancy
         /// <returns></returns>
         public override Task<TReturn> InvokeAsync(TParameter arg)
         {
-            // Every call pushes its argument, but a run takes only the top (latest) one and clears
-            // the rest, so intermediate requests are dropped.
-            this._paramaterStack.Push(arg);
-
             lock (_locker)
             {
+                // Every call pushes its argument, but a run takes only the top (latest) one and
+                // clears the rest, so intermediate requests are dropped.
+                this._paramaterStack.Push(arg);
+
                 // When idle, the caller's argument starts a run at once and the caller gets the
                 // current source; otherwise it waits on the next source, which completes after the
                 // run using the latest argument.
@@ -101,8 +101,8 @@ namespace Sytazo.Threading.Reentrancy
         #region 私有
         #region ExecuteCoreAsync()
         /// <summary>
-        /// Async void, so exceptions from the wrapped task are not observed by callers;
-        /// ContinueWith runs ContinueTask whether the task faulted or not.
+        /// Async void; the wrapped task's result or fault is passed to the current source,
+        /// and ContinueWith runs ContinueTask whether the task faulted or not.
         /// </summary>
         private async void ExecuteCoreAsync()
         {
@@ -136,21 +136,21 @@ namespace Sytazo.Threading.Reentrancy
 
             await this.RunCore(this._runningTaskParamater).ContinueWith(async task =>
             {
-                await this.ContinueTask();
+                await this.CompleteAndContinue(task);
             });
         }
         #endregion
 
         #region ContinueTask()
         /// <summary>
-        /// Completes the current source with the default value, never the wrapped task's result,
+        /// Completes the current source with the default value unless the run's outcome already did,
         /// then promotes the next source so waiting callers are released.
         /// </summary>
         private Task ContinueTask()
         {
             lock (this._locker)
             {
-                this._runningSource.SetResult(default(TReturn));
+                this._runningSource.TrySetResult(default(TReturn));
                 this._runningSource = this._nextSource;
                 this._nextSource = new TaskCompletionSource<TReturn>();
 
@@ -160,18 +160,33 @@ namespace Sytazo.Threading.Reentrancy
                 {
                     this._paramaterStack.TryPop(out _runningTaskParamater);
                     this._paramaterStack.Clear();
-                    return this.RunCore(this._runningTaskParamater).ContinueWith(async task => await this.ContinueTask());
+                    return this.RunCore(this._runningTaskParamater).ContinueWith(async task => await this.CompleteAndContinue(task));
                 }
-            }
 
-            // Cleared outside the lock, after the chain has found no pending argument.
-            this._isRunning = false;
+                // Cleared inside the lock, after the chain has found no pending argument.
+                this._isRunning = false;
+            }
 
             // A completed task carrying the default value; the constructor argument is only the
             // async state object.
             return new TaskCompletionSource<TReturn>(default(TReturn)).Task;
         }
         #endregion
+
+        private Task CompleteAndContinue(Task task)
+        {
+            lock (this._locker)
+            {
+                var typed = task as Task<TReturn>;
+                if (task.IsFaulted)
+                    this._runningSource.TrySetException(task.Exception.InnerExceptions);
+                else if (task.IsCanceled)
+                    this._runningSource.TrySetCanceled();
+                else
+                    this._runningSource.TrySetResult(typed != null ? typed.Result : default(TReturn));
+                return this.ContinueTask();
+            }
+        }
 
         #endregion
 
