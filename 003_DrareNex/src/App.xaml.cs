@@ -12,6 +12,7 @@ namespace DrareNex
     public partial class App : Application
     {
         static System.Threading.Mutex _mutex;
+        private bool _isOnlyInstance;
 
         public App()
         {
@@ -19,9 +20,9 @@ namespace DrareNex
             // already owned and shuts down at once.
             _mutex = new System.Threading.Mutex(true,
                 System.Diagnostics.Process.GetCurrentProcess().MainModule.ModuleName,
-                out bool isOnlyInstance);
+                out _isOnlyInstance);
 
-            if (!isOnlyInstance)
+            if (!_isOnlyInstance)
             {
                 // A user start tells the running copy, whose pipe server then turns an auto start
                 // into a user start and shows its window.
@@ -54,6 +55,8 @@ namespace DrareNex
         protected override void OnStartup(StartupEventArgs e)
         {
             base.OnStartup(e);
+            if (!_isOnlyInstance)
+                return;
             var window = new MainWindow(e.Args);
             window.Show();
         }
