@@ -19,6 +19,7 @@ namespace DrareNex
         private AppInfo _appInfo;
         private IntPtr _info;
         private IntPtr _content;
+        private bool _updateFailed;
 
         #endregion
 
@@ -51,7 +52,10 @@ namespace DrareNex
             NeedUpdate();
 
             // 升级预处理
+            _updateFailed = false;
             PrepareUpdate(updateData.Value);
+            if (_updateFailed)
+                return;
 
             var package = updateData.Value.UpdatePackage;
             if (package == null)
@@ -327,7 +331,16 @@ namespace DrareNex
 
                 Directory.Move(oldName, backupName);   //注意:有两个地方需要处理文件夹，一个是 AppData，一个是安装路径
 
-                Directory.Move(newName, oldName);
+                try
+                {
+                    Directory.Move(newName, oldName);
+                }
+                catch
+                {
+                    if (!Directory.Exists(oldName) && Directory.Exists(backupName))
+                        Directory.Move(backupName, oldName);
+                    throw;
+                }
 
                 Logger.LogOut(@"完成文件夹重命名。");
             }
@@ -520,6 +533,8 @@ namespace DrareNex
         /// </summary>
         private void OnUpdateFinished(UpdateWindowType type, string appName = null, bool isDeltaUpdate = false)
         {
+            if (type == UpdateWindowType.UpdateFailed)
+                _updateFailed = true;
             UpdateFinished?.Invoke(this, new UpdateEventArgs()
             { Type = type, IsDeltaUpdate = isDeltaUpdate, AppName = appName });
         }

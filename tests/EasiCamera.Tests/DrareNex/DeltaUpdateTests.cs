@@ -89,14 +89,14 @@ namespace EasiCamera.Tests.DrareNex
         }
 
         [Fact]
-        public void DoDeltaUpdate_WithoutThePackage_FailsAndKeepsTheOldVersionInTheBackup()
+        public void DoDeltaUpdate_WithoutThePackage_FailsAndRestoresTheOldVersion()
         {
             Directory.CreateDirectory(_appData);
             Directory.Delete(_package, true);
 
             Run("DoDeltaUpdate", _package, "2.0.0");
 
-            Assert.Equal("1.0.0", File.ReadAllText(Path.Combine(_install + "_Backup", "1.0.0", "EasiCamera.exe")));
+            Assert.Equal("1.0.0", File.ReadAllText(Path.Combine(_install, "EasiCamera.exe")));
             Assert.Equal("1.0.0", UpdaterHelper.GetValueFromRegistry("Version", "EasiCamera", "Velsatec"));
             Assert.Equal(UpdateWindowType.UpdateFailed, Assert.Single(_finished).Type);
         }
