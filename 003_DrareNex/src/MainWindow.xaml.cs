@@ -34,17 +34,15 @@ namespace DrareNex
             if (_namedPipeServer != null)
             {
                 // A pipe message switches an auto-started run to user-start. It also shows the
-                // progress window, but only if no window exists and the update prompt has not been
-                // shown.
+                // progress window, but only if the update prompt has not been shown.
                 _namedPipeServer.MessageReceived += (s, args) =>
                 {
                     Application.Current.Dispatcher.Invoke(new Action(() =>
                     {
-                        if (_infoWindow == null && _startArgs.StartType == StartType.AutoStart && !_prompted)
+                        if (_startArgs.StartType == StartType.AutoStart && !_prompted)
                         {
-                            _infoWindow?.Close();
-                            _infoWindow = null;
-                            _infoWindow = new UpdateInfoWindow { WindowType = UpdateWindowType.BeingUpdate };
+                            if (_infoWindow == null)
+                                _infoWindow = new UpdateInfoWindow { WindowType = UpdateWindowType.BeingUpdate };
                             _infoWindow.Show();
                         }
                         _startArgs.StartType = StartType.UserStart;
