@@ -58,11 +58,11 @@ namespace DrareNex
         {
             using (NamedPipeServerStream pipeServer = CreateNamedPipeServerStream())
             {
-                pipeServer.WaitForConnection(); // 阻塞等待客户端连接
-
-                new Action(Run).BeginInvoke(null, null);   //服务端对象用线程异步启动
                 try
                 {
+                    pipeServer.WaitForConnection(); // 阻塞等待客户端连接
+
+                    new Action(Run).BeginInvoke(null, null);   //服务端对象用线程异步启动
                     bool running = true;
                     while (running)
                     {
@@ -88,6 +88,9 @@ namespace DrareNex
                     }
                 }
                 catch (IOException)
+                {
+                }
+                catch (ObjectDisposedException)
                 {
                 }
                 finally
