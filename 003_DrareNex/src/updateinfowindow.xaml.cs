@@ -150,7 +150,7 @@ namespace DrareNex
             if (_mouseDown && IsMouseCaptured && e.LeftButton == MouseButtonState.Pressed)
             {
                 _curPoint = PointToScreen(e.GetPosition(this));
-                var moveVector = _curPoint - _oldPoint;
+                var moveVector = PresentationSource.FromVisual(this).CompositionTarget.TransformFromDevice.Transform(_curPoint - _oldPoint);
                 Left += moveVector.X;
                 Top += moveVector.Y;
                 _oldPoint = _curPoint;
