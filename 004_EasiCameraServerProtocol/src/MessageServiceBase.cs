@@ -156,7 +156,7 @@ namespace EasiCamera.Server.Protocol
             {
                 return;
             }
-            foreach (var callback in callbackList)
+            foreach (var callback in new List<Delegate>(callbackList))
             {
                 // A MessageEventArgs<T> of the runtime type is built so DynamicInvoke matches the
                 // typed handler signature.
