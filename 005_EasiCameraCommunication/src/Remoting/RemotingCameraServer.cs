@@ -3,6 +3,7 @@ using System;
 using System.Runtime.Remoting;
 using System.Runtime.Remoting.Channels;
 using System.Runtime.Remoting.Channels.Ipc;
+using System.Runtime.Remoting.Lifetime;
 using System.Threading;
 
 namespace EasiCamera.Communication.Remoting
@@ -14,6 +15,7 @@ namespace EasiCamera.Communication.Remoting
     {
         public const string RemotingCameraPort = "e3950283-80cf-4a97-a569-e6110b6e9b82";
         private static IChannel _channel;
+        private static readonly ClientSponsor _sponsor = new ClientSponsor();
 
         public static void Start()
         {
@@ -21,7 +23,9 @@ namespace EasiCamera.Communication.Remoting
             {
                 try
                 {
-                    RemotingServices.Marshal(new RemotingNotifyCamera(), typeof(RemotingNotifyCamera).Name);
+                    var notifyCamera = new RemotingNotifyCamera();
+                    RemotingServices.Marshal(notifyCamera, typeof(RemotingNotifyCamera).Name);
+                    _sponsor.Register(notifyCamera);
                     _channel = CreateChannel();
                     ChannelServices.RegisterChannel(_channel, false);
                 }
