@@ -3,6 +3,7 @@ using System;
 using System.Runtime.Remoting;
 using System.Runtime.Remoting.Channels;
 using System.Runtime.Remoting.Channels.Ipc;
+using System.Runtime.Remoting.Lifetime;
 using System.Threading;
 
 namespace EasiCamera.Communication.Remoting
@@ -14,6 +15,7 @@ namespace EasiCamera.Communication.Remoting
     {
         public const string RemotingGuardianPort = "60d30fd9-97e9-4874-93cc-c5a4ca1a4b24";
         private static IChannel _channel;
+        private static readonly ClientSponsor _sponsor = new ClientSponsor();
 
         public static void Start()
         {
@@ -21,7 +23,9 @@ namespace EasiCamera.Communication.Remoting
             {
                 try
                 {
-                    RemotingServices.Marshal(new RemotingNotifyGuardian(), typeof(RemotingNotifyGuardian).Name);
+                    var guardian = new RemotingNotifyGuardian();
+                    RemotingServices.Marshal(guardian, typeof(RemotingNotifyGuardian).Name);
+                    _sponsor.Register(guardian);
                     _channel = CreateChannel();
                     ChannelServices.RegisterChannel(_channel, false);
                 }
