@@ -59,8 +59,8 @@ namespace EasiCamera.Communication
         private bool ConnectedByUsb => _ip == "192.168.199.1";
 
         /// <summary>
-        /// Closes any existing client first. Retries every 200 ms, and the awaited loop ends only
-        /// once a connection succeeds.
+        /// Closes any existing client first. Retries every 200 ms, and the awaited loop ends once
+        /// a connection succeeds or Close is called.
         /// </summary>
         public async Task<bool> TryStartTcpClientAsync(string ip, int port)
         {
@@ -77,13 +77,14 @@ namespace EasiCamera.Communication
             // While this is set, TrySendData queues frames, and heartbeat send failures and detect
             // ticks are ignored.
             _isConnecting = true;
+            _continue = true;
 
             await Task.Run(async () =>
             {
                 tryConnect = _client.TryConnect(IPAddress.Parse(ip), port);
-                while (!tryConnect)
+                while (!tryConnect && _continue)
                 {
-                    _client.Close();
+                    _client?.Close();
                     await Task.Delay(200);
                     _client = new TcpSocketClient();
                     tryConnect = _client.TryConnect(IPAddress.Parse(ip), port);
@@ -108,6 +109,7 @@ namespace EasiCamera.Communication
                 return true;
             }
 
+            _isConnecting = false;
             return false;
         }
         
@@ -302,6 +304,7 @@ namespace EasiCamera.Communication
                         var pingResult = await TryPingNetwork();
                         if (!pingResult)
                         {
+                            _isConnecting = false;
                             OnDisConnected();
                             break;
                         }
