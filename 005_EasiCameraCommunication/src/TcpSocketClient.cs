@@ -153,8 +153,7 @@ namespace EasiCamera.Communication
         {
             try
             {
-                SendDataSync(data);
-                return true;
+                return SendDataSync(data);
             }
             catch (InvalidOperationException)
             {

@@ -126,5 +126,11 @@ namespace EasiCamera.Tests.Communication
                 camera.Stop();
             }
         }
+
+        [Fact]
+        public void TrySendDataSync_OnUnconnectedClient_ReturnsFalse()
+        {
+            Assert.False(new TcpSocketClient().TrySendDataSync(new byte[] { 0xFE }));
+        }
     }
 }
