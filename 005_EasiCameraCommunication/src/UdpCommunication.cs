@@ -200,8 +200,8 @@ namespace EasiCamera.Communication
                         continue;
                     }
 
-                    // Skips senders whose address contains the IP of a camera already listed.
-                    if (EC.CameraApi != null && EC.CameraApi.DeviceViewModel.WirelessCameras.Any(w => endpoint.Address.ToString().Contains(w.Ip)))
+                    // Skips senders whose address equals the IP of a camera already listed.
+                    if (EC.CameraApi != null && EC.CameraApi.DeviceViewModel.WirelessCameras.Any(w => endpoint.Address.ToString() == w.Ip))
                     {
                         continue;
                     }
