@@ -98,7 +98,7 @@ namespace EasiCamera.Shell
                     Log.Info($"Restart {app} {Stopwatcher.ElapsedMilliseconds}");
                     
                     Stopwatcher.Stop();
-                    Process.Start(app);
+                    Process.Start(app, string.Join(" ", e.Args.Select(a => $"\"{a}\"")));
                     
                     Environment.Exit(0);
                     return ;
