@@ -62,7 +62,7 @@ namespace EasiCamera.Shell
             {
                 string guardian = Path.Combine(EC.Path.ApplicationStartupPath, @"EasiCameraGuardian.exe");
                 var guardians = Process.GetProcessesByName("EasiCameraGuardian");
-                if (!guardians.Any(x => x.StartInfo?.FileName == guardian))
+                if (!guardians.Any(x => string.Equals(GetProcessPath(x), guardian, StringComparison.OrdinalIgnoreCase)))
                 {
                     foreach (var process in guardians)
                     {
@@ -74,6 +74,18 @@ namespace EasiCamera.Shell
             catch (Exception e)
             {
                 Log.Warn(e);
+            }
+        }
+
+        private static string GetProcessPath(Process process)
+        {
+            try
+            {
+                return process.MainModule?.FileName;
+            }
+            catch (Exception)
+            {
+                return null;
             }
         }
     }
