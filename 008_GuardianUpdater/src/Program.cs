@@ -92,7 +92,7 @@ namespace GuardianUpdater
                 RegistryKey key = Registry.LocalMachine.CreateSubKey(keyPath);
                 // SetValue replaces any existing entry of this name, so repeated runs keep one
                 // boot entry pointing at the current folder.
-                key?.SetValue(_applicationName, _guardianExePath);
+                key?.SetValue(_applicationName, "\"" + _guardianExePath + "\"");
             }
             catch (Exception ex)
             {

@@ -41,7 +41,7 @@ namespace EasiCamera.Tests.GuardianUpdater
 
             using (var run = Registry.LocalMachine.OpenSubKey(RunKey))
             {
-                Assert.Equal(Path.Combine(folder, "EasiCameraGuardian.exe"), run.GetValue("EasiCameraGuardian"));
+                Assert.Equal("\"" + Path.Combine(folder, "EasiCameraGuardian.exe") + "\"", run.GetValue("EasiCameraGuardian"));
             }
             Assert.Contains("Finish excuting guardian updater.", log);
         }
