@@ -117,8 +117,8 @@ namespace EasiCamera
                 _accountHost = _configurator.GetString("AccountHost", "https://account.example");
                 _cstoreHost = _configurator.GetString("CstoreHost", "https://cstore.example");
             }
-            // Probe write that also runs for a freshly created file. As a side effect the stored
-            // rotation becomes 0 at every start, while _lastCamRotation keeps the loaded value.
+            // Probe write that also runs for a freshly created file. It writes back the loaded
+            // rotation, so the stored value and _lastCamRotation stay the same.
             FixPossibleConfigFileCorruption();
         }
 
@@ -331,7 +331,7 @@ namespace EasiCamera
         {
             try
             {
-                _configurator.SetDouble("LastestCamRotation", 0);
+                _configurator.SetDouble("LastestCamRotation", _lastCamRotation);
             }
             catch (Exception)
             {

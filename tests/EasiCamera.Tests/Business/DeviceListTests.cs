@@ -70,5 +70,15 @@ namespace EasiCamera.Tests.Business
             Assert.False(devices.IsDeviceListSync(out _));
             devices.RemoveWiredCamera(other);
         }
+
+        [Fact]
+        public void SavedRotation_SurvivesTwoStarts()
+        {
+            var first = new AppConfigData { LastestCamRotation = 90 };
+            new AppConfigData();
+
+            Assert.Equal(90.0, new AppConfigData().LastestCamRotation);
+            first.LastestCamRotation = 0;
+        }
     }
 }
