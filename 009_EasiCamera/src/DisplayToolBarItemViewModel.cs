@@ -214,9 +214,9 @@ namespace EasiCamera
                 ImageUiItems.Clear();
                 ExtentionUiItems.Clear();
 
-                ImageUiItems.Add(imageItems[0]);
+                imageItems.Take(1).ForEach(x => ImageUiItems.Add(x));
 
-                List<UiItem> leftToolBarSubItems = imageItems.GetRange(1, imageItems.Count - 1).ToList();
+                List<UiItem> leftToolBarSubItems = imageItems.Skip(1).ToList();
 
                 InsideUiItems.AddRange(leftToolBarSubItems);
                 InsideUiItems.AddRange(extentionItems.Where(IsVisible()));
