@@ -17,11 +17,11 @@ namespace EasiCamera
 
         public static void AddCustomMode(GestureMode mode)
         {
-            // The first mode added becomes current without Attach being called, so its handlers
-            // stay unhooked until a switch to another mode and back.
+            // The first mode added becomes current and is attached right away.
             if (_currentGestureMode == null)
             {
                 _currentGestureMode = mode;
+                _currentGestureMode.Attach();
             }
 
             _cacheModeDic[mode.ModeType] = mode ?? throw new ArgumentNullException(nameof(mode));
