@@ -38,6 +38,11 @@ namespace EasiCamera
                 }
             }
 
+            if (e.Action == NotifyCollectionChangedAction.Reset)
+            {
+                AutoSelectedPicturePathList.Clear();
+            }
+
             if (e.OldItems != null)
             {
                 foreach (ImageModel imageModel in e.OldItems)
