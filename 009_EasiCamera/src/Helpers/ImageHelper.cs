@@ -291,11 +291,14 @@ namespace EasiCamera.Helpers
             Bitmap bitmap;
             using (var outStream = new MemoryStream())
             {
-                // The image goes through BMP in memory. The Bitmap is built before the stream is
-                // disposed; GDI+ keeps the stream, but this Bitmap is returned.
+                // The image goes through BMP in memory. GDI+ keeps the stream, so the Bitmap is
+                // copied before the stream is disposed and the copy is returned.
                 var enc = new BmpBitmapEncoder { Frames = { BitmapFrame.Create(bitmapsource) } };
                 enc.Save(outStream);
-                bitmap = new Bitmap(outStream);
+                using (var temp = new Bitmap(outStream))
+                {
+                    bitmap = new Bitmap(temp);
+                }
             }
             return bitmap;
         }
