@@ -134,7 +134,7 @@ namespace EasiCamera.Helpers
         /// <summary>
         /// 反馈页面URL
         /// </summary>
-        public const string FeedBackUrl = "http://feedback.example/m/feedback?an={0}&amp;id=7&amp;v={1}&amp;hp=0&amp;d={2}";
+        public const string FeedBackUrl = "http://feedback.example/m/feedback?an={0}&id=7&v={1}&hp=0&d={2}";
 
         /// <summary>
         /// EasiCamera注册表路径
