@@ -14,6 +14,7 @@ namespace EasiCamera
             public UInt16 UsagePage;
             public UInt16 InputReportByteLength;
             public UInt16 OutputReportByteLength;
+            public UInt16 FeatureReportByteLength;
 
             [MarshalAs(UnmanagedType.ByValArray, SizeConst = 17)]
             public UInt16[] Reserved;
