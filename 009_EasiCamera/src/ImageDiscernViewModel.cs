@@ -52,6 +52,7 @@ namespace EasiCamera {
         /// </summary>
         public void SetImageEnhanceStatus(ImageDiscernStatus status)
         {
+            var oldStatus = _currentStatus;
             _currentStatus = status;
 
             // Entering PrepareSearch drops earlier results, so images from a previous search
@@ -63,7 +64,7 @@ namespace EasiCamera {
                 TempImageEnhanceResults?.Clear();
             }
 
-            ImageDiscernStatusSwitched?.Invoke(this, new ValueChangeEventArgs<ImageDiscernStatus>(status, status));
+            ImageDiscernStatusSwitched?.Invoke(this, new ValueChangeEventArgs<ImageDiscernStatus>(oldStatus, status));
         }
 
         /// <summary>
