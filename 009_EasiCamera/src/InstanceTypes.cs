@@ -24,7 +24,7 @@ namespace EasiCamera
         }
 
         /// <summary>
-        /// Compares the input, as given, with each value's lower-cased description; null, empty or
+        /// Compares the lower-cased input with each value's lower-cased description; null, empty or
         /// unmatched input yields Default.
         /// </summary>
         public static InstanceType GetInstanceType(string description)
@@ -35,7 +35,7 @@ namespace EasiCamera
                 foreach (InstanceType item in Helpers.EnumUtil.GetValues<InstanceType>())
                 {
                     string itemDescri = item.GetDescription().ToLower(System.Globalization.CultureInfo.InvariantCulture);
-                    if (description == itemDescri)
+                    if (description.ToLower(System.Globalization.CultureInfo.InvariantCulture) == itemDescri)
                     {
                         type = item;
                         break;
