@@ -81,8 +81,8 @@ namespace EasiCamera
             // means the key can never hold the ':' separator used by the file.
             mac = mac.Replace(":", "");
 
-            // An existing address keeps its old name, because TryAdd does not replace.
-            MacNamePairs.TryAdd(mac, name);
+            // An existing address is given the new name.
+            MacNamePairs[mac] = name;
 
             // The write happens in the background. Writes never overlap because of the shared
             // lock, but they may finish out of order.

@@ -69,5 +69,15 @@ namespace EasiCamera.Tests.Business
             EC.WirelessCameraService.DeleteTcpCommunication("127.0.0.1");
             camera.Stop();
         }
+
+        [Fact]
+        public void CameraName_CanBeChanged()
+        {
+            Program.Start();
+            NameObtainer.AddOrModifyMacName("AA:BB:CC:DD:EE:01", "Old");
+            NameObtainer.AddOrModifyMacName("AA:BB:CC:DD:EE:01", "New");
+
+            Assert.Equal("New", NameObtainer.MacNamePairs["AABBCCDDEE01"]);
+        }
     }
 }
