@@ -210,6 +210,7 @@ namespace EasiCamera.Business
                         // Max depends on how CameraInfo orders itself. An sc02 winner is swapped
                         // for "sc02-1" when that device is present.
                         var velsatecCamera = velsatecCamerasToArray.Max();
+                        cameraToSwitch = velsatecCamera;
                         if (velsatecCamera.Name.StartsWith("sc02", StringComparison.InvariantCultureIgnoreCase))
                         {
                             var sc02OneSixUSeries = Cameras.FirstOrDefault(x => x.Name.Equals("sc02-1", StringComparison.InvariantCultureIgnoreCase));
