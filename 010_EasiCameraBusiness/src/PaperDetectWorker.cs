@@ -63,6 +63,7 @@ namespace EasiCamera.Business
             // A fresh source is made on every Start, so a cancel from an earlier run never ends
             // this one.
             _cancelToken = new CancellationTokenSource();
+            _workTimeMonitor.Enabled = false;
             _workTimeMonitor.Enabled = true;
             // The loop checks the token only after each delay, so a timeout or Stop takes effect
             // only when the current delay ends.
