@@ -74,15 +74,16 @@ namespace EasiCamera.Business.Services
                     // it after the task has run to completion.
                     result = await FtpHelper.HandleWirelessCameraFilesAsync(ip, mac, "root", "<ftp-password>");
                 }, cts.Token);
-            // OnlyOnRanToCompletion: a cancelled task never reports a result or clears its entry
-            // in _tasks.
-            task.ContinueWith(t => ContinuationAction(ip, result), TaskContinuationOptions.OnlyOnRanToCompletion);
-
             // 删除已存在的IP地址对应的项目
             if (!_tasks.TryAdd(ip, new ValueTuple<Task, CancellationTokenSource>(task, cts)))
             {
+                if (_tasks.TryGetValue(ip, out var old)) old.cts.Cancel();
                 _tasks[ip] = new ValueTuple<Task, CancellationTokenSource>(task, cts);
             }
+
+            // OnlyOnRanToCompletion: a cancelled task never reports a result or clears its entry
+            // in _tasks.
+            task.ContinueWith(t => ContinuationAction(ip, result, (t, cts)), TaskContinuationOptions.OnlyOnRanToCompletion);
 
             _currentCameras.TryAdd(ip, mac);
             UploadTaskAdded?.Invoke(this,
@@ -107,6 +108,7 @@ namespace EasiCamera.Business.Services
             }
 
             _currentCameras.TryRemove(ip, out _);
+            _results.TryRemove(ip, out _);
             UploadTaskRemoved?.Invoke(this, ip);
         }
 
@@ -162,18 +164,24 @@ namespace EasiCamera.Business.Services
             };
         }
 
-        private void ContinuationAction(string ip, FtpResult result)
+        private void ContinuationAction(string ip, FtpResult result, (Task task, CancellationTokenSource cts) entry)
         {
-            if (_results.ContainsKey(ip))
+            // Only the task still stored for its ip reports its result and clears its entry; a
+            // replaced or removed task can still end the round.
+            if (_tasks.TryGetValue(ip, out var stored) && stored.Equals(entry))
             {
-                _results[ip] = result;
+                if (_results.ContainsKey(ip))
+                {
+                    _results[ip] = result;
+                }
+                else
+                {
+                    _results.TryAdd(ip, result);
+                }
+                OnResultsChanged();
+                ((ICollection<KeyValuePair<string, (Task task, CancellationTokenSource cts)>>)_tasks).Remove(
+                    new KeyValuePair<string, (Task task, CancellationTokenSource cts)>(ip, entry));
             }
-            else
-            {
-                _results.TryAdd(ip, result);
-            }
-            OnResultsChanged();
-            _tasks.TryRemove(ip, out _);
             // The overall state is decided only once no task is left.
             if (!_tasks.Any())
             {

@@ -125,5 +125,30 @@ namespace EasiCamera.Tests.Network
             Assert.Equal("SAME SIZE", File.ReadAllText(store));
             Assert.True(File.Exists(photo));
         }
+
+        [Fact]
+        public void ARemovedCamerasFailure_DoesNotFailTheNextRound()
+        {
+            Photo(Path.Combine(_camera, "VELSATEC", "0001"), DateTime.Today, "photo");
+            using (var server = new FtpServer(_camera, "root", "<ftp-password>"))
+            {
+                Environment.SetEnvironmentVariable("EASICAMERA_CAMERA_FTP_PORT", server.Port.ToString());
+                var service = new FtpService();
+                // Nothing listens on 127.0.0.2, so that camera's round fails.
+                service.AddFtpTask("127.0.0.2", Mac);
+                Assert.True(System.Threading.SpinWait.SpinUntil(() => service.UploadState == UploadState.UploadFailed, 30000));
+                service.RemoveFtpTask("127.0.0.2");
+
+                service.AddFtpTask("127.0.0.1", Mac);
+                try
+                {
+                    Assert.True(System.Threading.SpinWait.SpinUntil(() => service.UploadState == UploadState.UploadSuccess, 30000));
+                }
+                finally
+                {
+                    service.RemoveFtpTask("127.0.0.1");
+                }
+            }
+        }
     }
 }
