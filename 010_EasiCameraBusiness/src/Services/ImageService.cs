@@ -67,7 +67,7 @@ namespace EasiCamera.Business.Services
                         var visualBrush = EC.BoardApi.CurrentSlide.Elements.OfType<WirelessCameraVisualBrush>().FirstOrDefault();
                         // The bitmap is read and saved on the UI dispatcher, because these WPF
                         // image objects belong to that thread.
-                        System.Windows.Application.Current.Dispatcher.InvokeAsync((Action)(() =>
+                        System.Windows.Application.Current.Dispatcher.Invoke((Action)(() =>
                         {
                             var bitmap = visualBrush != null
                                 ? visualBrush.CurrentSnap.ImageSourceToBitmapSource((int)((TransformSlide)EC.BoardApi.CurrentSlide).RotateAngle)
@@ -203,11 +203,12 @@ namespace EasiCamera.Business.Services
                     {
                         // There is no trailing separator, so each file lands in the selected
                         // folder as the localized default name followed by a millisecond
-                        // timestamp.
+                        // timestamp and its position in the export.
                         var directory = $@"{folderDialog.SelectedPath}\{Lang.Get("Lang.Export.DefaultName")}";
+                        var index = 0;
                         foreach (var imageSource in enumerable)
                         {
-                            (imageSource as BitmapSource)?.SaveBitmapSourceAsPng(directory + DateTime.Now.ToString("yyyyMMddHHmmssfff") +  ".png");
+                            (imageSource as BitmapSource)?.SaveBitmapSourceAsPng(directory + DateTime.Now.ToString("yyyyMMddHHmmssfff") + "_" + index++ + ".png");
                         }
                     }
                 }
