@@ -36,6 +36,7 @@ namespace EasiCamera.Business.Services
         private bool _canProject = true;
         private bool _lastCanProject;
         private readonly Dictionary<string, TcpCommunication> _tcpCommunications = new Dictionary<string, TcpCommunication>();
+        private readonly object _tcpLock = new object();
 
         #endregion
 
@@ -88,6 +89,7 @@ namespace EasiCamera.Business.Services
         /// </summary>
         public async Task AddTcpCommunication(string ip, int port)
         {
+            lock (_tcpLock)
             if (_tcpCommunications.ContainsKey(ip))
             {
                 if (_tcpCommunications[ip].IsClientConnected())
@@ -117,6 +119,7 @@ namespace EasiCamera.Business.Services
                 var communication = new TcpCommunication();
                 // The entry goes into the dictionary before the connect completes, so a second
                 // call for the same IP in the meantime sees it as not connected and replaces it.
+                lock (_tcpLock)
                 _tcpCommunications.Add(ip, communication);
 
                 // Not awaited: a connect failure is only logged inside the task and never reaches
@@ -178,6 +181,7 @@ namespace EasiCamera.Business.Services
         /// </summary>
         private void DisConnect(string ip)
         {
+            lock (_tcpLock)
             if (_tcpCommunications.ContainsKey(ip))
             {
                 _tcpCommunications[ip].StartProjection -= TcpCommunicationOnStartProjection;
@@ -303,12 +307,15 @@ namespace EasiCamera.Business.Services
         public void DeleteTcpCommunication(string ip)
         {
             // Unlike DisConnect, this does not detach the event handlers or raise Disconnected.
-            if (!_tcpCommunications.ContainsKey(ip))
+            lock (_tcpLock)
             {
-                return;
+                if (!_tcpCommunications.ContainsKey(ip))
+                {
+                    return;
+                }
+                _tcpCommunications[ip].Close();
+                _tcpCommunications.Remove(ip);
             }
-            _tcpCommunications[ip].Close();
-            _tcpCommunications.Remove(ip);
         }
 
         /// <summary>
@@ -324,6 +331,7 @@ namespace EasiCamera.Business.Services
             {
                 // An unknown IP throws KeyNotFoundException, which is caught here and reported as
                 // false.
+                lock (_tcpLock)
                 return _tcpCommunications[ip].TrySendData(cmd, value);
             }
             catch (Exception e)
@@ -350,6 +358,7 @@ namespace EasiCamera.Business.Services
 
         public void OnWirelessCameraRtspConnected(string ip)
         {
+            lock (_tcpLock)
             if (_tcpCommunications.ContainsKey(ip))
             {
                 _tcpCommunications[ip].SetRtspStateAndRestartTimer(true);
@@ -358,6 +367,7 @@ namespace EasiCamera.Business.Services
 
         public void OnWirelessCameraRtspDisconnected(string ip)
         {
+            lock (_tcpLock)
             if (_tcpCommunications.ContainsKey(ip))
             {
                 _tcpCommunications[ip].SetRtspStateAndRestartTimer(false);
