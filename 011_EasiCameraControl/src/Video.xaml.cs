@@ -360,6 +360,7 @@ namespace EasiCamera.Control
             }
             //从这里改变播放进度
             Position = time;
+            MediaPlayer.MediaPosition = time;
         }
 
         public void Pause()
@@ -435,9 +436,9 @@ namespace EasiCamera.Control
             {
                 throw new FileNotFoundException(GetType().Name + " source file is relative source, not support now");
             }
-            // Only file URIs written with the file scheme are checked; plain local paths pass even
-            // when the file is missing.
-            if (Source.IsFile && !File.Exists(Source.OriginalString) && Source.OriginalString.StartsWith(Uri.UriSchemeFile, StringComparison.CurrentCultureIgnoreCase))
+            // Local files are checked by their local path, whether written as file URIs or plain
+            // paths.
+            if (Source.IsFile && !File.Exists(Source.LocalPath))
             {
                 throw new FileNotFoundException(GetType().Name + " source file is not exists.");
             }
