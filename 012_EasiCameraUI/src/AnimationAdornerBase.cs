@@ -98,7 +98,8 @@ namespace EasiCamera.UI
         public void StartDisappearAnimation()
         {
             if (HasDisappearAnimation &&
-                _disappearStoryboard != null)
+                _disappearStoryboard != null &&
+                _disappearStoryboard.Children.Count > 0)
             {
                 _disappearStoryboard.Stop();
                 _disappearStoryboard.Begin();
