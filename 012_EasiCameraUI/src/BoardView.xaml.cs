@@ -91,6 +91,7 @@ namespace EasiCamera.UI
             if (cameraInfo != null)
             {
                 StartCam(cameraInfo, e.NewValue, true);
+                _firstInit = false;
             }
 
             //超清设置批注全选
@@ -343,8 +344,8 @@ namespace EasiCamera.UI
                 //180度相机
                 else if (cameraInfo.IsSpecificVelsatecCamera(VelsatecCameraType.Cam180Orientation))
                 {
-                    // The 180 degree type gets the same single clockwise turn as the 270 degree
-                    // type.
+                    // The 180 degree type gets two clockwise turns, a half turn.
+                    cameraSlide.RotateClockwise();
                     cameraSlide.RotateClockwise();
                 }
             }
