@@ -162,16 +162,19 @@ namespace EasiCamera.UI
 
         private void WirelessCameraServiceOnProjectStopped(object sender, string ip)
         {
-            // The current page is taken to be the projection page and is deleted before the camera
-            // switch.
-            var index = EC.BoardApi.CurrentSlideIndex;
-            EC.BoardApi.DeleteSlide(EC.BoardApi.Slides[index]);
-            // First throws if the IP is no longer in WirelessCameras, for example when a
-            // disconnect has already removed it.
-            var curCamera = EC.CameraApi.DeviceViewModel.WirelessCameras.First(c => c.Ip == ip);
+            // The page showing this projection is deleted before the camera switch.
+            var projectionSlide = EC.BoardApi.Slides.FirstOrDefault(s =>
+                s.Elements.OfType<WirelessCameraVisualBrush>().Any(b => b.Ip == ip));
+            if (projectionSlide != null)
+            {
+                EC.BoardApi.DeleteSlide(projectionSlide);
+            }
+            // The IP may no longer be in WirelessCameras, for example when a disconnect has
+            // already removed it.
+            var curCamera = EC.CameraApi.DeviceViewModel.WirelessCameras.FirstOrDefault(c => c.Ip == ip);
             // If the stopped camera was the main one, SwitchToProperCamera picks the camera to
             // fall back to; otherwise the main camera is used.
-            if (curCamera.IsMainCamera)
+            if (curCamera != null && curCamera.IsMainCamera)
             {
                 var preCamera = EC.CameraApi.DeviceViewModel.SwitchToProperCamera(curCamera);
                 CameraListBox.SelectedItem = preCamera;
