@@ -114,9 +114,9 @@ namespace EasiCamera.UI
                 if (!_videos.ContainsValue(video))
                 {
                     // Uses the current SelectedIndex as the key, which holds because the caller
-                    // selected this item just before. Add throws if that index already has a
-                    // different video.
-                    _videos.Add(ListBoxViewItems.SelectedIndex, video);
+                    // selected this item just before. An index that already has a different video
+                    // is reassigned to this one.
+                    _videos[ListBoxViewItems.SelectedIndex] = video;
                 }
             }
 
@@ -158,7 +158,7 @@ namespace EasiCamera.UI
             {
                 // The container is null when the item has no generated container.
                 var container = ListBoxViewItems.ItemContainerGenerator.ContainerFromItem(item) as ListBoxItem;
-                var successHit = VisualTreeHelper.HitTest(container, e.GetPosition(container)) != null;
+                var successHit = container != null && VisualTreeHelper.HitTest(container, e.GetPosition(container)) != null;
                 if (!successHit)
                 {
                     continue;
@@ -371,11 +371,12 @@ namespace EasiCamera.UI
 
         private void PlayButton_OnClick(object sender, RoutedEventArgs e)
         {
-            // Plays only a video already bound by HandleVideoControl for this index; before the
+            // Plays only a video already bound by HandleVideoControl for this item; before the
             // first tap on the item, the button does nothing.
-            if (_videos.ContainsKey(ListBoxViewItems.SelectedIndex))
+            var video = (ListBoxViewItems.SelectedItem as ContrastViewItem)?.SlideContent.Elements.OfType<Video>().FirstOrDefault();
+            if (video != null && _videos.ContainsValue(video))
             {
-                _videos[ListBoxViewItems.SelectedIndex].Play();
+                video.Play();
             }
         }
 
