@@ -53,7 +53,7 @@ namespace EasiCamera.UI {
         protected override void OnNormalClick(object sender, RoutedEventArgs e) {
             base.OnNormalClick(sender, e);
             EC.EventReporter.ReportEvent("tb_contrastView");
-            EC.ContrastViewService.Enter();
+            EC.ContrastViewService?.Enter();
         }
     }
 }
