@@ -100,9 +100,9 @@ namespace EasiCamera.UI
 
         private void HandleContext()
         {
-            // Every character of the separator is itself a split point, and empty pieces are
-            // skipped, so a run of separator characters adds no blank paragraphs.
-            var paragraphs = _compositionText.Split(ParagraphSeparator.ToCharArray());
+            // The whole separator is the split point, and empty pieces are skipped, so a run of
+            // separators adds no blank paragraphs.
+            var paragraphs = _compositionText.Split(new[] { ParagraphSeparator }, StringSplitOptions.None);
 
             foreach (var paragraph in paragraphs)
             {
@@ -119,7 +119,7 @@ namespace EasiCamera.UI
             // Sentences are cut at ". " after paragraph separators become spaces. Error offsets
             // are matched against these joined sentences, so the replacement must keep the text
             // length the offsets count on.
-            var paragraphs = Regex.Split(CompositionText.Replace(ParagraphSeparator, " "), @"\. ");
+            var paragraphs = Regex.Split(CompositionText.Replace(ParagraphSeparator, new string(' ', ParagraphSeparator.Length)), @"\. ");
 
             var spellingErrorsList = CorrectionResult.SpellingErrors;
 
@@ -168,11 +168,18 @@ namespace EasiCamera.UI
 
                     var runs = new List<Run>();
 
-                    foreach (var error in errors)
+                    foreach (var error in errors.ToList())
                     {
                         // The text before each error is taken relative to the sentence.
                         // startOffset holds the end of the previous error, so errors must be
-                        // sorted and must not overlap.
+                        // sorted, and an error starting inside the previous one is dropped.
+                        if (error.StartOffset - lineStartOffset < startOffset)
+                        {
+                            errors.Remove(error);
+
+                            continue;
+                        }
+
                         var headerContext = lineEndOffset.Substring(startOffset, error.StartOffset - lineStartOffset - startOffset);
 
                         if (startOffset == 0)
