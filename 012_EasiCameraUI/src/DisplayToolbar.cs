@@ -629,6 +629,7 @@ namespace EasiCamera.UI
                 if (element == null) { return; }
                 PopupHelper.ShowOrHideContentPopup(element, typeof(TriangleToolTips), new object[] { Lang.Get(@"Lang.Info.HoldUndoButtonTips") }, true, 0, -8);
             });
+            _isLongPress = true;
         }
 
         /// <summary>
