@@ -11,10 +11,10 @@ namespace EasiCamera.UI.Exploer
     {
         public string CurrentFileTypeFilter { get; set; } = FileFilterExtension.MediaFilter ;
         /// <summary>
-        /// Matches an underscore followed by 12 letters or digits anywhere in the name without its
+        /// Matches an underscore followed by 12 letters or digits at the end of the name without its
         /// extension.
         /// </summary>
-        private string _pattern = @".*_[a-zA-Z0-9]{12}";
+        private string _pattern = @".*_[a-zA-Z0-9]{12}$";
 
         public override object GroupNameFromItem(object item, int level, CultureInfo culture)
         {
@@ -39,7 +39,7 @@ namespace EasiCamera.UI.Exploer
             {
                 // The 12 characters after the last underscore are the camera address, which is
                 // used as the key into MacNamePairs.
-                var mac = writeName.Substring(fileName.LastIndexOf('_') + 1, 12);
+                var mac = writeName.Substring(writeName.LastIndexOf('_') + 1, 12);
                 bool isFind = NameObtainer.MacNamePairs.ContainsKey(mac);
                 // Sort hint ranks groups: 2 for a known camera that is connected, 1 for a known
                 // camera that is offline, 0 for everything under "Others".
