@@ -856,7 +856,9 @@ namespace EasiCamera.UI.Exploer
                 return;
             }
 
-            e.CanExecute = !DirectoryIndexerUtil.IsRootDirectory(CurrentDirectoryInfo) && !DirectoryIndexerUtil.IsDesktop(CurrentDirectoryInfo) && !DirectoryIndexerUtil.IsDocument(CurrentDirectoryInfo);
+            // Without history, Back is disabled at a drive root, on the Desktop and on Documents.
+            e.CanExecute = (_useBackDirectoryStack && _backDirectoryStack.Count > 0) ||
+                           (!DirectoryIndexerUtil.IsRootDirectory(CurrentDirectoryInfo) && !DirectoryIndexerUtil.IsDesktop(CurrentDirectoryInfo) && !DirectoryIndexerUtil.IsDocument(CurrentDirectoryInfo));
         }
 
         private void ListViewButton_OnClick(object sender, RoutedEventArgs e)

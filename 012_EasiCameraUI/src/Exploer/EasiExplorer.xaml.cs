@@ -639,9 +639,10 @@ namespace EasiCamera.UI.Exploer
                 e.CanExecute = false;
                 return;
             }
-            e.CanExecute = !CurrentDirectoryInfo.IsRootDirectory() &&
+            e.CanExecute = (_useBackDirectoryStack && _backDirectoryStack.Count > 0) ||
+                           (!CurrentDirectoryInfo.IsRootDirectory() &&
                            !CurrentDirectoryInfo.IsDesktop() &&
-                           !CurrentDirectoryInfo.IsDocument();
+                           !CurrentDirectoryInfo.IsDocument());
         }
 
         #region 切换视图

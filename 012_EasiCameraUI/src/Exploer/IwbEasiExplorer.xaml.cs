@@ -832,16 +832,17 @@ namespace EasiCamera.UI.Exploer
 
         private void BackCommand_OnCanExecute(object sender, CanExecuteRoutedEventArgs e)
         {
-            // Back is disabled at a drive root, on the Desktop and on Documents, so the parent
-            // fallback never climbs above these roots.
+            // Without history, Back is disabled at a drive root, on the Desktop and on Documents,
+            // so the parent fallback never climbs above these roots.
             if (CurrentDirectoryInfo == null)
             {
                 e.CanExecute = false;
             }
             else
             {
-                e.CanExecute = !CurrentDirectoryInfo.IsRootDirectory() && !CurrentDirectoryInfo.IsDesktop() &&
-                               !CurrentDirectoryInfo.IsDocument();
+                e.CanExecute = (_useBackDirectoryStack && _backDirectoryStack.Count > 0) ||
+                               (!CurrentDirectoryInfo.IsRootDirectory() && !CurrentDirectoryInfo.IsDesktop() &&
+                               !CurrentDirectoryInfo.IsDocument());
             }
         }
 
