@@ -222,6 +222,11 @@ namespace EasiCamera.UI.Exploer
             var imageIndexs = EC.ImageApi.ImagesViewModel.Images.Where(x => x.IsSelected).Select(y => EC.ImageApi.ImagesViewModel.Images.IndexOf(y)).ToList();
             // 获取保存图片的路径的字典集合
             var saveImageDictionary = GetSaveImageDictionary(imageIndexs);
+            if (saveImageDictionary == null)
+            {
+                InsertImageButton.IsEnabled = true;
+                return;
+            }
             var currentDirectoryPath = EasiExplorer.CurrentDirectoryInfo.FullName;
             var currentCount = 0;
             var rootPath = EasiExplorer.CurrentDirectoryInfo.Root.Name;
@@ -388,6 +393,7 @@ namespace EasiCamera.UI.Exploer
                     EC.Notification.ShowErrorSmartly(Lang.Get("Lang.Error.OutportNotEnoughAccessError"));
                 });
                 Log.Warn(ex);
+                return null;
             }
 
             return saveImageDictionary;
