@@ -79,13 +79,13 @@ namespace EasiCamera.UI
 
         protected virtual void AutoSeleted()
         {
-            // The first path rejected by the predicate stops the whole loop, so later paths are
-            // not auto-selected either.
+            // A path rejected by the predicate is skipped; later paths are still
+            // auto-selected.
             foreach (string item in EC.ImageApi.ImagesViewModel.AutoSelectedPicturePathList)
             {
                 if (!_canbeSelected(item))
                 {
-                    return;
+                    continue;
                 }
                 var slideItem = SlidelistBox.Items.OfType<SlideItem>().FirstOrDefault(x =>
                     GetCorrectImagePath(x.SearchMediaElement()).Equals(item));
