@@ -29,7 +29,13 @@ namespace EasiCamera.UI
             // Preselects the current board values so the menu opens showing them; this raises
             // SelectionChanged, so opening the menu also switches to pen mode and logs an event.
             this.StrokeThinessListBox.SelectedItem = EC.BoardApi.SelectedInkThickness;
-            this.ColorBrushListBox.SelectedItem = ((IBoardService)EC.BoardApi).Board.GetSettings<InkBoardSettings>().InkColor;
+            var board = ((IBoardService)EC.BoardApi).Board;
+            if (board == null)
+            {
+                return;
+            }
+
+            this.ColorBrushListBox.SelectedItem = board.GetSettings<InkBoardSettings>().InkColor;
         }
 
 
