@@ -54,7 +54,10 @@ namespace EasiCamera.UI
         public static void AddPhotoCountAdorner(this FrameworkElement element)
         {
             _photoCountAdorner = GetPhotoCountAdorner(element);
-            _photoCountAdorner.PhotoCount = TotalCount;
+            if (_photoCountAdorner != null)
+            {
+                _photoCountAdorner.PhotoCount = TotalCount;
+            }
         }
 
         private static void Element_IsVisibleChanged(object sender, DependencyPropertyChangedEventArgs e)
