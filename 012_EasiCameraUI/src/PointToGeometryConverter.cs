@@ -39,11 +39,14 @@ namespace EasiCamera.UI
             foreach (Point point in points)
             {
                 Point point1 = matrix.Transform(point);
-                // The interpolated string uses the current culture. Where the decimal separator is
-                // a comma, the path string is ambiguous.
-                pathBuilder.Append($"{point1.X},{point1.Y} ");
+                // Coordinates are written with the invariant culture so the path string stays unambiguous.
+                pathBuilder.Append(string.Format(CultureInfo.InvariantCulture, "{0},{1} ", point1.X, point1.Y));
             }
-            // With an empty collection the string is just "MZ", which the parser may reject.
+            // An empty collection gives an empty geometry.
+            if (points.Count == 0)
+            {
+                return Geometry.Empty;
+            }
             pathBuilder.Append("Z");
 
             return new GeometryConverter().ConvertFromString(pathBuilder.ToString()) as Geometry;
