@@ -145,6 +145,8 @@ namespace EasiCamera.UI
         {
             bool retrieveResult = false;
 
+            try
+            {
             await Task.Run(()=> {
                 // Only selected images that already have an upload path are published. If none
                 // have one, nothing is published and the result stays false.
@@ -183,6 +185,12 @@ namespace EasiCamera.UI
                     }
                 }
             });
+            }
+            catch (Exception ex) when (ex is WebException || ex is OperationCanceledException)
+            {
+                Log.Info("QRCode retrieve fail: " + ex.Message);
+                retrieveResult = false;
+            }
 
             return retrieveResult;
         }
