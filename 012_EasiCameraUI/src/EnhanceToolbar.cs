@@ -31,10 +31,10 @@ namespace EasiCamera.UI
                 Style = Application.Current.FindResource("Style.SimpleDisplayToolbarButton") as Style,
                 FontSize = 20 * scale
             };
-            // Both Click and StylusDown are handled so pen input reacts at once. One pen tap can
-            // raise both events, so ExitImageEnhance has to tolerate a second call.
+            // Both Click and StylusDown are handled so pen input reacts at once. Pen input is
+            // marked handled, so the promoted mouse input does not also raise Click.
             exitEnhanceButton.Click += (sender, args) => { ExitImageEnhance(); };
-            exitEnhanceButton.StylusDown += (sender, args) => { ExitImageEnhance(); };
+            exitEnhanceButton.StylusDown += (sender, args) => { args.Handled = true; ExitImageEnhance(); };
             toolbar.AddToolButton(exitEnhanceButton);
 
             return toolbar;

@@ -30,9 +30,10 @@ namespace EasiCamera.UI
             {
                 ImageEnhanceAgain();
             };
-            // Pen input can raise both StylusDown and Click, which may start enhancement twice.
+            // Pen input is handled here, so the promoted mouse input does not also raise Click.
             reEnhanceButton.StylusDown += (sender, args) =>
             {
+                args.Handled = true;
                 ImageEnhanceAgain();
             };
             // Position 0 has no effect, since InsertToolButton always appends; the retry button
