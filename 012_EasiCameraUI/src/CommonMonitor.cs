@@ -23,8 +23,7 @@ namespace EasiCamera.UI
         public override void SwitchOn()
         {
             ImageApi.ImageCaptured += ImageApi_ImageCaptured;
-            // This handler is never removed in SwitchOff, so each SwitchOn on the same instance
-            // adds another subscription.
+            // SwitchOff removes this handler again, so each SwitchOn adds exactly one subscription.
             BoardApi.Slides.CollectionChanged += Slides_CollectionChanged;
         }
 
@@ -41,6 +40,7 @@ namespace EasiCamera.UI
         public override void SwitchOff()
         {
             ImageApi.ImageCaptured -= ImageApi_ImageCaptured;
+            BoardApi.Slides.CollectionChanged -= Slides_CollectionChanged;
         }
 
         private void ImageApi_ImageCaptured(object sender, string e)

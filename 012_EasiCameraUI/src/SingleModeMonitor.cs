@@ -43,8 +43,7 @@ namespace EasiCamera.UI
             SlidelistBox.PreviewMouseDown += SlidelistBoxOnPreviewMouseDown;
             SlidelistBox.SelectionChanged += SlideListBox_SelectionChanged;
             EC.BoardApi.CancelSelectAllSlide += BoardApiOnCancelSelectAllSlide;
-            // Only these two board handlers are attached here; SwitchOff does not detach them, so
-            // they stay attached to the board events after the mode is switched off.
+            // Only these two board handlers are attached here; SwitchOff detaches them again.
             EC.BoardApi.TryToSetSelectedItemVisible += BoardApiOnTryToSetSelectedItemVisible;
         }
 
@@ -121,6 +120,8 @@ namespace EasiCamera.UI
             SlidelistBox.PreviewMouseUp -= SlideListBox_PreviewMouseUp;
             SlidelistBox.PreviewMouseDown -= SlidelistBoxOnPreviewMouseDown;
             SlidelistBox.SelectionChanged -= SlideListBox_SelectionChanged;
+            EC.BoardApi.CancelSelectAllSlide -= BoardApiOnCancelSelectAllSlide;
+            EC.BoardApi.TryToSetSelectedItemVisible -= BoardApiOnTryToSetSelectedItemVisible;
             // Handlers are detached before base.SwitchOff so later selection changes do not
             // navigate the board.
             base.SwitchOff();
