@@ -19,7 +19,7 @@ namespace Sytazo.Paint {
         /// 当前可见区域
         /// </summary>
         public Rect VisibleBounds => 
-            new Rect(new Point(this.HorizontalOffset, this.VerticalOffset), DesiredSize);
+            new Rect(new Point(this.HorizontalOffset, this.VerticalOffset), new Size(this.ViewportWidth, this.ViewportHeight));
 
         /// <summary>
         /// Built once and reused to end a manipulation when mouse-type input interrupts it, since
