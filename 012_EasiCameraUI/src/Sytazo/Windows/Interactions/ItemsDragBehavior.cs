@@ -114,11 +114,10 @@ namespace Sytazo.Windows.Interactions {
         /// 触点移动
         /// </summary>
         private void AssociatedObject_PreviewTouchMove(object sender, TouchEventArgs e) {
-            // Only the first touch move after touch down can start a drag. After that, either
+            // Touch moves can start a drag until one passes the drag distance. After that, either
             // _isDragging or _isPanning stays set until touch up, so a gesture decides its mode
             // once.
             if (!_isDragging && !_isPanning) {
-                _isDragging = true;
                 TryToDrag(sender, e);
             }
         }
@@ -203,6 +202,7 @@ namespace Sytazo.Windows.Interactions {
 
             // 只在触点移动时进行特殊处理
             if (args.GetType() == typeof(TouchEventArgs)) {
+                this._isDragging = true;
                 // 属于滚动视图
                 ScrollViewer svVisualAncestor = item.VisualAncestor<ScrollViewer>();
                 if (svVisualAncestor != default(ScrollViewer)) {
