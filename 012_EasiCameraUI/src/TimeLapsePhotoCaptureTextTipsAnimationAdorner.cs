@@ -101,8 +101,12 @@ namespace EasiCamera.UI
                 FontSize = 20 * ratio,
             };
 
+            bool exitHandled = false;
             button.Click += new RoutedEventHandler((sender, args) =>
             {
+                if (exitHandled)
+                    return;
+                exitHandled = true;
                 // Elapsed is read after stopping, so the reported time is the time from the start
                 // of the countdown to the exit.
                 _stopwatch.Stop();
@@ -110,9 +114,12 @@ namespace EasiCamera.UI
                 ExitTimeLapsePhotoCapture();
             });
             // Stylus input is handled separately from Click, so pen taps exit at once. A pen tap
-            // that also raises Click can run the exit and the report a second time.
+            // that also raises Click runs the exit and the report only once.
             button.StylusDown += new StylusDownEventHandler((sender, args) =>
             {
+                if (exitHandled)
+                    return;
+                exitHandled = true;
                 _stopwatch.Stop();
                 EC.EventReporter.ReportEvent("TimeLapsePhotoCapture_Exit", DiagnosticsLog.ConvertCountDownTimeSpan((int)_stopwatch.Elapsed.TotalSeconds));
                 ExitTimeLapsePhotoCapture();
