@@ -200,7 +200,7 @@ namespace EasiCamera.UI
         /// </summary>
         private void HandleLightButtonStyle()
         {
-            var path = LightButton.FindVisualDescendant<System.Windows.Shapes.Path>();
+            var path = LightButton.Content as System.Windows.Shapes.Path;
             if (path != null)
             {
                 var binding = new Binding("IsLedOn")
@@ -293,9 +293,12 @@ namespace EasiCamera.UI
             catch (Exception)
             {
                 // A failed frame is skipped; restarting the timer resets its interval and scanning
-                // continues.
-                _snapShotTimer.Stop();
-                _snapShotTimer.Start();
+                // continues, unless a code was already decoded and the scanner closed.
+                if (ExitButton.IsEnabled)
+                {
+                    _snapShotTimer.Stop();
+                    _snapShotTimer.Start();
+                }
             }
         }
 
