@@ -147,44 +147,44 @@ namespace EasiCamera.UI
 
             try
             {
-            await Task.Run(()=> {
-                // Only selected images that already have an upload path are published. If none
-                // have one, nothing is published and the result stays false.
-                var selectImagePaths = EC.ImageApi.ImagesViewModel.Images.Where(x => x.IsSelected).Select(y => y.UploadToLycheeImagePath).ToList();
-                selectImagePaths=selectImagePaths.FindAll(y => !string.IsNullOrEmpty(y)).ToList();
-                if (selectImagePaths.Any())
-                {
-                    EC.EventReporter.ReportEvent("QrCode_CountToShare", selectImagePaths.Count.ToString(CultureInfo.InvariantCulture));
-                    Log.Info($"To publish selected images. Count:{selectImagePaths.Count}");
-
-                    string url;
-                    retrieveResult = EC.ShareService.Publish(selectImagePaths, this._cancellationTokenSource.Token, out url);
-
-                    // The QR image is downloaded whenever a URL came back, even if Publish
-                    // reported failure. The caller still treats a false result as failure.
-                    if (retrieveResult || string.IsNullOrEmpty(url) == false)
+                await Task.Run(()=> {
+                    // Only selected images that already have an upload path are published. If none
+                    // have one, nothing is published and the result stays false.
+                    var selectImagePaths = EC.ImageApi.ImagesViewModel.Images.Where(x => x.IsSelected).Select(y => y.UploadToLycheeImagePath).ToList();
+                    selectImagePaths=selectImagePaths.FindAll(y => !string.IsNullOrEmpty(y)).ToList();
+                    if (selectImagePaths.Any())
                     {
-                        WebClient webClient = null;
-                        try
+                        EC.EventReporter.ReportEvent("QrCode_CountToShare", selectImagePaths.Count.ToString(CultureInfo.InvariantCulture));
+                        Log.Info($"To publish selected images. Count:{selectImagePaths.Count}");
+
+                        string url;
+                        retrieveResult = EC.ShareService.Publish(selectImagePaths, this._cancellationTokenSource.Token, out url);
+
+                        // The QR image is downloaded whenever a URL came back, even if Publish
+                        // reported failure. The caller still treats a false result as failure.
+                        if (retrieveResult || string.IsNullOrEmpty(url) == false)
                         {
-                            Log.Info("To download QRCode image from " + url);
+                            WebClient webClient = null;
+                            try
+                            {
+                                Log.Info("To download QRCode image from " + url);
 
-                            webClient = new WebClient();
-                            webClient.DownloadFile(url, qrCodeImagePath);
+                                webClient = new WebClient();
+                                webClient.DownloadFile(url, qrCodeImagePath);
 
-                            Log.Info("QRCode image download finished");
+                                Log.Info("QRCode image download finished");
+                            }
+                            finally
+                            {
+                                webClient?.Dispose();
+                            }
                         }
-                        finally
+                        else
                         {
-                            webClient?.Dispose();
+                            Log.Info("QRCode publish fail");
                         }
                     }
-                    else
-                    {
-                        Log.Info("QRCode publish fail");
-                    }
-                }
-            });
+                });
             }
             catch (Exception ex) when (ex is WebException || ex is OperationCanceledException)
             {
