@@ -120,7 +120,7 @@ namespace EasiCamera.Business.Services
                 // The entry goes into the dictionary before the connect completes, so a second
                 // call for the same IP in the meantime sees it as not connected and replaces it.
                 lock (_tcpLock)
-                _tcpCommunications.Add(ip, communication);
+                    _tcpCommunications.Add(ip, communication);
 
                 // Not awaited: a connect failure is only logged inside the task and never reaches
                 // the catch below.
@@ -332,7 +332,7 @@ namespace EasiCamera.Business.Services
                 // An unknown IP throws KeyNotFoundException, which is caught here and reported as
                 // false.
                 lock (_tcpLock)
-                return _tcpCommunications[ip].TrySendData(cmd, value);
+                    return _tcpCommunications[ip].TrySendData(cmd, value);
             }
             catch (Exception e)
             {
