@@ -232,8 +232,9 @@ namespace EasiCamera.Communication
             // The frame is built before the null check, so a sequence number is used even when
             // there is no client.
             var data = GetSeqAndCrcByteList(WirelessTcpCmds.HeartBeatCmd).ToArray();
-            if (_client == null) return;
-            if (!_client.TrySendDataSync(data) && !_isConnecting)
+            var client = _client;
+            if (client == null) return;
+            if (!client.TrySendDataSync(data) && !_isConnecting)
             {
                 LogInfo("Send Heart Beat Error!");
                 Close();
