@@ -1,5 +1,7 @@
 using System;
 using System.Collections.Concurrent;
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
 using System.IO;
 using System.Linq;
 using System.Net;
@@ -92,6 +94,38 @@ namespace EasiCamera.Tests.Communication
                 HidDeviceCommunication.ReleaseHidDevice(0x1FF7, 0x0F16);
                 Environment.SetEnvironmentVariable(HidDevices.FolderVariable, null);
                 Directory.Delete(folder, true);
+            }
+        }
+
+        [Fact]
+        public void Discovery_PassesOnACameraWhoseAddressStartsWithAListedOne()
+        {
+            Environment.SetEnvironmentVariable("EASICAMERA_DISCOVERY_ADDRESS", "127.0.0.1");
+            var viewModel = new Fake<IGlobalDeviceViewModel>(new Dictionary<string, object> { ["WirelessCameras"] = new ObservableCollection<WirelessCameraInfo> { new WirelessCameraInfo { Ip = "127.0.0.1" } } });
+            Ec.Set(nameof(EC.CameraApi), new Fake<IDeviceService>(new Dictionary<string, object> { ["DeviceViewModel"] = viewModel.Object }).Object);
+            var found = new BlockingCollection<string>();
+            const string answer = "{\"v\":\"1\",\"c\":\"2\",\"ip\":\"127.0.0.10\",\"com_port\":8008}";
+            var discovery = new UdpCommunication(found.Add);
+            try
+            {
+                // The camera at 127.0.0.10 answers while the one at 127.0.0.1 is listed.
+                string message = null;
+                for (var i = 0; i < 50 && message == null; i++)
+                {
+                    using (var reply = new UdpClient(new IPEndPoint(IPAddress.Parse("127.0.0.10"), 0)))
+                    {
+                        var data = Encoding.Default.GetBytes(answer);
+                        reply.Send(data, data.Length, new IPEndPoint(IPAddress.Loopback, 7877));
+                    }
+                    found.TryTake(out message, 100);
+                }
+                Assert.Equal(answer, message);
+            }
+            finally
+            {
+                discovery.DisposeClients();
+                Ec.Set(nameof(EC.CameraApi), null);
+                Environment.SetEnvironmentVariable("EASICAMERA_DISCOVERY_ADDRESS", null);
             }
         }
     }
