@@ -32,8 +32,8 @@ namespace EasiCamera
             _argsDictionary = new Dictionary<string, string>();
             // 0 for an even count and 1 for an odd one, so the loop stops before an unpaired final
             // argument.
-            var isEvenCount = args.Length % 2;
-            for (int i = 0; i < args.Length - isEvenCount; i += 2) {
+            var unpairedCount = args.Length % 2;
+            for (int i = 0; i < args.Length - unpairedCount; i += 2) {
                 // A repeated key makes Dictionary.Add throw ArgumentException.
                 _argsDictionary.Add(args[i].ToLower(CultureInfo.InvariantCulture), args[i + 1].ToLower(CultureInfo.InvariantCulture));
             }

@@ -104,22 +104,22 @@ namespace EasiCamera
             {
                 return;
             }
-            double points = 1;
+            double zoomRatio = 1;
             var tSlide = (TransformSlide)CurrentSlide;
             // Each 120 units of wheel delta counts as one notch; a smaller delta still counts as
             // one. Example: delta 240 gives factor 2, so zoom multiplies by 1 + 2 * ZoomFactor.
             int factor = Math.Abs(e.Delta / 120) > 0 ? Math.Abs(e.Delta / 120) : 1;
             if (e.Delta > 0)
             {
-                points *= (1 + ReservedValues.ZoomFactor * factor);
+                zoomRatio *= (1 + ReservedValues.ZoomFactor * factor);
             }
             else if (e.Delta < 0)
             {
                 // Zooming out divides by the same amount, so one notch in and one out cancel. A
                 // delta of 0 leaves the scale at 1.
-                points /= (1 + ReservedValues.ZoomFactor * factor);
+                zoomRatio /= (1 + ReservedValues.ZoomFactor * factor);
             }
-            tSlide.Zoom(points);
+            tSlide.Zoom(zoomRatio);
 
             var element = tSlide.Elements.FirstOrDefault(x => !(x is Ink));
             RoamingMode.ContentOffsetRepair(element, tSlide.RotateAngle);

@@ -142,37 +142,37 @@ namespace EasiCamera
             }
 
             var slideWidth = EC.BoardApi.Board.SlideSize.Width;
-            var slideHeigth = EC.BoardApi.Board.SlideSize.Height;
+            var slideHeight = EC.BoardApi.Board.SlideSize.Height;
 
             var elementWidth = double.IsNaN(referenceElement.Width)
                 ? referenceElement.Bounds.Width
                 : referenceElement.Width;
 
-            var elementeigth = double.IsNaN(referenceElement.Height)
+            var elementHeight = double.IsNaN(referenceElement.Height)
                 ? referenceElement.Bounds.Height
                 : referenceElement.Height;
 
             var ratioWidth = elementWidth / slideWidth;
-            var ratioeigth = elementeigth / slideHeigth;
+            var ratioHeight = elementHeight / slideHeight;
 
             var rect = new Rect();
-            if (ratioWidth > ratioeigth)
+            if (ratioWidth > ratioHeight)
             {
                 referenceElement.Width = slideWidth;
-                referenceElement.Height = elementeigth / ratioWidth;
+                referenceElement.Height = elementHeight / ratioWidth;
                 MainElementOriginScaleRatio = ratioWidth;
             }
             else
             {
-                referenceElement.Width = elementWidth / ratioeigth;
-                referenceElement.Height = slideHeigth;
-                MainElementOriginScaleRatio = ratioeigth;
+                referenceElement.Width = elementWidth / ratioHeight;
+                referenceElement.Height = slideHeight;
+                MainElementOriginScaleRatio = ratioHeight;
             }
 
             rect.Width = referenceElement.Width;
             rect.Height = referenceElement.Height;
             rect.X = (slideWidth - rect.Width) / 2.0;
-            rect.Y = (slideHeigth - rect.Height) / 2.0;
+            rect.Y = (slideHeight - rect.Height) / 2.0;
 
             referenceElement.Bounds = rect;
 
