@@ -22,8 +22,7 @@ namespace EasiCamera
                 var encoder = new BmpBitmapEncoder();
                 encoder.Frames.Add(BitmapFrame.Create(bmp));
                 encoder.Save(ms);
-                var bytes = ms.ToArray();
-                return bytes;
+                return ms.ToArray();
             }
         }
 

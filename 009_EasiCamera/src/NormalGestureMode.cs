@@ -115,9 +115,7 @@ namespace EasiCamera
         private bool IsCameraNeedFocus()
         {
             var camera = EC.CameraApi.DeviceViewModel.MainPreViewElement.Camera;
-            var result = camera != null && camera.IsSc31Camera();
-            
-            return result;
+            return camera != null && camera.IsSc31Camera();
         }
 
         private void FocusOnTargetPoint(FrameworkElement touchTargetElement, Point touchPoint)

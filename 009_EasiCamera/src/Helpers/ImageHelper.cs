@@ -494,9 +494,7 @@ namespace EasiCamera.Helpers
                 ms.Read(arr, 0, (int)ms.Length);
                 ms.Close();
 
-                string strBase64 = Convert.ToBase64String(arr);
-
-                return strBase64;
+                return Convert.ToBase64String(arr);
             }
             catch (Exception)
             {
