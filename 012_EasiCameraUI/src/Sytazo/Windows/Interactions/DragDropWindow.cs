@@ -46,7 +46,7 @@ namespace Sytazo.Windows.Interactions {
 
             // 根据提供布尔值确认窗体内部布局
             if (asVisualBrush) {
-                // [修改] 拖动RibbonTabControl时的一些界面残留 #TMMIS-492
+                // [修改] 拖动RibbonTabControl时的一些界面残留
                 Rectangle rectangle = new Rectangle();
                 // Uses ActualWidth and ActualHeight, so the source element must already be laid
                 // out. An unmeasured element gives a 0×0 preview.

@@ -198,7 +198,7 @@ namespace Sytazo.Windows.Interactions {
                 return;
             }
 
-            // [修复] 触点拖拽处于容器操作时容器不平移 #MG7379
+            // [修复] 触点拖拽处于容器操作时容器不平移
 
             // 只在触点移动时进行特殊处理
             if (args.GetType() == typeof(TouchEventArgs)) {
@@ -256,7 +256,7 @@ namespace Sytazo.Windows.Interactions {
                 }
             }
 
-            // 鼠标拖动Item，无ScrollViewer,同样需要更新IsSelected状态，#MEDIA-3226
+            // 鼠标拖动Item，无ScrollViewer,同样需要更新IsSelected状态
 
             if (IsGetDataFromDraggedItemsControl && item.Equals(_clickedItem)) {
                 ListBox lbItem = itemsControl as ListBox;
@@ -283,7 +283,7 @@ namespace Sytazo.Windows.Interactions {
             this._dragDropWindow = this.CreateDragDropWindow(draggedItem);
             FrameworkElement previewItem = (FrameworkElement)this._dragDropWindow.Content;
 
-            // [修复] 移动鼠标至item边缘后 item 不显示 #MEDIA-3076
+            // [修复] 移动鼠标至item边缘后 item 不显示
             double hGap = previewItem.Width - draggedItem.ActualWidth;
             double vGap = previewItem.Height - draggedItem.ActualHeight;
             // Shifts the stored press point by half the size difference between the preview and
@@ -319,7 +319,7 @@ namespace Sytazo.Windows.Interactions {
             this._dragDropWindow = this.CreateDragDropWindow(draggedItem);
             FrameworkElement previewItem = (FrameworkElement)this._dragDropWindow.Content;
 
-            // [修复] 移动鼠标至item边缘后 item 不显示 #MEDIA-3076
+            // [修复] 移动鼠标至item边缘后 item 不显示
             double hGap = previewItem.Width - draggedItem.ActualWidth;
             double vGap = previewItem.Height - draggedItem.ActualHeight;
             this._deviceDownPosition.Offset(hGap / 2, vGap / 2);
