@@ -5,9 +5,7 @@ namespace EasiCamera.UI {
 
         public AnnotateDisplayModeToolBarItem() {
             
-            // PenMode is cast to Mode here, while the move and eraser buttons assign their modes
-            // without a cast.
-            Mode = (Sytazo.Paint.Framework.Mode)Modes.PenMode;
+            Mode = Modes.PenMode;
             Command = ECCommands.ToHardpenMode;
             SortHint = 51;
 

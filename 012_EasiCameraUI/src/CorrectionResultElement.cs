@@ -396,7 +396,7 @@ namespace EasiCamera.UI
 
             var originPoint = new Point(originalX, originalY);
 
-            var startPoint = new Point() {X = 76, Y = 5};
+            var startPoint = new Point() {X = originalX, Y = 5};
 
             var originalVector = startPoint - originPoint;
 

@@ -113,8 +113,7 @@ namespace EasiCamera.UI
             {
                 popup = CreatPopup<T>(element);
 
-                Popup specificPopup = popup;
-                specificPopup.CustomPopupPlacementCallback +=
+                popup.CustomPopupPlacementCallback +=
                     PopupPlacement.TopCenter(popup, OffsetX, OffsetY);
                 popup.Placement = PlacementMode.Custom;
                 popup.Tag = 1;

@@ -305,7 +305,7 @@ namespace EasiCamera.UI
                 if (EC.BoardApi.CurrentSlideIndex == 0)
                 {
                     // Slide 0 is the main preview, so its camera is selected in the camera list.
-                    CameraManagerView.CameraListBox.SelectedIndex = EC.CameraApi.DeviceViewModel.AllCameras.IndexOf((GeneralCameraInfo)EC.CameraApi.DeviceViewModel.MainPreViewElement.Camera);
+                    CameraManagerView.CameraListBox.SelectedIndex = EC.CameraApi.DeviceViewModel.AllCameras.IndexOf(EC.CameraApi.DeviceViewModel.MainPreViewElement.Camera);
                 }
                 else
                 {

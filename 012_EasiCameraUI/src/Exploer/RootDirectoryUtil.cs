@@ -207,8 +207,7 @@ namespace EasiCamera.UI.Exploer
 		/// </summary>
 		public static Geometry GetItemGeometry(string key, bool isFd = false)
 		{
-			string str = isFd ? key + "Fd" : key;
-			return Application.Current.FindResource(str) as Geometry;
+			return Application.Current.FindResource(isFd ? key + "Fd" : key) as Geometry;
 
 		}
 	}

@@ -107,9 +107,9 @@ namespace Sytazo.Paint {
             // Takes the first non-public constructor by reflection, relying on its parameter order
             // matching the argument array below. A framework whose constructor differs will throw
             // here.
-            var cons = manipulationCompletedEventArgsType.GetConstructors(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
-            var arr = cons[0];
-            _fakeManipulationCompletedEventArgs = (ManipulationCompletedEventArgs)arr.Invoke(new Object[]
+            var constructors = manipulationCompletedEventArgsType.GetConstructors(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+            var constructor = constructors[0];
+            _fakeManipulationCompletedEventArgs = (ManipulationCompletedEventArgs)constructor.Invoke(new Object[]
                 { inputDevice, timestamp, manipulationContainer,
                 manipulationOrigin, totalDelta, finalVelocities, false });
         }
