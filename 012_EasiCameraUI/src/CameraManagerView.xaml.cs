@@ -220,13 +220,13 @@ namespace EasiCamera.UI
                     EC.CameraApi.DeviceViewModel.AllCameras.FirstOrDefault(c => c.IsMainCamera);
                 if (cameraInfo != null)
                 {
-                    if ((object) cameraInfo is CameraInfo camera)
+                    if (cameraInfo is CameraInfo camera)
                     {
                         CloseCurrentWirelessCamera();
                         EC.BoardApi.GoToSlide(0);
                         EC.CameraApi.SwitchCamera(camera);
                     }
-                    else if ((object)cameraInfo is WirelessCameraInfo wirelessCamera)
+                    else if (cameraInfo is WirelessCameraInfo wirelessCamera)
                     {
                         // Before a wireless main camera gets its own board page, the local camera
                         // is switched off by passing null.

@@ -243,7 +243,7 @@ namespace EasiCamera.UI
                                     CameraListBox.SelectedItems.Remove(EC.CameraApi.DeviceViewModel.MainPreViewElement.Camera);
                                 }
 
-                                ((ICameraService)EC.CameraApi).SwitchCamera(cameraInfo);
+                                EC.CameraApi.SwitchCamera(cameraInfo);
                             });
                         }
                     }
@@ -289,7 +289,7 @@ namespace EasiCamera.UI
                             // displays what the camera service has been told to play.
                             EC.ContrastViewService.RemoveViewItem(new ContrastViewItem(EC.BoardApi.Board.GetCameraSlide()));
                             // 对比视图的情况下，此时的播放只是显示，需要发出命令，切换相机
-                            ((ICameraService)EC.CameraApi).SwitchCamera(null);
+                            EC.CameraApi.SwitchCamera(null);
                         }
                     }
                 }

@@ -32,7 +32,7 @@ namespace EasiCamera.UI
             // The stroke is divided by the board content scale so it looks about 6 pixels wide on
             // screen. Example: at scale 2 this gives 3. The int cast truncates, so scales above 6
             // give a thickness of 0.
-            Path.StrokeThickness =(int)(6 / ((IBoardService)EC.BoardApi).Board.ContentScale);
+            Path.StrokeThickness =(int)(6 / EC.BoardApi.Board.ContentScale);
             Binding data = new Binding
             {
                 Path = new PropertyPath("KeyPoints"),

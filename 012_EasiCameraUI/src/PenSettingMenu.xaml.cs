@@ -29,7 +29,7 @@ namespace EasiCamera.UI
             // Preselects the current board values so the menu opens showing them; this raises
             // SelectionChanged, so opening the menu also switches to pen mode and logs an event.
             this.StrokeThinessListBox.SelectedItem = EC.BoardApi.SelectedInkThickness;
-            var board = ((IBoardService)EC.BoardApi).Board;
+            var board = EC.BoardApi.Board;
             if (board == null)
             {
                 return;
@@ -57,7 +57,7 @@ namespace EasiCamera.UI
             double item = (double)this.StrokeThinessListBox.SelectedItem;
             // Without a board there is nothing to apply the value to, so the choice is dropped and
             // not logged.
-            if (((IBoardService)EC.BoardApi).Board == null)
+            if (EC.BoardApi.Board == null)
             {
                 return;
             }
@@ -85,7 +85,7 @@ namespace EasiCamera.UI
             
             // The list items must be Color values; any other type throws here.
             Color item = (Color)this.ColorBrushListBox.SelectedItem;
-            var inkBoard = ((IBoardService)EC.BoardApi).Board;
+            var inkBoard = EC.BoardApi.Board;
             if (inkBoard == null)
             {
                 return;

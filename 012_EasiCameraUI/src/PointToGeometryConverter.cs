@@ -26,7 +26,7 @@ namespace EasiCamera.UI
             pathBuilder.Append("M");
 
             //转换成比例
-            IBoard board = ((IBoardService)EC.BoardApi).Board;
+            IBoard board = EC.BoardApi.Board;
             TransformSlide cameraSlide = board.GetCameraSlide();
             CameraVisualBrush cameraVisualBrush =
                 VisualHelper.FindVisualDescendant<CameraVisualBrush>(cameraSlide);

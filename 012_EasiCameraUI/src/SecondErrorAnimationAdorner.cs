@@ -69,7 +69,7 @@ namespace EasiCamera.UI
 
             
             //先找到当前相机,倾斜校正到原先的位置
-            IBoard board = ((IBoardService)EC.BoardApi).Board;
+            IBoard board = EC.BoardApi.Board;
             TransformSlide cameraSlide = board.GetCameraSlide();
             CameraVisualBrush cameraVisualBrush =
                 VisualHelper.FindVisualDescendant<CameraVisualBrush>(cameraSlide);

@@ -157,7 +157,7 @@ namespace EasiCamera.UI
             EC.BoardApi.StoreMode(Modes.RoamMode);
 
             DeviceServiceManager.UsbDeviceUpdated.DeviceUpdated += UsbDeviceUpdatedOnDeviceUpdated;
-            ((ICameraService)EC.CameraApi).CameraSwitched += CameraApiOnCameraSwitched;
+            EC.CameraApi.CameraSwitched += CameraApiOnCameraSwitched;
             EC.AppConfig.AppTypeChanged += AppConfigOnAppTypeChanged;
         }
 
@@ -344,7 +344,7 @@ namespace EasiCamera.UI
             EC.BoardApi.RestoreMode();
             if (_oldUsageMode == UsageMode.OnlyStorage)
             {
-                ((ICameraService)EC.CameraApi).ChangeCameraUsageMode(_oldUsageMode);
+                EC.CameraApi.ChangeCameraUsageMode(_oldUsageMode);
             }
 
             EC.BoardApi.CurrentSlide.Elements.OfType<Ink>().ForEach(x => x.Visibility = Visibility.Visible);

@@ -62,7 +62,7 @@ namespace EasiCamera.UI.Dispaly
                 mb.Converter = new ResolveScaleRatioConverter();
                 mb.Mode = BindingMode.TwoWay;
                 Binding bdg = new Binding("ContentScale");
-                bdg.Source = (EC.BoardApi as IBoardService).Board;
+                bdg.Source = EC.BoardApi.Board;
                 mb.Bindings.Add(bdg);
                 Binding binding = new Binding("CurrentZoomScale");
                 binding.Source = cameraCtrl;

@@ -351,10 +351,10 @@ namespace Sytazo.Windows.Interactions {
 
             // Exact type match: other event args fall through and give (0, 0).
             if (type == typeof(MouseEventArgs) || type == typeof(MouseButtonEventArgs)) {
-                position = ((MouseEventArgs)(object)args).GetPosition(element);
+                position = ((MouseEventArgs)args).GetPosition(element);
             }
             else if (type == typeof(TouchEventArgs)) {
-                position = ((TouchEventArgs)(object)args).GetTouchPoint(element).Position;
+                position = ((TouchEventArgs)args).GetTouchPoint(element).Position;
             }
             return position;
         }
