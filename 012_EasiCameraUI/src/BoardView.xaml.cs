@@ -56,13 +56,13 @@ namespace EasiCamera.UI
             contrastSlide.Name = "ContrastViewSlide";
             CurrentBoard.Insert(contrastSlide);
 
-            Slide slide1 = new TransformSlide()
+            Slide blankSlide = new TransformSlide()
             {
                 Height = 1080,
                 Width = 1920,
                 Background = Brushes.Transparent
             };
-            CurrentBoard.Insert(slide1);
+            CurrentBoard.Insert(blankSlide);
             // Static event: the handler stays attached for the life of the process and is not
             // removed in Unloaded.
             SystemEvents.PowerModeChanged += SystemEventsOnPowerModeChanged;

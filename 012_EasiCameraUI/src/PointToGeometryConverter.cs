@@ -38,9 +38,9 @@ namespace EasiCamera.UI
             matrix.Scale(1 / ratio, 1 / ratio);
             foreach (Point point in points)
             {
-                Point point1 = matrix.Transform(point);
+                Point scaledPoint = matrix.Transform(point);
                 // Coordinates are written with the invariant culture so the path string stays unambiguous.
-                pathBuilder.Append(string.Format(CultureInfo.InvariantCulture, "{0},{1} ", point1.X, point1.Y));
+                pathBuilder.Append(string.Format(CultureInfo.InvariantCulture, "{0},{1} ", scaledPoint.X, scaledPoint.Y));
             }
             // An empty collection gives an empty geometry.
             if (points.Count == 0)

@@ -15,8 +15,7 @@ namespace EasiCamera.UI
             // The size depends on the main window width and on whether the text is a number. At
             // width 1200 a "3" gets 14 and "Intro" gets 12; at 900 they get 11 and 10; at 1500 or
             // more a number stays 16 and other text gets 12.
-            var tValue = 16.0;
-            int temp;
+            var fontSize = 16.0;
             // 如果 1920 * 1080 小于16，小于12，否则16
             if (value is TextBlock block)
             {
@@ -24,18 +23,18 @@ namespace EasiCamera.UI
                 // value gives 16.
                 if (Application.Current.MainWindow.ActualWidth < 1500 && Application.Current.MainWindow.ActualWidth >= 1100)
                 {
-                    tValue = int.TryParse(block.Text, out temp) ? 14 : 12;
+                    fontSize = int.TryParse(block.Text, out _) ? 14 : 12;
                 }
                 else if (Application.Current.MainWindow.ActualWidth < 1100 && Application.Current.MainWindow.ActualWidth >= 0)
                 {
-                    tValue = int.TryParse(block.Text, out temp) ? 11 : 10;
+                    fontSize = int.TryParse(block.Text, out _) ? 11 : 10;
                 }
-                else if (!int.TryParse(block.Text, out temp))
+                else if (!int.TryParse(block.Text, out _))
                 {
-                    tValue = 12;
+                    fontSize = 12;
                 }               
             }
-            return tValue;
+            return fontSize;
         }
 
         public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)

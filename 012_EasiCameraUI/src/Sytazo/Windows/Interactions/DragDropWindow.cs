@@ -42,7 +42,7 @@ namespace Sytazo.Windows.Interactions {
             // 窗口尺寸自适应内容
             this.SizeToContent = SizeToContent.WidthAndHeight;
 
-            FrameworkElement content1;
+            FrameworkElement windowContent;
 
             // 根据提供布尔值确认窗体内部布局
             if (asVisualBrush) {
@@ -55,13 +55,13 @@ namespace Sytazo.Windows.Interactions {
                 // A VisualBrush mirrors the live element instead of reparenting it, so the element
                 // stays in its list while the preview draws it.
                 rectangle.Fill = new VisualBrush(content);
-                content1 = rectangle;
+                windowContent = rectangle;
             }
             else {
-                content1 = content;
+                windowContent = content;
             }
 
-            this.Content = content1;
+            this.Content = windowContent;
 
             this.SourceInitialized += delegate {
                 HwndSource hwndTarget = (HwndSource)PresentationSource.FromVisual(this);
