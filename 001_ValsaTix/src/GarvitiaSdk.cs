@@ -199,14 +199,14 @@ namespace ValsaTix
         {
             result = new int[8];
             // Only the length of lastFramePaper is passed on, or 0 when it is null.
-            int width_height = 0;
+            int paperLen = 0;
             if (lastFramePaper != null)
             {
-                width_height = lastFramePaper.Length;
+                paperLen = lastFramePaper.Length;
             }
             var bmpByte = BitmapImageToBmpBytes(bmp);
 
-            var r = DetectPaperByBuffer(bmpByte, bmpByte.Length, result, width_height);
+            var r = DetectPaperByBuffer(bmpByte, bmpByte.Length, result, paperLen);
             // Positive native codes fold into 0; negatives pass through unchanged.
             int rint = r < 0 ? r : 0;
             // After a native 1 the out array is null. After a native 0 it holds eight

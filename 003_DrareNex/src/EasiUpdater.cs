@@ -18,7 +18,7 @@ namespace DrareNex
         private StartArgs _startArgs;
         private AppInfo _appInfo;
         private IntPtr _info;
-        private IntPtr _content;
+        private IntPtr _context;
         private bool _updateFailed;
 
         #endregion
@@ -91,7 +91,7 @@ namespace DrareNex
         /// </summary>
         private void EnsureInitialized()
         {
-            if (_content != IntPtr.Zero && _info != IntPtr.Zero)
+            if (_context != IntPtr.Zero && _info != IntPtr.Zero)
                 return;
 
             if (_appInfo == null)
@@ -105,7 +105,7 @@ namespace DrareNex
             //声明升级环境
             UpdaterHelper.Initialize();
             // 设置初始化上下文
-            _content = UpdaterHelper.CreateContext(_appInfo.Key);
+            _context = UpdaterHelper.CreateContext(_appInfo.Key);
             // 创建升级信息
             _info = UpdaterHelper.CreateUpdateInfo();
             // 填充必要
@@ -162,7 +162,7 @@ namespace DrareNex
 
             // 更新路径类型，完整升级包 或 升级差分包
             int pathType = 0;
-            var type = (UpdateType)UpdaterHelper.CheckUpdateInfo(_content, _info, urlBuffer, ref pathType, messageBuffer);
+            var type = (UpdateType)UpdaterHelper.CheckUpdateInfo(_context, _info, urlBuffer, ref pathType, messageBuffer);
             var pType = (PathType)pathType;
 
             // 无需升级

@@ -243,10 +243,9 @@ namespace EasiCamera.Communication
             return true;
         }
         /// <summary>
-        /// Hex dump for logs without zero padding, e.g. {0x0A, 0xFF} gives "0xa 0xff ". Inside this
-        /// class, byte[].ToArray() resolves here and returns this string.
+        /// Hex dump for logs without zero padding, e.g. {0x0A, 0xFF} gives "0xa 0xff ".
         /// </summary>
-        private static string ToArray(this byte[] arr)
+        private static string ToHexString(this byte[] arr)
         {
             string content = "";
             foreach(var item in arr)
@@ -258,7 +257,7 @@ namespace EasiCamera.Communication
 
         private static void OutputCommandContent(byte[] content, string description = "返回的命令为:")
         {
-            Log.Info(description + content.ToArray());
+            Log.Info(description + content.ToHexString());
         }
     }
 }

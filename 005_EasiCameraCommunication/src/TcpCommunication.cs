@@ -453,12 +453,12 @@ namespace EasiCamera.Communication
                             return;
                         }
 
-                        var oneK = Convert.ToInt16(data[8]);
-                        current.CurrentResolution = oneK == 1 ? ReservedValues.FourKResolution : ReservedValues.OneKResolution;
+                        var resolutionCode = Convert.ToInt16(data[8]);
+                        current.CurrentResolution = resolutionCode == 1 ? ReservedValues.FourKResolution : ReservedValues.OneKResolution;
                         current.AutoFocus = Convert.ToInt16(data[9]) == 1;
                         var fps = Convert.ToInt16(data[11]);
                         // The fluent flag needs fps code 4 when byte 8 is 1, and code 2 otherwise.
-                        current.FluentFirst = oneK == 1 ? fps == 4 : fps == 2;
+                        current.FluentFirst = resolutionCode == 1 ? fps == 4 : fps == 2;
                         current.WifiSignal = Convert.ToInt16(data[13]);
                         // Scales by 20, so a byte of 3 gives 60.
                         current.BatteryInfo = Convert.ToInt16(data[14]) * 20;

@@ -89,13 +89,13 @@ namespace EasiCamera.Server.Protocol.Handlers
                 // newest first.
                 if (server.ActionContext.AppStartTimeDict.Any())
                 {
-                    foreach (var dict in server.ActionContext.AppStartTimeDict.OrderByDescending(x => x.Value))
+                    foreach (var appStart in server.ActionContext.AppStartTimeDict.OrderByDescending(x => x.Value))
                     {
                         // A start time alone is not enough: the app must still have a session on
                         // the action channel.
-                        if (server.ActionChannel.GetSessions().Any(x => x.Identifier == dict.Key))
+                        if (server.ActionChannel.GetSessions().Any(x => x.Identifier == appStart.Key))
                         {
-                            return dict.Key;
+                            return appStart.Key;
                         }
                     }
                 }

@@ -224,11 +224,11 @@ namespace EasiCamera.Shell.Diagnostics
         {
             // Counts as a click only if the press began on the panel (capture still held) and the
             // release lands inside it.
-            bool o = ToastPanel.IsMouseCaptured;
+            bool wasCaptured = ToastPanel.IsMouseCaptured;
             PerformReleasing();
             ToastPanel.ReleaseMouseCapture();
 
-            if (o)
+            if (wasCaptured)
             {
                 if (new Rect(new Size(ToastPanel.ActualWidth, ActualHeight)).Contains(e.GetPosition(ToastPanel)))
                 {
@@ -245,11 +245,11 @@ namespace EasiCamera.Shell.Diagnostics
 
         private void ToastPanel_StylusUp(object sender, StylusEventArgs e)
         {
-            bool o = ToastPanel.IsStylusCaptured;
+            bool wasCaptured = ToastPanel.IsStylusCaptured;
             PerformReleasing();
             ToastPanel.ReleaseStylusCapture();
 
-            if (o)
+            if (wasCaptured)
             {
                 if (new Rect(new Size(ToastPanel.ActualWidth, ActualHeight)).Contains(e.GetPosition(ToastPanel)))
                 {
