@@ -225,17 +225,16 @@ namespace EasiCamera.Communication
                 {
                     //通过反馈服务进行反馈
                     var userInfo = new UserInfo { UserId = number };
-                    var n = number;
                     // Prefix match: one or more 1s, one or more of 3, 5 or comma, then nine
                     // digits; e.g. 13812345678 matches. A value may also match the email pattern
                     // and fill both fields.
-                    if (Regex.IsMatch(n, @"^[1]+[3,5]+\d{9}"))//正则表达式匹配，检测手机号
+                    if (Regex.IsMatch(number, @"^[1]+[3,5]+\d{9}"))//正则表达式匹配，检测手机号
                     {
-                        userInfo.Mobile = n;
+                        userInfo.Mobile = number;
                     }
-                    if (Regex.IsMatch(n, @"\w{1,}@\w{1,}\.\w{1,}"))//正则表达式匹配，检测邮箱
+                    if (Regex.IsMatch(number, @"\w{1,}@\w{1,}\.\w{1,}"))//正则表达式匹配，检测邮箱
                     {
-                        userInfo.Email = n;
+                        userInfo.Email = number;
                     }
                     // The title is cut to 200 characters plus "..."; the body always carries the
                     // full text.
@@ -253,8 +252,7 @@ namespace EasiCamera.Communication
                     {
                         attachments = new List<string>();
                     }
-                    var sendsucceed1 = await _feedbackService.Commit(userInfo, title, content, attachments, new List<string>(), new CustomInfo[0]);
-                    sendsucceed = sendsucceed1;
+                    sendsucceed = await _feedbackService.Commit(userInfo, title, content, attachments, new List<string>(), new CustomInfo[0]);
                 }
                 catch (ArgumentException agEx)
                 {

@@ -23,8 +23,7 @@ namespace EasiCamera.Communication
             // Formatting to four hex digits and parsing back yields the two CRC bytes; reversing
             // puts the low byte first, e.g. 0x1234 gives 34 12.
             string hexStr = crc.ToString("X4");
-            List<byte> bytelist = HexToBytes(hexStr);
-            return bytelist;
+            return HexToBytes(hexStr);
         }
 
         public static List<byte> HexToBytes(string input)

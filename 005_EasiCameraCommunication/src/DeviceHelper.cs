@@ -42,13 +42,7 @@ namespace EasiCamera.Communication
                 return null;
             }
 
-            var name = registryKey.GetValue("ProcessorNameString") as string;
-            if (name == null)
-            {
-                return null;
-            }
-
-            return name;
+            return registryKey.GetValue("ProcessorNameString") as string;
         }
     }
 }
