@@ -34,12 +34,12 @@ namespace EasiCamera.Business
             _currentWorker?.CancelWork();
             _currentWorker = new ImageEnhanceWorker(_detectInterval, types) {DetectTolerance = _detectTolerance};
 
-            _currentWorker.StartWork().ContinueWith(async rt1 =>
+            _currentWorker.StartWork().ContinueWith(async workTask =>
             {
-                Tracer.Info("[ImageEnhanceProcessor]Routine work finished.Result status is " + rt1.Status + ", and exception is null? " + (rt1.Exception == null));
+                Tracer.Info("[ImageEnhanceProcessor]Routine work finished.Result status is " + workTask.Status + ", and exception is null? " + (workTask.Exception == null));
                 // Runs only after a successful enhancement; cancellation and faults do not lead to
                 // a rescan.
-                if (rt1.Status != TaskStatus.Canceled && rt1.Exception == null)
+                if (workTask.Status != TaskStatus.Canceled && workTask.Exception == null)
                 {
                     // Leaves the success result on screen for 2.5 s before the rescan is offered.
                     await Task.Delay(2500);

@@ -238,9 +238,9 @@ namespace EasiCamera.Business
                         // result to SecondError.
                         _workTimeMonitor.Stop();
                         _viewModel.TempImageEnhanceResults = new List<EnhanceImageInfo>();
-                        foreach (var result1 in _enhanceResults)
+                        foreach (var enhanceResult in _enhanceResults)
                         {
-                            _viewModel.TempImageEnhanceResults.Add(new EnhanceImageInfo(result1.Key) { FilePath = result1.Value });
+                            _viewModel.TempImageEnhanceResults.Add(new EnhanceImageInfo(enhanceResult.Key) { FilePath = enhanceResult.Value });
                         }
                         // Selects the first entry of the enhanced images that were just listed.
                         _viewModel.SetIsChoose(0);

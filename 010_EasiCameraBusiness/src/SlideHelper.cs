@@ -88,7 +88,7 @@ namespace EasiCamera.Business
                 }
             }
 
-            var item1 = new SlideItem
+            var slideItem = new SlideItem
             {
                 // 前三页为图片详情页
                 Index = index - 3 + 1 - ignoreCount,
@@ -98,14 +98,14 @@ namespace EasiCamera.Business
             if (slide.Elements.OfType<Video>().Any())
             {
                 var video = slide.Elements.OfType<Video>().First();
-                item1.IsVideo = true;
+                slideItem.IsVideo = true;
 
                 // One-way binding keeps the item's duration in step with the video once it becomes
                 // known.
                 var bindingDuration = new Binding { Source = video, Mode = BindingMode.OneWay, Path = new PropertyPath("Duration") };
-                item1.SetBinding(SlideItem.DurationProperty, bindingDuration);
+                slideItem.SetBinding(SlideItem.DurationProperty, bindingDuration);
             }
-            return item1;
+            return slideItem;
         }
 
         public static void InsertPicture(this Slide slide, 
@@ -258,7 +258,7 @@ namespace EasiCamera.Business
 
         public static WirelessCameraVisualBrush InsertWirelessCameraVisualBrushSlide(string ip, out int index)
         {
-            var fromCapture = new TransformSlide
+            var transformSlide = new TransformSlide
             {
                 Background = Brushes.Transparent,
                 Width = EC.BoardApi.Board.SlideSize.Width,
@@ -266,20 +266,20 @@ namespace EasiCamera.Business
             };
 
             var visualBrush = new WirelessCameraVisualBrush(ip);
-            fromCapture.Add(visualBrush);
+            transformSlide.Add(visualBrush);
 
             // Read before InsertSlide so it is the index the new slide takes.
             index = EC.BoardApi.Slides.Count; 
-            EC.BoardApi.InsertSlide(fromCapture);
+            EC.BoardApi.InsertSlide(transformSlide);
             
-            WirelessCameraExtension.SetIp(fromCapture, ip);
+            WirelessCameraExtension.SetIp(transformSlide, ip);
             var info = EC.CameraApi.DeviceViewModel.WirelessCameras.FirstOrDefault(w => w.Ip == ip);
             if (info != null)
             {
-                fromCapture.Rotate(info.Rotation, false);
+                transformSlide.Rotate(info.Rotation, false);
             }
 
-            fromCapture.MakeElementAdaptToSlide(visualBrush);
+            transformSlide.MakeElementAdaptToSlide(visualBrush);
 
             return visualBrush;
         }

@@ -70,7 +70,7 @@ namespace EasiCamera.Business
 
                     // Each device is probed on its own background thread so a hung HID read cannot
                     // keep the process alive.
-                    foreach (var temp in devices.ToList().Select(temp => new Thread(() =>
+                    foreach (var probeThread in devices.ToList().Select(devicePath => new Thread(() =>
                     {
                         byte[] sendData = new byte[64];
                         sendData[0] = 0xfc;
@@ -79,7 +79,7 @@ namespace EasiCamera.Business
                         sendData[3] = 0x00;
                         try
                         {
-                            HardwareRecognizer.Confirm(vid, pid, temp, 64, sendData, data =>
+                            HardwareRecognizer.Confirm(vid, pid, devicePath, 64, sendData, data =>
                             {
                                 if (data[5] == 0x01 && !isFind)
                                 {
@@ -101,11 +101,11 @@ namespace EasiCamera.Business
                     {
                         // Devices are probed one after another: each thread gets at most about one
                         // second before it is aborted and the loop moves on.
-                        temp.Start();
+                        probeThread.Start();
                         CancellationTokenSource timer = new CancellationTokenSource();
-                        timer.Token.Register(() => { temp.Abort(); });
+                        timer.Token.Register(() => { probeThread.Abort(); });
                         timer.CancelAfter(1000);
-                        temp.Join(TimeSpan.FromMilliseconds(1000));
+                        probeThread.Join(TimeSpan.FromMilliseconds(1000));
                     }
                 }
             }

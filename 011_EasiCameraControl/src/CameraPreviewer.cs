@@ -47,8 +47,8 @@ namespace EasiCamera.Control
                 System.GC.Collect();
                 // Waits at most 1000 ms; the logged status records whether the collection finished
                 // in that time.
-                var gcCallback = System.GC.WaitForFullGCComplete(1000);
-                Sytazo.IO.Log.Info($"FreeResource GC status: {gcCallback}");
+                var gcStatus = System.GC.WaitForFullGCComplete(1000);
+                Sytazo.IO.Log.Info($"FreeResource GC status: {gcStatus}");
             }));
         }
     }

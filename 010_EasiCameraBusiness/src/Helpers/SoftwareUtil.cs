@@ -24,17 +24,17 @@ namespace EasiCamera.Business.Helpers
             try
             {
                 var key = Registry.LocalMachine;
-                var students = key.OpenSubKey(@"SOFTWARE\Wow6432Node\Velsatec\EasiNote") ??
+                var easiNoteKey = key.OpenSubKey(@"SOFTWARE\Wow6432Node\Velsatec\EasiNote") ??
                                key.OpenSubKey(@"SOFTWARE\Velsatec\EasiNote");
 
-                if (students == null) return false;
+                if (easiNoteKey == null) return false;
 
                 // A missing "version" or "path" value makes ToString throw; the catch then logs
                 // and returns false.
-                var version = students.GetValue("version").ToString();
+                var version = easiNoteKey.GetValue("version").ToString();
                 // Installed only if the recorded folder still exists and the version starts with
                 // "3".
-                result = Directory.Exists(students.GetValue("path").ToString()) &&
+                result = Directory.Exists(easiNoteKey.GetValue("path").ToString()) &&
                          !string.IsNullOrEmpty(version) &&
                          version.StartsWith("3");
             }
@@ -53,14 +53,14 @@ namespace EasiCamera.Business.Helpers
             try
             {
                 var key = Registry.LocalMachine;
-                var students = key.OpenSubKey(@"SOFTWARE\Wow6432Node\Velsatec\EasiNote5") ??
+                var easiNoteKey = key.OpenSubKey(@"SOFTWARE\Wow6432Node\Velsatec\EasiNote5") ??
                                key.OpenSubKey(@"SOFTWARE\Velsatec\EasiNote5");
 
-                if (students == null) return false;
+                if (easiNoteKey == null) return false;
 
                 // Same rule as EasiNote3, with the version starting with "5".
-                var version = students.GetValue("version").ToString();
-                result = Directory.Exists(students.GetValue("path").ToString()) &&
+                var version = easiNoteKey.GetValue("version").ToString();
+                result = Directory.Exists(easiNoteKey.GetValue("path").ToString()) &&
                          !string.IsNullOrEmpty(version) &&
                          version.StartsWith("5");
             }
@@ -79,14 +79,14 @@ namespace EasiCamera.Business.Helpers
             try
             {
                 var key = Registry.LocalMachine;
-                var students = key.OpenSubKey(@"SOFTWARE\Wow6432Node\Velsatec\EasiNote3C") ??
+                var easiNoteKey = key.OpenSubKey(@"SOFTWARE\Wow6432Node\Velsatec\EasiNote3C") ??
                                key.OpenSubKey(@"SOFTWARE\Velsatec\EasiNote3C");
 
-                if (students == null) return false;
+                if (easiNoteKey == null) return false;
 
-                var version = students.GetValue("version").ToString();
+                var version = easiNoteKey.GetValue("version").ToString();
                 // Unlike the other two checks, any non-empty version counts.
-                result = Directory.Exists(students.GetValue("path").ToString()) &&
+                result = Directory.Exists(easiNoteKey.GetValue("path").ToString()) &&
                          !string.IsNullOrEmpty(version);
             }
             catch (Exception ex)

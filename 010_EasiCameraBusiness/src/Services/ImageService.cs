@@ -164,12 +164,12 @@ namespace EasiCamera.Business.Services
 
             // The name is a second-resolution timestamp plus a GUID, keeping the source file's
             // extension, so a collision is not expected.
-            var newFileNameW = $"{DateTime.Now:yyyy-MM-dd_HH-mm-ss}{Guid.NewGuid():N}" + Path.GetExtension(filePath);
-            var destFile = Path.Combine(filesDir, newFileNameW);
+            var newFileName = $"{DateTime.Now:yyyy-MM-dd_HH-mm-ss}{Guid.NewGuid():N}" + Path.GetExtension(filePath);
+            var destFile = Path.Combine(filesDir, newFileName);
             // On a collision the user is told and an empty string is returned.
             if (File.Exists(destFile))
             {
-                EC.Notification.ShowInfo($"{filesDir}中已存在" + filesDir + "已存在名为" + newFileNameW + "的图片");
+                EC.Notification.ShowInfo($"{filesDir}中已存在" + filesDir + "已存在名为" + newFileName + "的图片");
                 return string.Empty;
             }
 
