@@ -32,14 +32,12 @@ namespace EasiCamera.Business
 
         public async Task<TResponse> GetAsync<TResponse>(HttpRequest request) where TResponse : HttpResponse, new()
         {
-            var response = await _webService.GetAsync<TResponse>(request);
-            return response;
+            return await _webService.GetAsync<TResponse>(request);
         }
 
         public async Task<TResponse> PostAsync<TResponse>(HttpRequest request) where TResponse : HttpResponse, new()
         {
-            TResponse response = await _webService.PostAsync<TResponse>(request);
-            return response;
+            return await _webService.PostAsync<TResponse>(request);
         }
     }
 }

@@ -61,9 +61,7 @@ namespace EasiCamera.Business
                 HeaderCollection = _webHeaderCollection,
                 TimeOut = 20000
             });
-            var response =
-                await _webService.PostAsync<CorrectEnglishCompositionResponse>(request);
-            return response;
+            return await _webService.PostAsync<CorrectEnglishCompositionResponse>(request);
         }
 
         /// <summary>
@@ -79,9 +77,7 @@ namespace EasiCamera.Business
                 HeaderCollection = _webHeaderCollection,
                 TimeOut = 20000
             });
-            var response =
-                await _webService.PostAsync<CorrectEnglishCompositionResponse>(request);
-            return response;
+            return await _webService.PostAsync<CorrectEnglishCompositionResponse>(request);
         }
 
         /// <summary>
@@ -97,9 +93,7 @@ namespace EasiCamera.Business
                 HeaderCollection = _webHeaderCollection,
                 TimeOut = 20000
             });
-            var response =
-                await _webService.PostAsync<GetOcrTextResponse>(request);
-            return response;
+            return await _webService.PostAsync<GetOcrTextResponse>(request);
         }
     }
 }

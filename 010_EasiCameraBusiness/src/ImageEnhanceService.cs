@@ -52,7 +52,7 @@ namespace EasiCamera.Business
                         // Adding 36000 before the modulo keeps negative angles positive; for
                         // example -90 gives 35910 % 360 = 270. Angles that are not right angles
                         // fall to no rotation.
-                        switch ((int)((((Sytazo.Paint.Framework.IBoardService)EC.BoardApi).CurrentSlide as TransformSlide).RotateAngle + 36000) % 360)
+                        switch ((int)((EC.BoardApi.CurrentSlide as TransformSlide).RotateAngle + 36000) % 360)
                         {
                             case 90:
                                 // The turn is the opposite of the slide's rotation, so a 90° slide

@@ -29,12 +29,12 @@ namespace EasiCamera.Business
 
         public void RotateClockwise()
         {
-            (((Sytazo.Paint.Framework.IBoardService)EC.BoardApi).CurrentSlide as TransformSlide).RotateClockwise();
+            (EC.BoardApi.CurrentSlide as TransformSlide).RotateClockwise();
         }
 
         public void RotateCounterClockwise()
         {
-            (((Sytazo.Paint.Framework.IBoardService)EC.BoardApi).CurrentSlide as TransformSlide).RotateCounterClockwise();
+            (EC.BoardApi.CurrentSlide as TransformSlide).RotateCounterClockwise();
         }
 
         public void ZoomIn()
@@ -58,14 +58,14 @@ namespace EasiCamera.Business
         {
             // Fits the first element that is not ink, which is taken to be the picture and not the
             // drawing on top of it.
-            var slide = ((Sytazo.Paint.Framework.IBoardService)EC.BoardApi).Board.CurrentSlide as TransformSlide;
+            var slide = EC.BoardApi.Board.CurrentSlide as TransformSlide;
             slide?.MakeSlideAdaptToBoard(
-                (FrameworkElement)slide.Elements.FirstOrDefault(x => !(x is Sytazo.Paint.Inks.Ink)));
+                slide.Elements.FirstOrDefault(x => !(x is Sytazo.Paint.Inks.Ink)));
         }
 
         public bool CanZoomIn()
         {
-            var slide = ((Sytazo.Paint.Framework.IBoardService)EC.BoardApi).CurrentSlide as TransformSlide;
+            var slide = EC.BoardApi.CurrentSlide as TransformSlide;
             if (slide == null) return false;
             // The scale ratio is kept between 0.1 and 16; each check tests only the ratio as it
             // stands, so one step can pass the limit.
@@ -74,7 +74,7 @@ namespace EasiCamera.Business
 
         public bool CanZoomOut()
         {
-            var slide = ((Sytazo.Paint.Framework.IBoardService)EC.BoardApi).CurrentSlide as TransformSlide;
+            var slide = EC.BoardApi.CurrentSlide as TransformSlide;
             if (slide == null) return false;
             return slide.CurrentElementScaleRatio > 0.1;
         }
@@ -90,7 +90,7 @@ namespace EasiCamera.Business
         {
             // Rejects zero and negative factors, which would collapse or flip the content.
             if (step <= 0) return;
-            var slide = ((Sytazo.Paint.Framework.IBoardService)EC.BoardApi).Board.CurrentSlide as TransformSlide;
+            var slide = EC.BoardApi.Board.CurrentSlide as TransformSlide;
             if (slide != null)
             {
                 slide.Zoom(step);

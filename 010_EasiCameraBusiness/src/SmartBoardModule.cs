@@ -117,15 +117,15 @@ namespace EasiCamera.Business
             // in either dimension are not treated as eraser gestures.
             var minSize = new Size(EraserSettings.DefaultEraserSize.Width, EraserSettings.DefaultEraserSize.Height - 20);
             EraserGestureSettings.MinEraserSize = minSize;
-            ((IBoardService)EC.BoardApi).Board.GetSettings<EraserGestureSettings>().OnIsEraserGesture =
+            EC.BoardApi.Board.GetSettings<EraserGestureSettings>().OnIsEraserGesture =
                 (size, source) => size.Width > minSize.Width && size.Height > minSize.Height;
-            ((IBoardService)EC.BoardApi).Board.GetSettings<EraserGestureSettings>().OnIsEraserGesture =
+            EC.BoardApi.Board.GetSettings<EraserGestureSettings>().OnIsEraserGesture =
                 (size, source) => size.Width > minSize.Width && size.Height > minSize.Height;
-            ((IBoardService)EC.BoardApi).Board.GetSettings<EraserGestureSettings>().CloseDurationFromInputStarting = TimeSpan.FromMilliseconds(200);
-            ((IBoardService)EC.BoardApi).Board.GetSettings<EraserGestureSettings>().CloseDurationFromInputStarting = TimeSpan.FromMilliseconds(200);
-            ((IBoardService)EC.BoardApi).Board.GetSettings<EraserGestureSettings>().TouchAreaToEraserSizeConversionAlgorithm =
+            EC.BoardApi.Board.GetSettings<EraserGestureSettings>().CloseDurationFromInputStarting = TimeSpan.FromMilliseconds(200);
+            EC.BoardApi.Board.GetSettings<EraserGestureSettings>().CloseDurationFromInputStarting = TimeSpan.FromMilliseconds(200);
+            EC.BoardApi.Board.GetSettings<EraserGestureSettings>().TouchAreaToEraserSizeConversionAlgorithm =
                 (size, source) => ToEraserSize(size, minSize);
-            ((IBoardService)EC.BoardApi).Board.GetSettings<EraserGestureSettings>().TouchAreaToEraserSizeConversionAlgorithm =
+            EC.BoardApi.Board.GetSettings<EraserGestureSettings>().TouchAreaToEraserSizeConversionAlgorithm =
                 (size, source) => ToEraserSize(size, minSize);
         }
 

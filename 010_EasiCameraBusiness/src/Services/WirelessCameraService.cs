@@ -295,8 +295,7 @@ namespace EasiCamera.Business.Services
 
         private WirelessCameraVisualBrush GetCurrentVisualBrush()
         {
-            var visualBrush = EC.BoardApi.CurrentSlide.Elements.OfType<WirelessCameraVisualBrush>();
-            return visualBrush?.FirstOrDefault();
+            return EC.BoardApi.CurrentSlide.Elements.OfType<WirelessCameraVisualBrush>().FirstOrDefault();
         }
 
 

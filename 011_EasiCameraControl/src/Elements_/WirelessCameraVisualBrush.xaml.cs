@@ -76,7 +76,7 @@ namespace EasiCamera.Control.Elements_
         {
             // The picture is taken as a 1280x720 area scaled by 3 to 3840x2160 and mirrored on
             // both axes, so a tap at (0,0) maps to (3840,2160) and (100,50) to (3540,2010).
-            var focusPoint = new Point((3840 - (point.X * 3)), (2160 - (point.Y * 3)));
+            var focusPoint = new Point((3840 - (point.X * Scale)), (2160 - (point.Y * Scale)));
             // Each coordinate is sent as two bytes, low byte first, taken from its 16-bit value.
             var cmd = new byte[]
             {
