@@ -266,10 +266,7 @@ namespace EasiCamera.Tests.Guardian
         [Fact]
         public void TcpLink_ClosedWhileConnecting_ReturnsFalse()
         {
-            var probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            var port = ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
+            var port = Network.HttpServer.FreePort();
             var link = new EasiCameraGuardian_WinForm.Communication.GuardianTcpCommunication();
 
             var attempt = link.TryStartTcpClientAsync("127.0.0.1", port);
