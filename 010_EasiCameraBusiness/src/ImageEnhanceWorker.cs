@@ -74,9 +74,9 @@ namespace EasiCamera.Business
             Sytazo.IO.Log.Info("[EnhanceWorker" + _workerId + "]" + "Start work routine");
             var routineTask = Task.Run(async () =>
             {
-                while (true)
+                while (!_cancelToken.IsCancellationRequested)
                 {
-                    // The delay comes before the cancellation check, so a cancel is noticed at
+                    // The delay comes before the cancellation check, so a cancel ends the loop at
                     // most one interval late.
                     await Task.Delay(_paperDetectInterval);
                     if (!_cancelToken.IsCancellationRequested)
@@ -208,8 +208,8 @@ namespace EasiCamera.Business
         private bool EnhanceImageAction()
         {
             Sytazo.IO.Log.Info("[EnhanceWorker" + _workerId + "]" + "Begin to enhance image.");
-            // Stays true when the snapshot file is missing or an exception is thrown, so the loop
-            // also ends in those cases without a FinishEnhance status.
+            // Stays true when the snapshot file is missing, so the loop also ends in that case
+            // without a FinishEnhance status; an exception gives false, so paper detection restarts.
             var result = true;
             if (File.Exists(_imageSavePath))
             {
@@ -251,6 +251,7 @@ namespace EasiCamera.Business
                 }
                 catch (Exception exception)
                 {
+                    result = false;
                     Sytazo.IO.Log.Warn("[EnhanceWorker" + _workerId + "]" +  "Image enhance exception occurs. Restart paper detect.", exception);
                 }
             }
