@@ -240,9 +240,9 @@ namespace EasiCamera.Business
                     WirelessTcpCmds.SetBitRate8MArgs);
 				await Task.Delay(800);
                 // The status is checked again after the delays because the user may have left full
-                // screen meanwhile. Existing brushes are closed and replaced by a single 3840x2160
-                // brush, under LockObject.
-                if (EC.ContrastViewService.CurrentSession.Status == ContrastViewStatus.FullScreen)
+                // screen, or the comparison view (no session then), meanwhile. Existing brushes are
+                // closed and replaced by a single 3840x2160 brush, under LockObject.
+                if (EC.ContrastViewService.CurrentSession?.Status == ContrastViewStatus.FullScreen)
                 {
                     lock (LockObject)
                     {
