@@ -23,8 +23,8 @@ namespace EasiCamera.Business
 
 		private string _currentNoticeText;
         /// <summary>
-        /// Starts true and is cleared by any check item that reports a warning; InitializeChecker
-        /// resets it.
+        /// Starts true and is cleared by any check item that reports a warning or throws; CheckStart
+        /// and InitializeChecker reset it.
         /// </summary>
         private bool _allCheckItemPass = true;
 		public EnvironmentChecker()
@@ -91,18 +91,22 @@ namespace EasiCamera.Business
 			CheckingStatus = CheckingStatus.Running;
 
 			CheckItems.ForEach(c => c.CheckingStatus = CheckingStatus.Ready);
-            _cancelTokenSource = new CancellationTokenSource();
+			AllCheckItemPass = true;
+            // The run keeps its own token source and items: a cancel replaces the items and a new
+            // start the source, and a cancelled run's warnings don't reach the next run.
+            var cancelTokenSource = _cancelTokenSource = new CancellationTokenSource();
+            var checkItems = new List<CheckItem>(CheckItems);
 			Task.Run(() =>
 			{
 			    try
 			    {
-			        for (var i = 0; !_cancelTokenSource.IsCancellationRequested && i < CheckItems.Count; i++)
+			        for (var i = 0; !cancelTokenSource.IsCancellationRequested && i < checkItems.Count; i++)
 			        {
-			            if (CheckItems[i].CheckItemStatus() == CheckingResultStatus.Exceptional)
+			            if (checkItems[i].CheckItemStatus() == CheckingResultStatus.Exceptional && !cancelTokenSource.IsCancellationRequested)
 			                AllCheckItemPass = false;
 			        }
-			        if (_cancelTokenSource.IsCancellationRequested)
-			            _cancelTokenSource.Token.ThrowIfCancellationRequested();
+			        if (cancelTokenSource.IsCancellationRequested)
+			            cancelTokenSource.Token.ThrowIfCancellationRequested();
 			    }
 			    catch (OperationCanceledException)
 			    {
@@ -112,10 +116,11 @@ namespace EasiCamera.Business
 			    catch (Exception ex)
 			    {
 			        // Other exceptions are logged and not rethrown, so the task still completes
-			        // and the summary is shown.
+			        // and the summary is shown, as exceptional.
+			        AllCheckItemPass = false;
 			        Log.Warn(ex);
 			    }
-            }, _cancelTokenSource.Token).ContinueWith(r =>
+            }, cancelTokenSource.Token).ContinueWith(r =>
 			{
 			    if (!r.IsCanceled && r.Exception == null)
                 {
