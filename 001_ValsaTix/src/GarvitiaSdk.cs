@@ -151,9 +151,10 @@ namespace ValsaTix
             int pnum = 0;
             if (lastFramePaper != null)
             {
-                // Only the length of the previous result reaches the native call, as paperLen. It
-                // is 0 when there is none.
+                // The previous result goes in through the array that receives the new one, with its
+                // length as paperLen. It is 0 when there is none.
                 pnum = lastFramePaper.Length;
+                lastFramePaper.CopyTo(result, 0);
             }
             var r = DetectPaperByPath(inputImgPath, result, pnum);
 
@@ -198,11 +199,12 @@ namespace ValsaTix
         public int DetectPaper(BitmapImage bmp, int[] lastFramePaper, out int[] result)
         {
             result = new int[8];
-            // Only the length of lastFramePaper is passed on, or 0 when it is null.
+            // lastFramePaper goes in through result, with its length, or 0 when it is null.
             int paperLen = 0;
             if (lastFramePaper != null)
             {
                 paperLen = lastFramePaper.Length;
+                lastFramePaper.CopyTo(result, 0);
             }
             var bmpByte = BitmapImageToBmpBytes(bmp);
 
