@@ -396,13 +396,16 @@ namespace EasiCamera.Helpers
             var helper = new ExifHelper(sourcePath, Path.GetDirectoryName(desPath));
             // EXIF orientation is applied first, so the thumbnail is upright. The rotated file is
             // written to the destination folder.
+            var unturnedPath = sourcePath;
             sourcePath = helper.GetRotatedImage();
             helper.Dispose();
 
             var image = new BitmapImage();
             image.BeginInit();
             image.DecodePixelWidth = width;
-            image.DecodePixelHeight = heigt;
+            // The height is worked out from the unturned photo, so a turned one keeps its own aspect.
+            if (sourcePath == unturnedPath)
+                image.DecodePixelHeight = heigt;
             image.UriSource = new Uri(sourcePath, UriKind.RelativeOrAbsolute);
             image.EndInit();
 
