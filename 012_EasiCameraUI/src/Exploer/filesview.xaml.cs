@@ -174,8 +174,8 @@ namespace EasiCamera.UI.Exploer
             this.InitializeComponent();
             InitialValue();
 
-            // Looked up once here; the lookup applies the list's template, so the scroll viewer is
-            // found before the list is laid out.
+            // Looked up here and again on Loaded, when the list's template is surely applied; until
+            // it is found, no offset is restored.
             UpdateScrollViewer();
             ExplorerSelectType = FileType.File;
 
@@ -199,6 +199,7 @@ namespace EasiCamera.UI.Exploer
             // Attached on Loaded and removed on Unloaded, so the key handler is not attached twice
             // when the control is loaded again.
             FilesListView.KeyDown += FilesListView_KeyDown;
+            UpdateScrollViewer();
             UpdateOffset();
             SubscribeDirctoryWatcher();
 
@@ -746,13 +747,16 @@ namespace EasiCamera.UI.Exploer
             }
             finally
             {
-                // The source is disposed and cleared here, so a cancel requested after this point
-                // finds no source to act on.
+                // The source is disposed here, and cleared with the flag only while it is still the
+                // latest load's, so an older load's end leaves a newer load cancellable.
                 cts.Dispose();
-                _lastTokenSource = null;
-                // Stays true only when this load was cancelled; a load that ran to the end or
-                // failed with an exception leaves the flag false so CheckCancel does nothing.
-                _isUpdatingFiles = token.IsCancellationRequested;
+                if (_lastTokenSource == cts)
+                {
+                    _lastTokenSource = null;
+                    // Stays true only when this load was cancelled; a load that ran to the end or
+                    // failed with an exception leaves the flag false so CheckCancel does nothing.
+                    _isUpdatingFiles = token.IsCancellationRequested;
+                }
             }
         }
 
@@ -909,14 +913,18 @@ namespace EasiCamera.UI.Exploer
             }
         }
 
+        /// <summary>
+        /// Watcher events come on a pool thread, so a rename or delete searches the bound
+        /// collection on the dispatcher.
+        /// </summary>
         private void Watcher_Renamed(object sender, RenamedEventArgs e)
         {
-            RenameFile(e.OldFullPath, e.FullPath, e.Name);
+            this.Dispatcher.BeginInvoke(new Action(() => RenameFile(e.OldFullPath, e.FullPath, e.Name)), null);
         }
 
         private void Watcher_Deleted(object sender, FileSystemEventArgs e)
         {
-            DeleteFile(e.FullPath);
+            this.Dispatcher.BeginInvoke(new Action(() => DeleteFile(e.FullPath)), null);
         }
 
         private void Watcher_Created(object sender, FileSystemEventArgs e)
@@ -926,8 +934,7 @@ namespace EasiCamera.UI.Exploer
 
         /// <summary>
         /// Replaces the renamed item with a new item that keeps its icons and details, rather than
-        /// changing it in place. The change is posted to the dispatcher because watcher events come
-        /// on a pool thread.
+        /// changing it in place. The change is posted to the dispatcher.
         /// </summary>
         private void RenameFile(string oldFullName, string newFullName, string newName)
         {
@@ -1346,7 +1353,7 @@ namespace EasiCamera.UI.Exploer
                 return;
             }
             // Goes to the remembered offset for this folder, or to the top when none is stored.
-            _scrollViewer.ScrollToVerticalOffset(_dictionaryOffset.ContainsKey(CurrentDirectoryInfo.FullName)
+            _scrollViewer?.ScrollToVerticalOffset(_dictionaryOffset.ContainsKey(CurrentDirectoryInfo.FullName)
                 ? _dictionaryOffset[CurrentDirectoryInfo.FullName]
                 : 0);
         }
@@ -1478,6 +1485,11 @@ namespace EasiCamera.UI.Exploer
                 if (fileItem.FullName.EndsWith(".lnk") && fileItem.FullName.Equals(directory + ".lnk", StringComparison.OrdinalIgnoreCase))
                 {
                     return;
+                }
+                // A shortcut's name is shown and typed without ".lnk", so the renamed file keeps it.
+                if (fileItem.FullName.EndsWith(".lnk"))
+                {
+                    directory += ".lnk";
                 }
                 try
                 {
